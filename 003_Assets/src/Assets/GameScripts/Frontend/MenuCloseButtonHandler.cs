@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MenuCloseButtonHandler : MonoBehaviour {
+	
+	void OnClick(){
+		MEOutOfGame.instance.CloseMenu();	
+	}
+}

@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class RestorePurchases : MonoBehaviour
+{
+	void Awake()
+	{
+		gameObject.SetActive(false);
+	}
+}

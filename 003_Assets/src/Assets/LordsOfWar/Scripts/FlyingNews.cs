@@ -1,0 +1,20 @@
+using UnityEngine;
+
+public class FlyingNews : MonoBehaviour {
+
+	public UILabel text;
+
+	void Start() {
+	
+	}
+
+	public void ShowNews(string news) {
+		var ui = UIRoot.list[0].GetComponentInChildren<Camera>().transform;
+		transform.parent = ui;
+		transform.localScale = new Vector3(1, 1, 1);
+		transform.localPosition = new Vector3(0, 0, -200);
+
+		text.text = news;
+		Destroy(gameObject, 5.0f);
+	}
+}

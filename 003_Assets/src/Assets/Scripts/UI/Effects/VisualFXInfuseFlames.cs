@@ -1,0 +1,9 @@
+using UnityEngine;
+
+public class VisualFXInfuseFlames : VisualFXPS
+{
+    protected override void InitGraphics()
+    {
+        this.Hits_InitGraphics(this.library.fxInfuseFlames.gameObject, 0, 0);
+    }
+}

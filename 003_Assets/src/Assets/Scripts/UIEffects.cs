@@ -1,0 +1,22 @@
+using UnityEngine;
+
+public class UIEffects {
+
+    public static void LabelColorEffect(string name, Color initial, Color target) {
+        GameObject shakeObject = GameObject.Find(name);
+        if (shakeObject != null) {
+
+            TweenColor tween = shakeObject.GetComponent<TweenColor>();
+            if (tween == null)
+                tween = shakeObject.AddComponent<TweenColor>();
+
+            tween.from = target;
+            tween.to = initial;
+            tween.duration = 0.8f;
+            tween.method = UITweener.Method.BounceOut;
+            tween.style = UITweener.Style.Once;
+            tween.Reset();
+            tween.Play(true);
+        }
+    }
+}

@@ -1,0 +1,7 @@
+using UnityEngine;
+
+public class UnitPaneData : MonoBehaviour {
+
+	public string unitType;
+
+}

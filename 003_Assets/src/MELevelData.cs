@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class MELevelData
+{
+    public TextAsset mapData;
+    public TextAsset unitDefinition;
+    public TextAsset levelDefinition;
+}

@@ -1,0 +1,88 @@
+using UnityEngine;
+using System.Collections.Generic;
+using System.Linq;
+using System;
+
+public static class RandomExt
+{
+    public static float NormalRandom()
+    {
+        float u = NonZeroRandom();
+        float v = NonZeroRandom();
+        float angle = 6.2831855f * v;
+        float radiusSquared = -2.0f * Mathf.Log(u);
+        float n = Mathf.Sqrt(radiusSquared) * Mathf.Cos(angle);
+        return n;
+    }
+
+    public static float NormalRandom(float min, float max)
+    {
+        float n = NormalRandom();
+        
+        if (n < min)
+        {
+            n = min;
+        }
+        if (n > max)
+        {
+            n = max;
+        }
+        return n;
+    }
+    
+    public static float NormalPositiveRandom(float max)
+    {
+        float n = NormalRandom(-max, max);
+        n = Mathf.Abs(n);
+        return n;
+    }
+    
+    public static float NonZeroRandom()
+    {
+        float n = UnityEngine.Random.value;
+        while (n == 0.0f) n = UnityEngine.Random.value;
+        return n;
+    }
+    
+    public static string RandomChoice(List<string> choices, List<float> weights)
+    {
+        if (weights != null && choices.Count() != weights.Count())
+        {
+            Debug.Log ("ERROR: Random choice lists have different number of elements!");
+            return null;
+        }
+        
+        float maxr = (float)choices.Count();
+        if (weights != null)
+            maxr = weights.Sum();
+        
+        float r = UnityEngine.Random.value * maxr;
+        
+        string go = choices.First();
+        float wr = 0.0f;
+        for (int i = 0; i < choices.Count(); i++)
+        {
+            go = choices[i];
+            if (weights != null)
+                wr += weights[i];
+            else
+                wr += 1.0f;
+            if (wr >= r)
+            {
+                break;
+            }
+        }
+        
+        return go;
+    }
+    
+    public static void RandomizeSeed()
+    {
+        float rand = Time.realtimeSinceStartup*1000.0f;
+        rand = rand % 999999.0f;
+        
+        int seed = Mathf.FloorToInt(rand);
+        
+        UnityEngine.Random.seed = seed;
+    }
+}

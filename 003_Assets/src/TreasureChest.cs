@@ -1,0 +1,8 @@
+using UnityEngine;
+
+public class TreasureChest : MonoBehaviour
+{
+    void Start()
+    {
+    }
+}
