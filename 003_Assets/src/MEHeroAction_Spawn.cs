@@ -17,7 +17,7 @@ public class HeroAction_Spawn : MEUnitAction
 
 	public override void Start ()
 	{
-		unit.mode = Mode.NoControl;
+		unit.mode = MEUnit.Mode.NoControl;
 		unit.RemoveHarmfulEffects();
 	
 		unit.unitManager.RemoveUnitFromSelection(unit);

@@ -94,7 +94,7 @@ public class SoundPlayer : MonoBehaviour
         return audioClipsFound;
     }
 
-    public void PlaySound(string category, string sound, float volume, bool low)
+    public void PlaySound(string category, string sound, float volume = 1f, bool low = false)
     {
         List<AudioClip> audioClipsFound = this.GetSound(category, sound);
         if (audioClipsFound != null)
@@ -280,7 +280,7 @@ public class SoundPlayer : MonoBehaviour
         return audioClipsFound;
     }
 
-    public void PlayModelSound(string model, string sound, float volume, bool low)
+    public void PlayModelSound(string model, string sound, float volume = 1f, bool low = false)
     {
         List<AudioClip> audioClipsFound = this.GetModelSound(model, sound);
         if (audioClipsFound == null)

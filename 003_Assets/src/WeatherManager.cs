@@ -30,7 +30,7 @@ public class WeatherManager : MonoBehaviour
 	public void OnRandomPSPlayStateChanged(RandomPSPlay randomPlayer)
 	{
 		RandomPSPlay.State state = randomPlayer.GetState();
-		if (state == RandomPSPlay.State.Waiting)
+		if (state == RandomPSPlay.State.Pausing)
 		{
 			SoundPlayer.instance.PlayWeatherSound("Clear");
 		}

@@ -44,7 +44,7 @@ public static class RandomExt
         return n;
     }
     
-    public static string RandomChoice(List<string> choices, List<float> weights)
+    public static string RandomChoice(this List<string> choices, List<float> weights = null)
     {
         if (weights != null && choices.Count() != weights.Count())
         {

@@ -35,19 +35,19 @@ public class ItemManager {
   }
 
   public Item GenerateItemMinRarity(float level, Rarity minRarity) {
-    Rarity rarity = Rarity.COMMON;
+    Rarity rarity = Rarity.Magic;
     float maxChance = 1.0f;
-    if(minRarity == Rarity.EPIC) {
+    if(minRarity == Rarity.Epic) {
       maxChance = _epicChance;
-    } else if(minRarity == Rarity.LEGENDARY) {
+    } else if(minRarity == Rarity.Legendary) {
       maxChance = _legendaryChance;
     }
     float chance = UnityEngine.Random.value;
     chance *= maxChance;
     if(chance <= _legendaryChance) {
-      rarity = Rarity.LEGENDARY;
+      rarity = Rarity.Legendary;
     } else if(chance <= _epicChance) {
-      rarity = Rarity.EPIC;
+      rarity = Rarity.Epic;
     }
     return GenerateItem(level, rarity);
   }
@@ -84,26 +84,26 @@ public class ItemManager {
   }
 
   public float GetAffixBonusLevel(Rarity rarity) {
-    if(rarity == Rarity.COMMON) {
+    if(rarity == Rarity.Magic) {
       return 0.0f;
-    } else if(rarity == Rarity.EPIC) {
+    } else if(rarity == Rarity.Epic) {
       return _epicAffixLevelBonus;
-    } else if(rarity == Rarity.LEGENDARY) {
+    } else if(rarity == Rarity.Legendary) {
       return _legendaryAffixLevelBonus;
-    } else if(rarity == Rarity.ARTIFACT) {
+    } else if(rarity == Rarity.Artifact) {
       return _artifactAffixLevelBonus;
     }
     return 0.0f;
   }
 
   public float GetAffixSlotsBonus(Rarity rarity) {
-    if(rarity == Rarity.COMMON) {
+    if(rarity == Rarity.Magic) {
       return 0.0f;
-    } else if(rarity == Rarity.EPIC) {
+    } else if(rarity == Rarity.Epic) {
       return _epicAffixSlotsBonus;
-    } else if(rarity == Rarity.LEGENDARY) {
+    } else if(rarity == Rarity.Legendary) {
       return _legendaryAffixSlotsBonus;
-    } else if(rarity == Rarity.ARTIFACT) {
+    } else if(rarity == Rarity.Artifact) {
       return _artifactAffixSlotsbonus;
     }
     return 0.0f;
@@ -193,7 +193,7 @@ public class ItemManager {
     bool forceAffixName = false;
 
     // legendaries and artifacts have automatic affix name
-    if(item.rarity == Rarity.ARTIFACT || item.rarity == Rarity.LEGENDARY) {
+    if(item.rarity == Rarity.Artifact || item.rarity == Rarity.Legendary) {
       forceAffixName = true;
     }
 

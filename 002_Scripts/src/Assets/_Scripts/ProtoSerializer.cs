@@ -177,16 +177,16 @@ public sealed class ProtoSerializer : TypeModel
 		ProtoWriter.WriteFieldHeader(105, WireType.Variant, dest);
 		switch (rarity)
 		{
-		case Rarity.Common:
+		case Rarity.Magic:
 			ProtoWriter.WriteInt32(0, dest);
 			break;
-		case Rarity.Rare:
+		case Rarity.Epic:
 			ProtoWriter.WriteInt32(1, dest);
 			break;
-		case Rarity.Epic:
+		case Rarity.Legendary:
 			ProtoWriter.WriteInt32(2, dest);
 			break;
-		case Rarity.Legendary:
+		case Rarity.Artifact:
 			ProtoWriter.WriteInt32(3, dest);
 			break;
 		default:
@@ -302,22 +302,22 @@ public sealed class ProtoSerializer : TypeModel
 											}
 											else
 											{
-												value3 = Rarity.Legendary;
+												value3 = Rarity.Artifact;
 											}
 										}
 										else
 										{
-											value3 = Rarity.Epic;
+											value3 = Rarity.Legendary;
 										}
 									}
 									else
 									{
-										value3 = Rarity.Rare;
+										value3 = Rarity.Epic;
 									}
 								}
 								else
 								{
-									value3 = Rarity.Common;
+									value3 = Rarity.Magic;
 								}
 								obj.rarity = value3;
 							}
@@ -925,16 +925,16 @@ public sealed class ProtoSerializer : TypeModel
 		ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
 		switch (obj)
 		{
-		case Rarity.Common:
+		case Rarity.Magic:
 			ProtoWriter.WriteInt32(0, dest);
 			break;
-		case Rarity.Rare:
+		case Rarity.Epic:
 			ProtoWriter.WriteInt32(1, dest);
 			break;
-		case Rarity.Epic:
+		case Rarity.Legendary:
 			ProtoWriter.WriteInt32(2, dest);
 			break;
-		case Rarity.Legendary:
+		case Rarity.Artifact:
 			ProtoWriter.WriteInt32(3, dest);
 			break;
 		default:
@@ -950,16 +950,16 @@ public sealed class ProtoSerializer : TypeModel
 		switch (num)
 		{
 		case 0:
-			result = Rarity.Common;
+			result = Rarity.Magic;
 			return result;
 		case 1:
-			result = Rarity.Rare;
-			return result;
-		case 2:
 			result = Rarity.Epic;
 			return result;
-		case 3:
+		case 2:
 			result = Rarity.Legendary;
+			return result;
+		case 3:
+			result = Rarity.Artifact;
 			return result;
 		}
 		source.ThrowEnumException(typeof(Rarity), num);

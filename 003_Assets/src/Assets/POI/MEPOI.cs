@@ -138,7 +138,7 @@ public class MEPOI {
 		}
 	}
 	   
-	public void AnimateText(string text, Color color, float yOffset) {
+	public void AnimateText(string text, Color color, float yOffset = 0f) {
         //move along with POI
 		var posOff = new Vector2(0, -1.5f + yOffset);
 		var pos = map.MapToReal((mapPosition + posOff), -10000f);

@@ -180,7 +180,7 @@ public class LevelEngine : MonoBehaviour
         soundPlayer.PreloadModelSounds("Default");
         foreach (string modelName in modelNames)
         {
-            WCOTUnitAnimation anim = library.GetUnitAnimation(modelName);
+            tk2dSpriteAnimation anim = library.GetUnitAnimation(modelName);
             soundPlayer.PreloadModelSounds(modelName);
             temp += modelName + " ";
         }    
@@ -679,7 +679,7 @@ public class LevelEngine : MonoBehaviour
 
     public Item LevelLootRollItem()
     {
-        return ItemManager.instance.GenerateItemMinRarity(DifficultyLevel, Rarity.Green);
+        return ItemManager.instance.GenerateItemMinRarity(DifficultyLevel, Rarity.Magic);
     }
 
     void Event_DropItem()

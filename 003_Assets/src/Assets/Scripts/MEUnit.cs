@@ -7,7 +7,7 @@ public class MEUnit
 {
     private float _unitSpriteYOffset = -0.2f;
 
-    public enum Mode { Idle = 0, Path = 1, Chase = 2, Fighting = 3, ForceStop = 4, ForceMove = 5, SpecialAction = 6, NoControl = 7 };
+    public enum Mode { Idle = 0, Path = 1, Chase = 2, Fighting = 3, ForceStop = 4, ForceMove = 5, SpecialAction = 6, NoControl = 7, Dying = 8, Dead = 9 };
 
     public MEUnitAction currentAction = null;    
 
@@ -937,7 +937,7 @@ public class MEUnit
         ReduceHealth(amount);
     }
 
-    public void AddEffect(MEUnitEffect effect, bool stacks)
+    public void AddEffect(MEUnitEffect effect, bool stacks = false)
     {
         effect.target = this;
         MEUnitEffect originalEffect = FindEffect(effect.GetType());

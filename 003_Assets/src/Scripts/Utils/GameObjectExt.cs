@@ -2,14 +2,14 @@ using UnityEngine;
 
 public static class GameObjectExt
 {
-    public static void AttachAndNormalize(GameObject obj, GameObject parent)
+    public static void AttachAndNormalize(this GameObject obj, GameObject parent)
     {
         obj.transform.parent = parent.transform;
         obj.transform.localScale = Vector3.one;
         obj.transform.localPosition = Vector3.zero;
     }
     
-    public static void ScaleBetweenTwoPoints(GameObject obj, Vector3 p1, Vector3 p2)
+    public static void ScaleBetweenTwoPoints(this GameObject obj, Vector3 p1, Vector3 p2)
     {
         // calculate center point
         obj.transform.position = (p1 + p2)/2;

@@ -288,7 +288,7 @@ public class MEOutOfGame : MonoBehaviour {
 	}
 
 	public void OpenCampaignWindow(CampaignActDef act) {
-		if(playerState.GetActState(campaignManager.IndexOfAct(act.id), campaignManager) != PlayerState.ActState.locked) {
+		if(playerState.GetActState(campaignManager.IndexOfAct(act.id), campaignManager) != PlayerState.ActState.Locked) {
 			actWindow.SetAct (act);
 			actWindow.gameObject.SetActive (true);
 			SoundPlayer.instance.PlaySound ("UI", "OpenActWindow");

@@ -14,7 +14,7 @@ public class RichDialog : MonoBehaviour {
 	
 	}
 		
-	public static RichDialog Show(string spriteName, string title, string description){
+	public static RichDialog Show(string spriteName, string title, string description = ""){
 
 		RichDialog result = null;
 		

@@ -37,7 +37,7 @@ public class GamblerManager : MonoBehaviour {
 	
 	int GetPrice() {
 		var diff = PlayerState.instance.HighestDifficultyCompleted();
-		var price = ItemExt.GetSellValue(diff, Rarity.Common);
+		var price = ItemExt.GetSellValue(diff, Rarity.Magic);
 		price *= 3;
 		price = Mathf.Ceil(price / 10);
 		return (int)(price*10);
@@ -118,7 +118,7 @@ public class GamblerManager : MonoBehaviour {
 		Destroy(gc.gameObject);
 		SetGamblerChests(GetGamblerChests() - 1);
 		
-		var rarity = Rarity.Common;
+		var rarity = Rarity.Magic;
 		
 		PlayerState state = PlayerState.instance;
 		

@@ -660,9 +660,9 @@ public class PlayerState
         int lvl = _genStartLevel;
         while (lvl <= _genEndLevel)
         {
-            GenerateStockAtLevel(lvl, Rarity.epic);
-            GenerateStockAtLevel(lvl, Rarity.legendary);
-            GenerateStockAtLevel(lvl, Rarity.artifact);
+            GenerateStockAtLevel(lvl, Rarity.Epic);
+            GenerateStockAtLevel(lvl, Rarity.Legendary);
+            GenerateStockAtLevel(lvl, Rarity.Artifact);
             lvl += _genLevelPeriod;
         }
         
@@ -678,9 +678,9 @@ public class PlayerState
     {
         int numItems = 0;
     
-        if (rarity == Rarity.artifact) numItems = _perPeriodArtifacts;
-        else if (rarity == Rarity.legendary) numItems = _perPeriodLegendaries;
-        else if (rarity == Rarity.epic) numItems = _perPeriodEpics;
+        if (rarity == Rarity.Artifact) numItems = _perPeriodArtifacts;
+        else if (rarity == Rarity.Legendary) numItems = _perPeriodLegendaries;
+        else if (rarity == Rarity.Epic) numItems = _perPeriodEpics;
             
         for (int i=0; i<numItems; i++)
         {

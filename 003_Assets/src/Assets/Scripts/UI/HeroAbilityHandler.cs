@@ -140,7 +140,7 @@ public class HeroAbilityHandler : MonoBehaviour
 		if (!ability.IsReady())
 			return;
 
-		if (ability.abilityTarget == MEAbility.AbilityTarget.Self)
+		if (ability.abilityTarget == AbilityTarget.TargetsNone)
 			ActivateAbility();
 		else
 			ToggleWait();

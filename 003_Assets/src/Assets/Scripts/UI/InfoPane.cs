@@ -48,7 +48,7 @@ public class InfoPane : MonoBehaviour
 	/// <param name="large">Large pane, or small</param>
 	/// <param name="pause">Pause the game while this is showing</param>
 	/// <param name="closable">Show the close/continue button?</param>
-	public void SetContent(GameObject content, bool center, bool large, bool pause, bool closable)
+	public void SetContent(GameObject content, bool center, bool large, bool pause, bool closable = true)
 	{
 		Vector2 bottomCenter = new Vector2(-350.0f, 0.0f);
 

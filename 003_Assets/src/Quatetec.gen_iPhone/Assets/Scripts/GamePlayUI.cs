@@ -227,7 +227,7 @@ public class GamePlayUI : MonoBehaviour {
 		EasyTouchExt.ResetSmartDoubleTap(); 
 	}
 	
-	public void POIChoose(MEPOI poi, bool closable)
+	public void POIChoose(MEPOI poi, bool closable = false)
 	{
 		POIUpgradeHandler puh = Instantiate(upgradePrefab) as POIUpgradeHandler;
 		LevelEngine.instance.infoPane.SetContent(puh.gameObject, true, true, true, closable);

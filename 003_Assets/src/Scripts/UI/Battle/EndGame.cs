@@ -117,11 +117,11 @@ public class EndGame : MonoBehaviour {
     } else if(gest.pickObject.name == "BossChest") {
       HighlightManager.Clear("endbattle.bosschest");
       LevelEngine levelEngine = LevelEngine.instance;
-      Item bossItem = ItemManager.instance.GenerateItemMinRarity(LevelEngine.DifficultyLevel, Rarity.EPIC);
+      Item bossItem = ItemManager.instance.GenerateItemMinRarity(LevelEngine.DifficultyLevel, Rarity.Epic);
       if(LevelEngine.endGameScore.firstTimeNormal || LevelEngine.endGameScore.firstTimeHardcore) {
         CampaignBattleDef levelDef = levelEngine.playerState.FindBattleDefByID(LevelEngine.BattleID);
         if(levelDef.firstTimeWinLoot == "legendary" ) {
-          bossItem = ItemManager.instance.GenerateItem(LevelEngine.DifficultyLevel, Rarity.LEGENDARY);
+          bossItem = ItemManager.instance.GenerateItem(LevelEngine.DifficultyLevel, Rarity.Legendary);
         }
       }
       

@@ -106,7 +106,7 @@ public class ItemInfo : MonoBehaviour
 		itemIcon.SetItem( myItem );
 	}
 	
-	public void ShowItem( Item item, Action<Item> OnActionCallback, Options options, string actionText )
+	public void ShowItem( Item item, Action<Item> OnActionCallback, Options options, string actionText = "" )
 	{
 		myItem = item;
 		this.OnActionCallback = OnActionCallback;

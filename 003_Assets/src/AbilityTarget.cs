@@ -1,0 +1,5 @@
+public enum AbilityTarget
+{
+	TargetsNone,
+	TargetsUnit
+}

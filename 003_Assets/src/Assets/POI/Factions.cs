@@ -1,0 +1,5 @@
+public enum Factions {
+	UNOWNED = -1,
+	PLAYER = 0,
+	ENEMY = 1
+}

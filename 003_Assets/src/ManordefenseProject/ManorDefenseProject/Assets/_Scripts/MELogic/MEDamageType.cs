@@ -1,0 +1,8 @@
+public enum MEDamageType
+{
+	None,
+	Physical,
+	Elemental,
+	Spiritual,
+	Siege
+}

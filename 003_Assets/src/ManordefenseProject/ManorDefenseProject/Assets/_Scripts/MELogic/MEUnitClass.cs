@@ -1,0 +1,7 @@
+public enum MEUnitClass
+{
+	None,
+	Unit,
+	Tower,
+	Hero
+}
