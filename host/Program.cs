@@ -19,6 +19,7 @@ public static class Host
 		PlayerLoop.RegisterScene(2, "TestScene", BattleScene.Build);
 		PlayerLoop.RegisterScene(3, "CreditsScene", CreditsScene.Build);
 		Art.Register();
+		Ui.RegisterSharedPrefabs();
 		if (battleId == null) {
 			PlayerLoop.LoadScene("Loader");
 		} else {
@@ -63,10 +64,12 @@ public static class Host
 
 	static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	// the active object of that name, or of a path ending in it ("Pane/IconButton")
+	// the active object of that name, or of a path ending in it ("Pane/IconButton"); "NAME#2" is the second of that name
 	public static GameObject Find(string name)
 	{
-		return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).FirstOrDefault(g => Path(g.transform) == name || Path(g.transform).EndsWith("/" + name));
+		int n = 1, i = name.LastIndexOf('#');
+		if (i > 0 && int.TryParse(name.Substring(i + 1), out n)) name = name.Substring(0, i); else n = 1;
+		return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => Path(g.transform) == name || Path(g.transform).EndsWith("/" + name)).Skip(n - 1).FirstOrDefault();
 	}
 
 	static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }

@@ -79,6 +79,21 @@ static class Ui
 		return cam.transform;
 	}
 
+	// the Resources prefabs both the menu and the battle load: the tutorial pointer and the rich dialog
+	public static void RegisterSharedPrefabs()
+	{
+		HighlightInstance pointer = Prefab<HighlightInstance>("HighlightPrefab");
+		pointer.pointer = Sprite("Pointer", pointer.transform, "HighlightPointer");
+		pointer.particle = Go("Particle", pointer.transform);
+		Resources.Register("HighlightPrefab", pointer.gameObject);
+		RichDialog dialog = Prefab<RichDialog>("RichDialog");
+		dialog.title = Label("Title", dialog.transform, "", 0, 150);
+		dialog.description = Label("Description", dialog.transform);
+		dialog.picture = Sprite("Picture", dialog.transform, "", 0, 80);
+		Close(dialog.transform, 250, 150);
+		Resources.Register("RichDialog", dialog.gameObject);
+	}
+
 	// the input plumbing every scene but the loader holds
 	public static void Input()
 	{

@@ -1,6 +1,7 @@
 // Stand-in for EasyTouch (the touch gesture plug-in), which is absent. It raises the static events the
 // game subscribes to with a Gesture whose pickObject is the object touched; the host, playing the finger,
-// raises taps, long taps, swipes and pinches here. A gesture at a screen point picks no UI object.
+// raises taps, long taps, swipes and pinches here. A gesture at a screen point picks no UI object. An exception
+// in a handler is logged, as Unity logs one thrown in the plug-in's Update.
 using UnityEngine;
 
 public class Gesture
@@ -19,7 +20,11 @@ public class EasyTouch : MonoBehaviour
 	public static event TouchHandler On_LongTapStart, On_LongTap, On_LongTapEnd;
 	public static event TouchHandler On_SwipeStart, On_Swipe, On_SwipeEnd, On_PinchIn, On_PinchOut;
 
-	static void Raise(TouchHandler h, Gesture g) { if (h != null) h(g); }
+	static void Raise(TouchHandler h, Gesture g)
+	{
+		try { if (h != null) h(g); }
+		catch (System.Exception e) { Debug.LogException(e); }
+	}
 
 	public static void Tap(GameObject pick, Vector2 position)
 	{

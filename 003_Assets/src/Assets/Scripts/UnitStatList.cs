@@ -15,7 +15,7 @@ public class UnitStatList : MonoBehaviour {
 	public UIFont font;
 
 	private string valueColorCode = "[ffffff]";
-	private UIGrid grid;
+	private UIGrid grid { get { return GetComponent<UIGrid>(); } }
 	private string replacementTitle;
 
     private static Dictionary<string, Disp> StatDisplayInfo = new Dictionary<string, Disp>()
@@ -109,7 +109,6 @@ public class UnitStatList : MonoBehaviour {
         };
 
 	void Awake() {
-		grid = GetComponent<UIGrid>();
 	}
 
 	void Start() {
