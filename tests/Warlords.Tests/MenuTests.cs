@@ -51,6 +51,14 @@ public abstract class MenuTest
 	protected static GameObject Go(string name) { return Host.Find(name); }
 	protected static string Text(string name) { return Go(name).GetComponent<UILabel>().text; }
 	protected static bool Shown(string name) { return Go(name) != null; }
+	// the saved progress, as a restart would read it
+	protected static PlayerState Saved()
+	{
+		PlayerState live = Ps, saved = new PlayerState();
+		PlayerState.instance = live;
+		return saved;
+	}
+
 	protected static MEOutOfGame Menu { get { return MEOutOfGame.instance; } }
 	protected static float Crystals { get { return Ps.data.goldCoins; } }
 
@@ -266,5 +274,283 @@ public class MenuBattleTests : MenuTest
 		Assert.Equal("Starting battle...", loading.continueLabel.text);
 		Assert.Equal("TestScene", Application.loadedLevelName);
 		Assert.Equal(new object[] { "c1-1", "Level01", true }, new object[] { LevelEngine.BattleID, LevelEngine.BattleMap, LevelEngine.HardcoreMode });
+	}
+}
+
+public class MenuPanelTests : MenuTest
+{
+	[Fact]
+	public void TheArmouryMenuOpensOnWarlordsAndCloses()
+	{
+		Arrive();
+		Do("tap MenuButton", "wait 0.1");
+		Assert.True(Menu.menuPanel.activeSelf && Menu.mapMask.activeSelf && Menu.warlordsPanel.activeSelf);
+		Do("tap MenuPanel/CloseButton", "wait 0.1", "tap ArmoryButton", "wait 0.1");
+		Assert.Equal("Warlords", Menu.currentMenuTab);
+		Do("tap MenuPanel/CloseButton", "wait 0.1");
+		Assert.False(Menu.menuPanel.activeSelf || Menu.mapMask.activeSelf);
+		Assert.Equal("", Menu.currentMenuTab);
+	}
+
+	[Fact]
+	public void TabsSwitchPanelsAndLockedTabsRefuse()
+	{
+		Arrive();
+		Do("tap ArmoryButton", "tap Army", "wait 0.1");
+		Assert.Equal("Warlords", Menu.currentMenuTab);
+		Assert.False(Menu.unitPanel.activeSelf);
+		Do("tap Inventory", "wait 0.1");
+		Assert.True(Menu.heroPanel.activeSelf && !Menu.warlordsPanel.activeSelf);
+		Assert.Equal(new Color(0.4f, 0.3f, 0.3f, 1f), Go("Inventory").GetComponent<UISprite>().color);
+		Assert.Equal(Color.white, Go("Warlords").GetComponent<UISprite>().color);
+		Assert.Empty(PlayerLoop.errors);
+	}
+
+	[Fact]
+	public void ArmyListsTheUnitsWithTheirStatsAndTheTower()
+	{
+		Won(new[] { "c1-1" });
+		Arrive();
+		OpenTab("Army");
+		Assert.Equal(8, Menu.unitPanel.GetComponent<UnitPanelManager>().unitGrid.transform.childCount);
+		Assert.Equal(new[] { "Swordsman", "Lvl: [ffffff]1", "15", "\u0089 140", "\u0081 11", "\u0080 1", "Melee, Cheap" },
+			new[] { "NameLabel", "LevelLabel", "HopeCostLabel", "HealthLabel", "DPSLabel", "ArmorLabel", "AttributesLabel" }.Select(l => Text("UnitGrid/0/" + l)));
+		Assert.True(Shown("UnitGrid/0/IconButton") && !Shown("UnitGrid/0/LockSprite"));
+		Assert.True(Shown("UnitGrid/1/LockSprite") && !Shown("UnitGrid/1/IconButton"));
+		Assert.Equal("Castle", Text("UnitGrid/7/NameLabel"));
+		Assert.Equal("Lvl: [ffffff]1", Text("UnitGrid/7/LevelLabel"));
+		Assert.Empty(PlayerLoop.errors);
+	}
+
+	[Fact]
+	public void UpgradingAUnitCostsCrystalsAndIsRefusedWithoutThem()
+	{
+		Arrive();
+		OpenTab("Army");
+		float cost = Menu.unitDefinitions.GetStatsAtLevel("HumanSwordsman", 1).GetUpgradeCost(1);
+		Do("tap UnitGrid/0/IconButton", "wait 0.1");
+		Assert.Equal("Upgrade " + cost + "[ffffff]\u0084", Text("UnitUpgradeWindow/UpgradeButton/Label"));
+		Assert.Equal(new[] { "lvl 1", "lvl 2" }, new[] { Text("StatsLevel"), Text("StatsLevelUpgraded") });
+		Do("tap UnitUpgradeWindow/UpgradeButton", "wait 0.1");
+		Assert.Equal("Not enough crystals!", Info());
+		Assert.Equal(1f, Ps.GetUpgradeLevel("HumanSwordsman"));
+		Do("tap InfoDialog/CloseButton", "tap UnitUpgradeWindow/CancelButton", "wait 0.1");
+		Assert.False(Shown("InfoDialog") || Shown("UnitUpgradeWindow"));
+		Ps.AddCoins(1000);
+		Do("tap UnitGrid/0/IconButton", "tap UnitUpgradeWindow/UpgradeButton", "wait 0.1");
+		Assert.Equal(2f, Saved().GetUpgradeLevel("HumanSwordsman"));
+		Assert.Equal(1000 - cost, Crystals);
+		Assert.False(Shown("UnitUpgradeWindow"));
+		Assert.Equal("Lvl: [ffffff]2", Text("UnitGrid/0/LevelLabel"));
+	}
+
+	[Fact]
+	public void TheHomeTowerUpgradesToLevels2And3()
+	{
+		Arrive();
+		OpenTab("Army");
+		Do("tap UnitGrid/7/UpgradeButton", "tap TowerUpgradeWindow(Clone)/BuyButton", "wait 0.1");
+		Assert.Equal("Not enough crystals!", Info());
+		Do("tap InfoDialog/CloseButton", "tap BackButton", "wait 0.1");
+		Assert.False(Shown("TowerUpgradeWindow(Clone)"));
+		Ps.AddCoins(100000);
+		Do("tap UnitGrid/7/UpgradeButton", "wait 0.1");
+		Assert.Equal("Fortified Castle", Text("TowerUpgradeWindow(Clone)/UnitName"));
+		Do("tap TowerUpgradeWindow(Clone)/BuyButton", "wait 0.1");
+		Assert.Equal(2, Ps.GetHomeTowerLevel());
+		Do("tap UnitGrid/7/UpgradeButton", "tap TowerUpgradeWindow(Clone)/BuyButton", "wait 0.1");
+		Assert.Equal(3, Saved().GetHomeTowerLevel());
+		Assert.True(Crystals < 100000);
+		Assert.Equal("MAX", Text("UnitGrid/7/UpgradeButton/Label"));
+		Do("tap UnitGrid/7/UpgradeButton", "wait 0.1");
+		Assert.False(Shown("TowerUpgradeWindow(Clone)"));
+	}
+}
+
+public class MenuItemTests : MenuTest
+{
+	static Item Sword() { var i = new Item { name = "Old Sword", type = "sword", model = "sword01", level = 3, rarity = Rarity.Epic }; i.affixes["Damage"] = 2; return i; }
+	static Item Ring() { return new Item { name = "Ring", type = "ring", model = "ring01", level = 2, rarity = Rarity.Magic }; }
+
+	[Fact]
+	public void InventoryShowsTheWarlordTheStashAndTheEquipment()
+	{
+		PlayerState ps = new PlayerState();
+		ps.AddToStash(Sword());
+		ps.AddToStash(Ring());
+		ps.SetItem(101, new Item { name = "Mail", type = "armor", model = "armor01", level = 1, rarity = Rarity.Magic });
+		Arrive();
+		OpenTab("Inventory");
+		Assert.Equal(new[] { "Beunor", "Ranger" }, new[] { Text("HeroName"), Text("HeroClass") });
+		Assert.Equal("BeunorHead", Go("HeroPortrait").GetComponent<UISprite>().spriteName);
+		Assert.Equal(18, Menu.heroPanel.GetComponentsInChildren<InventorySlot>().Count(s => s.id < 18));
+		Assert.Equal(new[] { "slotBGStash", "slotBGStash", "slotBGArmor" }, new[] { "StashSlot(Clone)/SlotBG", "StashSlot(Clone)/SlotBG#2", "ArmorSlot/SlotBG" }.Select(s => Go(s).GetComponent<UISprite>().spriteName));
+		Assert.Equal(new[] { "sword01", "ring01", "armor01" }, new[] { "StashSlot(Clone)/ItemIcon(Clone)/Icon", "StashSlot(Clone)/ItemIcon(Clone)/Icon#2", "ArmorSlot/ItemIcon(Clone)/Icon" }.Select(s => Go(s).GetComponent<UISprite>().spriteName));
+		Assert.False(Shown("RichDialog(Clone)"));
+		Assert.Empty(PlayerLoop.errors);
+	}
+
+	[Fact]
+	public void FirstTimeADialogTeachesDraggingWhichEquipsAnItemOnlyInItsSlot()
+	{
+		new PlayerState().AddToStash(Sword());
+		Arrive();
+		OpenTab("Inventory");
+		Assert.Equal("Equip items by dragging them!", Text("RichDialog(Clone)/Title"));
+		string dps = Text("HeroStats/New Game Object#4");
+		Do("tap RichDialog(Clone)/CloseButton", "drag StashSlot(Clone)/ItemIcon(Clone) ArmorSlot", "wait 0.1");
+		Assert.Equal("Old Sword", Ps.GetItem(0).name);
+		Assert.Null(Ps.GetItem(101));
+		Do("drag StashSlot(Clone)/ItemIcon(Clone) WeaponSlot", "wait 0.1");
+		Assert.Null(Saved().GetItem(0));
+		Assert.Equal("Old Sword", Ps.GetItem(100).name);
+		Assert.True(Shown("WeaponSlot/ItemIcon(Clone)") && !Shown("StashSlot(Clone)/ItemIcon(Clone)"));
+		Assert.False(Shown("WeaponSlot/Glow"));
+		Assert.Equal("[ffffff]\u0081[-] [ffffff]23.3[-]", dps);
+		Assert.Equal("[ffffff]\u0081[-] [ffffff]70[-]", Text("HeroStats/New Game Object#4"));
+	}
+
+	[Fact]
+	public void AnItemIsInspectedComparedAndSold()
+	{
+		PlayerState ps = new PlayerState();
+		ps.AddToStash(Sword());
+		ps.SetItem(100, new Item { name = "Blade", type = "sword", model = "sword02", level = 1, rarity = Rarity.Magic, affixes = { { "Crit", 0.05f } } });
+		Arrive();
+		OpenTab("Inventory");
+		Do("tap StashSlot(Clone)/ItemIcon(Clone)", "wait 0.1");
+		Assert.Equal("Old Sword", Text("ItemInfo(Clone)/LabelName"));
+		Assert.Equal("Epic Sword\nLevel 3", Text("ItemInfo(Clone)/LabelRarity"));
+		Assert.Equal("Sell 16[ffffff]\u0084", Text("ItemInfo(Clone)/SellButton/Label"));
+		Assert.DoesNotContain("+", Text("InfoTextValues2"));
+		Do("tap CompareButton", "wait 0.1");
+		Assert.Equal("Sword", Text("CompareButton/Label"));
+		Assert.Contains("+5%", Text("InfoTextValues2"));
+		Do("tap CompareButton", "wait 0.1");
+		Assert.Equal("Compare", Text("CompareButton/Label"));
+		Do("tap KeepButton", "wait 0.1");
+		Assert.False(Shown("ItemInfo(Clone)"));
+		Do("tap StashSlot(Clone)/ItemIcon(Clone)", "tap ItemInfo(Clone)/SellButton", "wait 0.1");
+		Assert.Null(Saved().GetItem(0));
+		Assert.Equal(16f, Crystals);
+		Assert.False(Shown("StashSlot(Clone)/ItemIcon(Clone)") || Shown("ItemInfo(Clone)"));
+	}
+}
+
+public class MenuShopTests : MenuTest
+{
+	[Fact]
+	public void MagicChargesAreBoughtUpTo5WithCrystals()
+	{
+		PlayerState ps = new PlayerState();
+		ps.SetMagicAmount("RecallMagic", 3);
+		ps.AddCoins(7);
+		Arrive();
+		OpenTab("Magic");
+		Assert.Equal("You have:  [ffffff]3[-]", Text("MagicPane0/AmountLabel"));
+		Assert.Equal("Not yet available!", Text("MagicPane1/AmountLabel"));
+		Assert.True(Shown("MagicPane1/LockSprite") && !Shown("MagicPane1/BuyButton"));
+		Do("tap MagicPane0/BuyButton", "wait 0.1");
+		Assert.Equal(4, Saved().GetMagicAmount("RecallMagic"));
+		Assert.Equal(2f, Crystals);
+		Assert.Equal("You have:  [ffffff]4[-]", Text("MagicPane0/AmountLabel"));
+		Do("tap MagicPane0/BuyButton", "wait 0.1");
+		Assert.Equal("Not enough crystals!", Info());
+		Ps.AddCoins(100);
+		Ps.SetMagicAmount("RecallMagic", 5);
+		Do("tap InfoDialog/CloseButton", "tap MagicPane0/BuyButton", "wait 0.1");
+		Assert.Equal("You can not own more than 5 !", Info());
+		Assert.Equal(5, Ps.GetMagicAmount("RecallMagic"));
+		Assert.Equal(102f, Crystals);
+	}
+
+	[Fact]
+	public void TheMarketStocksItemsForThePlayersLevelAndRestocksOnTime()
+	{
+		Won(Battles("c1-1", "c1-3"));
+		Arrive();
+		OpenTab("Market");
+		MarketItem[] items = UnityEngine.Object.FindObjectsOfType<MarketItem>();
+		Assert.NotEmpty(items);
+		Assert.All(items, i => Assert.InRange(i.item.level, 3f, 5f));
+		Assert.Equal(Ps.GetStockItems().Count(i => i.level >= 3 && i.level <= 5), items.Length);
+		Assert.Matches(@"^Time to new stock - 0[0-2]:\d\d:\d\d$", Text("RestockLabel"));
+		Assert.Contains(items[0].item.name, items[0].itemName.text);
+		Ps.data.lastRestockTime = Ps.data.lastRestockTime.AddHours(-3);
+		Do("wait 0.03");
+		Assert.Equal("Restocking, please wait...", Text("RestockLabel"));
+		Do("wait 0.1");
+		Assert.True(Ps.TimeToRestock().TotalHours > 0);
+		Assert.StartsWith("Time to new stock - ", Text("RestockLabel"));
+		Assert.Empty(PlayerLoop.errors);
+	}
+
+	[Fact]
+	public void AMarketItemIsBoughtWithCrystalsIntoTheStash()
+	{
+		Won(Battles("c1-1", "c1-3"));
+		Arrive();
+		OpenTab("Market");
+		Item item = Host.Find("BuyButton").GetComponentInParent<MarketItem>().item;
+		Do("tap BuyButton", "wait 0.1", "tap ItemInfo(Clone)/SellButton", "wait 0.1");
+		Assert.Equal("Not enough crystals!", Info());
+		Assert.Null(Ps.GetItem(0));
+		Ps.AddCoins(item.GetBuyValue() + 1);
+		Do("tap InfoDialog/CloseButton", "tap BuyButton", "wait 0.1");
+		Assert.Equal(item.GetBuyValue() + "[ffffff]\u0084[-]", Text("ItemInfo(Clone)/SellButton/Label"));
+		Do("tap ItemInfo(Clone)/SellButton", "wait 0.1");
+		Assert.Equal("Item added to stash! Thank you!", Info());
+		Assert.Same(item, Ps.GetItem(0));
+		Assert.DoesNotContain(item, Ps.GetStockItems());
+		Assert.Equal(1f, Crystals);
+		Do("wait 1.1");
+		Assert.Null(Info());
+		Assert.DoesNotContain(UnityEngine.Object.FindObjectsOfType<MarketItem>(), m => m.item == item);
+	}
+
+	[Fact]
+	public void MysteryChestsAreBoughtUpTo5AndOpenToAnItemToSellOrKeep()
+	{
+		Won(Battles("c1-1", "c1-3"));
+		Arrive();
+		OpenTab("Gamble");
+		Assert.Equal("[ffffff]\u0084[-] 30", Text("BuyChestButton/Label"));
+		Do("tap BuyChestButton", "wait 0.1");
+		Assert.Equal("Not enough crystals!", Info());
+		Ps.AddCoins(200);
+		Do("tap InfoDialog/CloseButton", "tap BuyChestButton", "wait 0.1");
+		Assert.Equal(170f, Crystals);
+		Assert.Equal(1f, Saved().data.stats["gamblerChestCount"]);
+		Assert.True(Shown("GamblerChest(Clone)") && Shown("InfoChests") && !Shown("InfoNoChests"));
+		Do("tap GamblerChest(Clone)", "wait 0.1");
+		Assert.Equal(0f, Ps.data.stats["gamblerChestCount"]);
+		Item item = Ps.GetItem(0);
+		Assert.InRange(item.level, 2f, 4f);
+		Assert.Equal(item.name, Text("ItemInfo(Clone)/LabelName"));
+		Do("tap KeepButton", "wait 0.1");
+		Assert.Same(item, Ps.GetItem(0));
+		Assert.True(HighlightManager.GetState("menu.item.Inventory"));
+		Do("tap BuyChestButton", "wait 0.1", "tap GamblerChest(Clone)", "wait 0.1");
+		float value = Ps.GetItem(1).GetSellValue();
+		Do("tap ItemInfo(Clone)/SellButton", "wait 0.1");
+		Assert.Null(Ps.GetItem(1));
+		Assert.Equal(140f + value, Crystals);
+		Ps.data.stats["gamblerChestCount"] = 5;
+		Do("tap BuyChestButton", "wait 0.1");
+		Assert.Equal("Cannot buy more! Open some chests first!", Info());
+	}
+
+	[Fact]
+	public void WarlordsShowTheActiveOneAndThePortraitSwitchesIt()
+	{
+		Arrive();
+		OpenTab("Warlords");
+		Assert.Equal(new[] { "\u0093", "", "", "" }, Menu.warlordsPanel.GetComponentsInChildren<WarlordChoice>().Select(w => w.chosenLabel.text));
+		Do("tap Inventory", "tap HeroPortrait", "wait 0.1");
+		Assert.Equal("Ilmari", Saved().GetActiveWarlord().id);
+		Assert.Equal(new[] { "Ilmari", "Wizard of Light" }, new[] { Text("HeroName"), Text("HeroClass") });
+		Assert.Equal("IlmariHead", Go("HeroPortrait").GetComponent<UISprite>().spriteName);
+		Do("tap Warlords", "wait 0.1");
+		Assert.Equal(new[] { "", "\u0093", "", "" }, Menu.warlordsPanel.GetComponentsInChildren<WarlordChoice>().Select(w => w.chosenLabel.text));
 	}
 }
