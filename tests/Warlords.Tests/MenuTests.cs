@@ -6,7 +6,7 @@ using UnityEngine;
 using Xunit;
 
 // The menu scene "OutOfGame" as a player reaches it: the loader, then the campaign map.
-public abstract class MenuTest
+public abstract class MenuTest : IDisposable
 {
 	protected MenuTest()
 	{
@@ -21,6 +21,9 @@ public abstract class MenuTest
 		FB.allowSignIn = false;
 		FB.Logout();
 	}
+
+	// no job may leave an error or exception logged
+	public void Dispose() { Assert.Empty(PlayerLoop.errors); }
 
 	protected static PlayerState Ps { get { return PlayerState.instance; } }
 
@@ -48,6 +51,16 @@ public abstract class MenuTest
 	}
 
 	protected static void Do(params string[] lines) { foreach (string l in lines) Host.Do(l); }
+
+	// what the game logged while the commands ran
+	protected static string Logged(params string[] lines)
+	{
+		var log = new StringWriter();
+		TextWriter console = Console.Out;
+		Console.SetOut(log);
+		try { Do(lines); } finally { Console.SetOut(console); }
+		return log.ToString();
+	}
 	protected static GameObject Go(string name) { return Host.Find(name); }
 	protected static string Text(string name) { return Go(name).GetComponent<UILabel>().text; }
 	protected static bool Shown(string name) { return Go(name) != null; }
@@ -92,7 +105,6 @@ public class MenuMapTests : MenuTest
 		AudioSource music = Go("UICamera").GetComponents<AudioSource>().Single(a => a.loop);
 		Assert.True(music.isPlaying);
 		Assert.Equal("OOGMusic_IntroScore_0", music.clip.name);
-		Assert.Empty(PlayerLoop.errors);
 	}
 
 	[Fact]
@@ -126,12 +138,17 @@ public class MenuMapTests : MenuTest
 		Do("tap LevelChooseButton(Clone)", "wait 0.1");
 		Assert.Equal(1, MEOutOfGame.nextLevelToPlay);
 		Assert.False(Shown("ChooseLevelWindow(Clone)"));
-		var log = new StringWriter();
-		TextWriter console = Console.Out;
-		Console.SetOut(log);
-		Do("longtap CheatStep1", "longtap CheatStep2", "longtap CheatStep3");
-		Console.SetOut(console);
-		Assert.Equal(new[] { "1", "2", "3" }, log.ToString().Split('\n', StringSplitOptions.RemoveEmptyEntries).Select(l => l.Trim()));
+		Assert.Equal("1\n2\n3\n", Logged("longtap CheatStep1", "longtap CheatStep2", "longtap CheatStep3").Replace("\r", ""));
+	}
+
+	[Fact]
+	public void StoreLinksOpenAndEscapeQuits()
+	{
+		Arrive();
+		Do("tap SettingsButton");
+		Assert.Contains("window.open('https://play.google.com/store/apps/details?id=com.cylevex.warlords_rts','_blank')", Logged("tap GooglePlay"));
+		Assert.Contains("itunes.apple.com", Logged("tap AppStore"));
+		Assert.Contains("Application.Quit", Logged("key Escape", "wait 0.1"));
 	}
 }
 
@@ -155,7 +172,6 @@ public class MenuUnlockTests : MenuTest
 		Assert.True(Menu.menuPanel.activeSelf);
 		Assert.Equal("Inventory", Menu.currentMenuTab);
 		Assert.True(Menu.heroPanel.activeSelf);
-		Assert.Empty(PlayerLoop.errors);
 	}
 
 	[Fact]
@@ -303,7 +319,6 @@ public class MenuPanelTests : MenuTest
 		Assert.True(Menu.heroPanel.activeSelf && !Menu.warlordsPanel.activeSelf);
 		Assert.Equal(new Color(0.4f, 0.3f, 0.3f, 1f), Go("Inventory").GetComponent<UISprite>().color);
 		Assert.Equal(Color.white, Go("Warlords").GetComponent<UISprite>().color);
-		Assert.Empty(PlayerLoop.errors);
 	}
 
 	[Fact]
@@ -319,7 +334,6 @@ public class MenuPanelTests : MenuTest
 		Assert.True(Shown("UnitGrid/1/LockSprite") && !Shown("UnitGrid/1/IconButton"));
 		Assert.Equal("Castle", Text("UnitGrid/7/NameLabel"));
 		Assert.Equal("Lvl: [ffffff]1", Text("UnitGrid/7/LevelLabel"));
-		Assert.Empty(PlayerLoop.errors);
 	}
 
 	[Fact]
@@ -387,7 +401,6 @@ public class MenuItemTests : MenuTest
 		Assert.Equal(new[] { "slotBGStash", "slotBGStash", "slotBGArmor" }, new[] { "StashSlot(Clone)/SlotBG", "StashSlot(Clone)/SlotBG#2", "ArmorSlot/SlotBG" }.Select(s => Go(s).GetComponent<UISprite>().spriteName));
 		Assert.Equal(new[] { "sword01", "ring01", "armor01" }, new[] { "StashSlot(Clone)/ItemIcon(Clone)/Icon", "StashSlot(Clone)/ItemIcon(Clone)/Icon#2", "ArmorSlot/ItemIcon(Clone)/Icon" }.Select(s => Go(s).GetComponent<UISprite>().spriteName));
 		Assert.False(Shown("RichDialog(Clone)"));
-		Assert.Empty(PlayerLoop.errors);
 	}
 
 	[Fact]
@@ -482,7 +495,6 @@ public class MenuShopTests : MenuTest
 		Do("wait 0.1");
 		Assert.True(Ps.TimeToRestock().TotalHours > 0);
 		Assert.StartsWith("Time to new stock - ", Text("RestockLabel"));
-		Assert.Empty(PlayerLoop.errors);
 	}
 
 	[Fact]
@@ -552,5 +564,112 @@ public class MenuShopTests : MenuTest
 		Assert.Equal("IlmariHead", Go("HeroPortrait").GetComponent<UISprite>().spriteName);
 		Do("tap Warlords", "wait 0.1");
 		Assert.Equal(new[] { "", "\u0093", "", "" }, Menu.warlordsPanel.GetComponentsInChildren<WarlordChoice>().Select(w => w.chosenLabel.text));
+	}
+}
+
+public class MenuSettingsTests : MenuTest
+{
+	[Fact]
+	public void SettingsOpenWithTheVersionAndClose()
+	{
+		Arrive();
+		Do("tap SettingsButton", "wait 0.1");
+		Assert.Equal("Warlords RTS, r1.031-web", Text("VersionLabel"));
+		Assert.False(Shown("RestorePurchasesButton") || Shown("GetCrystalsButton"));
+		Do("tap SettingsMenu/CloseButton", "wait 0.1");
+		Assert.False(Menu.settingsMenu.activeSelf);
+	}
+
+	[Fact]
+	public void MusicAndSoundVolumesAreAppliedAndSaved()
+	{
+		Arrive();
+		Do("tap SettingsButton", "wait 0.1");
+		Assert.Equal(0.5f, Go("MusicSlider").GetComponent<UISlider>().sliderValue);
+		Do("drag MusicSlider 0.25", "drag SoundSlider 0.75");
+		Assert.Equal(new[] { 0.25f, 0.75f }, new[] { Saved().data.musicVolume, Saved().data.fxVolume });
+		AudioSource music = Go("UICamera").GetComponents<AudioSource>().Single(a => a.loop);
+		Assert.Equal(0.25f * 0.8f, music.volume, 3);
+		Do("tap SettingsMenu/CloseButton", "tap SettingsButton", "wait 0.1");
+		Assert.Equal(0.75f, Go("SoundSlider").GetComponent<UISlider>().sliderValue);
+	}
+
+	[Fact]
+	public void ResetAllAsksFirstThenWipesTheProgressAndReloadsTheMap()
+	{
+		Won(Battles("c1-1", "c1-2")).AddCoins(500);
+		Arrive();
+		Do("tap SettingsButton", "tap ResetAllButton", "wait 0.1");
+		Assert.Equal("Reset all progress?", Text("Question"));
+		Do("tap CancelButton", "wait 0.1");
+		Assert.False(Shown("ResetAllWindow"));
+		Assert.Equal(500f, Crystals);
+		MEOutOfGame before = Menu;
+		Do("tap ResetAllButton", "tap ResetButton", "wait 0.2");
+		Assert.NotSame(before, Menu);
+		Assert.Equal(0f, Saved().data.goldCoins);
+		Assert.False(Ps.BattleCompleted("c1-1"));
+		Assert.True(Ps.WarlordOwned("Beunor") && HighlightManager.GetState("_ActFlag_act1"));
+		Assert.Equal("FlagActive", UnityEngine.Object.FindObjectsOfType<ActFlag>().First().mySprite.spriteName);
+	}
+
+	[Fact]
+	public void CreditsAndBack()
+	{
+		Arrive();
+		Do("tap SettingsButton", "tap CreditsButton", "wait 0.1");
+		Assert.Equal("CreditsScene", Application.loadedLevelName);
+		Do("tap CloseButton", "wait 0.1");
+		Assert.Equal("OutOfGame", Application.loadedLevelName);
+		Assert.NotNull(Menu);
+	}
+
+	[Fact]
+	public void FacebookSignInIsRefusedByTheStandInAndNoCrystalsAreGiven()
+	{
+		Arrive();
+		Do("tap SettingsButton", "wait 0.1");
+		Assert.Equal("+300 [ffffff]\u0084", Text("FBFreeCrystals"));
+		Do("tap FBLogIn", "wait 1.5", "tap FBFreeCrystals", "wait 1.5");
+		Assert.True(Shown("FBLogIn") && !Shown("FBLogOut") && Shown("FBFreeCrystals"));
+		Assert.Equal(0f, Crystals);
+	}
+
+	[Fact]
+	public void FacebookSignInAllowedGivesTheFreeCrystalsOnce()
+	{
+		FB.allowSignIn = true;
+		Arrive();
+		Do("tap SettingsButton", "tap FBLogIn", "wait 1.5");
+		Assert.True(Shown("FBLogOut") && !Shown("FBLogIn"));
+		Do("tap FBFreeCrystals", "wait 0.1");
+		Assert.Equal(300f, Saved().data.goldCoins);
+		Assert.True(Shown("FBSharedLabel") && !Shown("FBFreeCrystals"));
+		Do("wait 3.5");
+		Assert.False(Shown("FBSharedLabel"));
+		Do("tap FBLogOut", "wait 1.5", "tap FBLogIn", "wait 1.5", "tap FBFreeCrystals", "wait 0.1");
+		Assert.True(Shown("FBLogOut"));
+		Assert.Equal(300f, Crystals);
+	}
+
+	[Fact]
+	public void TheCrystalShopSellsPacksForCrystalsAndAFailedPurchaseSaysSo()
+	{
+		Arrive();
+		Menu.ShowCrystalShop();
+		Do("wait 0.1");
+		Assert.Equal(6, UnityEngine.Object.FindObjectsOfType<CrystalShopProduct>().Length);
+		Do("tap CrystalShop/ProductGrid/CrystalShopProduct(Clone)/BuyButton", "wait 0.1");
+		Assert.Equal("Starting store purchase, please wait...", Info());
+		Do("wait 1");
+		Assert.Equal("Purchase failed! Sorry :(", Info());
+		Do("tap InfoDialog/CloseButton", "wait 0.1");
+		Assert.Equal(0f, Crystals);
+		Ps.AddCoins(300);
+		Do("tap CrystalShop/ProductGrid/CrystalShopProduct(Clone)/BuyButton", "wait 1.2");
+		Assert.Null(Info());
+		Assert.Equal(501f, Saved().data.goldCoins);
+		Do("tap CrystalShop/CloseButton", "wait 0.1");
+		Assert.False(Menu.crystalShop.gameObject.activeSelf);
 	}
 }
