@@ -2,6 +2,7 @@
 // as the Unity scenes held them, loads scene 0 (or a campaign battle with --battle ID), steps frames of a
 // fixed length and reads typed commands that stand in for the player's finger and eyes.
 using System;
+using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
@@ -64,12 +65,19 @@ public static class Host
 
 	static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
 
-	// the active object of that name, or of a path ending in it ("Pane/IconButton"); "NAME#2" is the second of that name
+	// the active object of that name, or of a path ending in it ("Pane/IconButton"), the first in hierarchy order;
+	// "NAME#2" is the second
 	public static GameObject Find(string name)
 	{
 		int n = 1, i = name.LastIndexOf('#');
 		if (i > 0 && int.TryParse(name.Substring(i + 1), out n)) name = name.Substring(0, i); else n = 1;
-		return UnityEngine.Object.FindObjectsOfType<Transform>().Select(t => t.gameObject).Where(g => Path(g.transform) == name || Path(g.transform).EndsWith("/" + name)).Skip(n - 1).FirstOrDefault();
+		return UnityEngine.Object.FindObjectsOfType<Transform>().Where(t => t.parent == null).SelectMany(Tree).Select(t => t.gameObject)
+			.Where(g => Path(g.transform) == name || Path(g.transform).EndsWith("/" + name)).Skip(n - 1).FirstOrDefault();
+	}
+
+	static IEnumerable<Transform> Tree(Transform t)
+	{
+		return new[] { t }.Concat(t.Cast<Transform>().Where(c => c.gameObject.activeInHierarchy).SelectMany(Tree));
 	}
 
 	static string Path(Transform t) { return t.parent == null ? t.name : Path(t.parent) + "/" + t.name; }
