@@ -61,9 +61,11 @@ public abstract class MenuTest : IDisposable
 		try { Do(lines); } finally { Console.SetOut(console); }
 		return log.ToString();
 	}
+
 	protected static GameObject Go(string name) { return Host.Find(name); }
 	protected static string Text(string name) { return Go(name).GetComponent<UILabel>().text; }
 	protected static bool Shown(string name) { return Go(name) != null; }
+
 	// the saved progress, as a restart would read it
 	protected static PlayerState Saved()
 	{
@@ -75,9 +77,9 @@ public abstract class MenuTest : IDisposable
 	protected static MEOutOfGame Menu { get { return MEOutOfGame.instance; } }
 	protected static float Crystals { get { return Ps.data.goldCoins; } }
 
-	protected static void OpenTab(string tab, params string[] unlock)
+	protected static void OpenTab(string tab)
 	{
-		foreach (string t in unlock.Concat(new[] { tab })) Ps.UnlockFeature(t + "Menu");
+		Ps.UnlockFeature(tab + "Menu");
 		Do("tap ArmoryButton", "tap " + tab, "wait 0.2");
 	}
 
@@ -374,7 +376,8 @@ public class MenuPanelTests : MenuTest
 		Assert.Equal(2, Ps.GetHomeTowerLevel());
 		Do("tap UnitGrid/7/UpgradeButton", "tap TowerUpgradeWindow(Clone)/BuyButton", "wait 0.1");
 		Assert.Equal(3, Saved().GetHomeTowerLevel());
-		Assert.True(Crystals < 100000);
+		Func<string, int, float> cost = (unit, level) => Menu.unitDefinitions.GetStatsAtLevel(unit, 1).GetUpgradeCost(level);
+		Assert.Equal(100000 - cost("HomeTowerFriendly_level2", 1) - cost("HomeTowerFriendly_level3", 2), Crystals);
 		Assert.Equal("MAX", Text("UnitGrid/7/UpgradeButton/Label"));
 		Do("tap UnitGrid/7/UpgradeButton", "wait 0.1");
 		Assert.False(Shown("TowerUpgradeWindow(Clone)"));
