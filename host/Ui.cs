@@ -74,7 +74,9 @@ static class Ui
 		GameObject cam = Go("UICamera", root.transform, 0, 0);
 		cam.tag = "MainCamera";
 		cam.transform.localPosition = new Vector3(0, 0, -1000);
-		cam.AddComponent<Camera>().orthographicSize = Screen.height / 2f;
+		var camera = cam.AddComponent<Camera>();
+		camera.orthographicSize = Screen.height / 2f;
+		camera.nearClipPlane = -2000;
 		cam.AddComponent<UICamera>();
 		return cam.transform;
 	}

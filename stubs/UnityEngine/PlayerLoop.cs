@@ -21,14 +21,13 @@ namespace UnityEngine
 		static readonly List<Coroutine> coroutines = new List<Coroutine>();
 		static readonly List<Object> pendingDestroy = new List<Object>();
 		static readonly List<KeyValuePair<float, Object>> timedDestroy = new List<KeyValuePair<float, Object>>();
-		static readonly List<Behaviour> deferred = new List<Behaviour>();
+		static readonly Stack<List<Behaviour>> deferred = new Stack<List<Behaviour>>();
 		static readonly Dictionary<string, Action> scenes = new Dictionary<string, Action>();
 		static readonly Dictionary<string, int> sceneIndex = new Dictionary<string, int>();
 		static readonly List<AsyncOperation> asyncLoads = new List<AsyncOperation>();
 		static readonly Dictionary<AsyncOperation, string> asyncScene = new Dictionary<AsyncOperation, string>();
 		static readonly Dictionary<string, MethodInfo> methodCache = new Dictionary<string, MethodInfo>();
 		static string pendingLoad;
-		static int deferDepth;
 
 		public static void RegisterScene(int index, string name, Action build)
 		{
@@ -101,7 +100,7 @@ namespace UnityEngine
 			foreach (GameObject go in liveObjects.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
 			liveObjects.Clear(); behaviours.Clear(); coroutines.Clear(); colliders.Clear();
 			pendingDestroy.Clear(); timedDestroy.Clear(); asyncLoads.Clear(); deferred.Clear(); errors.Clear();
-			pendingLoad = null; deferDepth = 0;
+			pendingLoad = null;
 			Time.time = 0; Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1;
 		}
 
@@ -133,21 +132,19 @@ namespace UnityEngine
 			finally { EndDefer(); }
 		}
 
-		internal static void BeginDefer() { deferDepth++; }
+		// Awake and OnEnable wait until a scene or a clone is complete; then they run for its components only
+		internal static void BeginDefer() { deferred.Push(new List<Behaviour>()); }
 		internal static void EndDefer()
 		{
-			if (--deferDepth > 0) return;
-			while (deferred.Count > 0) {
-				Behaviour b = deferred[0];
-				deferred.RemoveAt(0);
-				Refresh(b);
-			}
+			List<Behaviour> list = deferred.Pop();
+			if (deferred.Count > 0) { foreach (Behaviour b in list) if (!deferred.Peek().Contains(b)) deferred.Peek().Add(b); return; }
+			foreach (Behaviour b in list) Refresh(b);
 		}
 
 		// Awake when the object is first active, OnEnable/OnDisable as the component's active state changes
 		internal static void Refresh(Behaviour b)
 		{
-			if (deferDepth > 0) { if (!deferred.Contains(b)) deferred.Add(b); return; }
+			if (deferred.Count > 0) { if (!deferred.Peek().Contains(b)) deferred.Peek().Add(b); return; }
 			if (b.destroyed || b.go == null || b.go.isAsset) return;
 			bool active = b.go.activeInHierarchy;
 			var mb = b as MonoBehaviour;
