@@ -19,6 +19,7 @@ public static class Host
 		PlayerLoop.RegisterScene(2, "TestScene", BattleScene.Build);
 		PlayerLoop.RegisterScene(3, "CreditsScene", CreditsScene.Build);
 		Art.Register();
+		Ui.RegisterSharedPrefabs();
 		if (battleId == null) {
 			PlayerLoop.LoadScene("Loader");
 		} else {

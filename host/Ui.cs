@@ -79,6 +79,23 @@ static class Ui
 		return cam.transform;
 	}
 
+	// the Resources prefabs the menu and the battle load: the tutorial pointer and the rich dialog
+	public static void RegisterSharedPrefabs()
+	{
+		GameObject highlight = Prefab("HighlightPrefab");
+		var pointer = highlight.AddComponent<HighlightInstance>();
+		pointer.pointer = Sprite("Pointer", highlight.transform, "HighlightPointer");
+		pointer.particle = Go("Particle", highlight.transform);
+		pointer.particle.AddComponent<ParticleSystem>();
+		Resources.Register("HighlightPrefab", highlight);
+		RichDialog dialog = Prefab<RichDialog>("RichDialog");
+		dialog.title = Label("Title", dialog.transform, "", 0, 150);
+		dialog.description = Label("Description", dialog.transform);
+		dialog.picture = Sprite("Picture", dialog.transform, "", 0, 80);
+		Close(dialog.transform, 250, 150);
+		Resources.Register("RichDialog", dialog.gameObject);
+	}
+
 	// the input plumbing every scene but the loader holds
 	public static void Input()
 	{
