@@ -1,5 +1,5 @@
 // Blank art in place of the game's missing art: sprite collections hold sprite names only, and animations
-// carry the clip names the code plays, each with a few blank frames at its fps.
+// carry the clip names the code plays, each with a few blank frames at its fps; sounds are silent clips.
 using System.Linq;
 using System.Xml.Linq;
 using UnityEngine;
@@ -17,6 +17,10 @@ static class Art
 			Resources.Register("Units/" + model + "/" + model + "Animation", Animation(model, unitClips).gameObject);
 		foreach (string poi in new[] { "goldMine", "blacksmith", "armory" })
 			Resources.Register("POI/" + poi + "POIAnimation", Animation(poi, "Idle").gameObject);
+		// the music and weather ambience of each map tileset
+		foreach (string tileset in new[] { "Wilderness", "Snow", "GrassDirt2", "Swamp" })
+			foreach (string sound in new[] { "Score", "Weather.Clear", "Weather.Snow", "Weather.Rain" })
+				Resources.Register("Sound/T." + tileset + ".Terrain/T." + tileset + ".Terrain_" + sound + "_1", new AudioClip());
 	}
 
 	public static tk2dSpriteCollectionData Collection(GameObject go, params string[] spriteNames)

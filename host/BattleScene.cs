@@ -107,7 +107,7 @@ static class BattleScene
 		var ps = go.AddComponent<ParticleSystem>();
 		ps.loop = true;
 		var play = go.AddComponent<RandomPSPlay>();
-		play.randomStartState = true;
+		play.startState = RandomPSPlay.State.Playing;
 		play.pauseMin = 20; play.pauseMax = 40;
 		play.playMin = 30; play.playMax = 60;
 		return ps;

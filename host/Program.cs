@@ -116,7 +116,7 @@ public static class Host
 		if (Application.loadedLevelName != "TestScene" || LevelEngine.instance == null || LevelEngine.instance.GetUnitManager() == null) return;
 		foreach (tk2dAnimatedSprite s in UnityEngine.Object.FindObjectsOfType<tk2dAnimatedSprite>()) {
 			MEUnit u = LevelEngine.instance.GetUnitManager().FindUnitBySpriteObject(s.gameObject);
-			if (u != null) output.WriteLine(string.Format("unit {0} faction {1} at {2:0},{3:0} health {4:0}/{5:0}", u.stats.unitType, u.faction, u.mapPosition.x, u.mapPosition.y, u.GetHealth(), u.stats.maxHealth));
+			if (u != null) output.WriteLine(string.Format("unit {0} faction {1} at {2:0},{3:0} health {4:0}/{5:0}{6}", u.stats.unitType, u.faction, u.mapPosition.x, u.mapPosition.y, u.GetHealth(), u.stats.maxHealth, u.IsSelected() ? " selected" : ""));
 		}
 	}
 

@@ -91,8 +91,8 @@ namespace UnityEngine
 		static readonly HashSet<KeyCode> held = new HashSet<KeyCode>();
 		static HashSet<KeyCode> thisFrame = new HashSet<KeyCode>(), lastFrame = new HashSet<KeyCode>();
 
-		// the host holds a key down, or lets it go
-		public static void SetKey(KeyCode key, bool down) { if (down) held.Add(key); else held.Remove(key); }
+		// the host holds a key down (at once, for the touch it comes with), or lets it go
+		public static void SetKey(KeyCode key, bool down) { if (down) { held.Add(key); thisFrame.Add(key); } else held.Remove(key); }
 
 		internal static void BeginFrame() { lastFrame = thisFrame; thisFrame = new HashSet<KeyCode>(held); }
 		public static bool GetKey(KeyCode key) { return thisFrame.Contains(key); }

@@ -413,7 +413,7 @@ public class GamePlayUI : MonoBehaviour {
 				if(toggle) {
 					unitManager.ToggleUnitSelection(unit);
 				} else {
-					DeselectUnits();
+					unitManager.DeselectAll(false);
 					unitManager.HandleSelection(unit);
 				}
 			}

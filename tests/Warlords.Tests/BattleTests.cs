@@ -1,0 +1,240 @@
+using System;
+using System.Collections.Generic;
+using System.Globalization;
+using System.IO;
+using System.Linq;
+using UnityEngine;
+using Xunit;
+
+// Shared by the battle tests: a battle started through the host as the menu starts it, the player's taps and
+// waits, and what the screen shows.
+public abstract class BattleTestBase
+{
+	protected BattleTestBase()
+	{
+		PlayerLoop.Reset();
+		PlayerPrefs.path = Path.GetTempFileName();
+		File.Delete(PlayerPrefs.path);
+		UnityEngine.Random.seed = 7;
+	}
+
+	protected static LevelEngine LE { get { return LevelEngine.instance; } }
+	protected static UnitManager UM { get { return LE.GetUnitManager(); } }
+	protected static PlayerSpawnerResource Spawner { get { return LE.factions[0].playerSpawner; } }
+	protected static MEHero Hero { get { return LE.GetHero(0); } }
+
+	protected static void Do(params string[] lines) { foreach (string l in lines) Host.Do(l); }
+	protected static string F(string f, params object[] a) { return string.Format(CultureInfo.InvariantCulture, f, a); }
+	protected static void Tap(MEUnit u, string how = "tapmap") { Do(F("{0} {1} {2}", how, u.mapPosition.x, u.mapPosition.y)); }
+	protected static bool Shown(string name) { return Host.Find(name) != null; }
+
+	// the units on the map of one side (or of a type)
+	protected static List<MEUnit> Units(int faction, string type = null)
+	{
+		return UnityEngine.Object.FindObjectsOfType<tk2dAnimatedSprite>().Select(s => UM.FindUnitBySpriteObject(s.gameObject))
+			.Where(u => u != null && u.faction == faction && (type == null || u.stats.unitType == type)).ToList();
+	}
+
+	protected static string Show()
+	{
+		var w = new StringWriter();
+		Host.output = w;
+		Host.Do("show");
+		Host.output = Console.Out;
+		return w.ToString();
+	}
+
+	// plays on for a while as a player who reads the tutorial messages and picks a camp upgrade
+	protected static void Play(float seconds, string upgrade = "Upgrade1", Action each = null)
+	{
+		for (float t = 0; t < seconds; t += 1) {
+			if (each != null) each();
+			Do("wait 1");
+			if (Shown("PauseMessage/CloseButton")) Do("tap PauseMessage/CloseButton");
+			if (Shown(upgrade)) Do("tap " + upgrade);
+		}
+	}
+
+	// a battle from the campaign, played up to its first enemies with the first message read
+	protected static void StartBattle(string id = "c1-1", float seconds = 9)
+	{
+		Host.Start(id);
+		Play(seconds);
+	}
+
+	protected static void SpawnSwordsmen(int n)
+	{
+		for (int i = 0; i < n; i++) Do("tap UnitsBar/HumanSwordsman", "wait 0.5");
+	}
+}
+
+public class BattleStartTests : BattleTestBase
+{
+	[Fact]
+	public void BattleStartsWithMapTowersWarlordMagicLabelWeatherAndMusic()
+	{
+		new PlayerState().SetMagicAmount("HealMagic", 2);
+		Host.Start("c2-4");
+		Assert.DoesNotContain(Hero, Units(0));
+		Assert.Equal(Hero, UM.GetSelectedUnits().Single());
+		Assert.Equal(36, LE.map.GetDefinition().width);
+		Assert.Contains(Units(0), u => u.stats.unitType == "HomeTowerFriendly");
+		Assert.Contains(Units(1), u => u.stats.unitType == "HomeTowerEnemy");
+		Do("wait 2");
+		Assert.Contains(Units(0), u => u == Hero);
+		string screen = Show();
+		Assert.Contains("LevelLabel: Snowbound Pass | 00:02", screen);
+		Assert.Contains("Count: x2", screen);
+		Assert.True(LE.weatherManager.snowParticleSystem.isPlaying);
+		Assert.False(LE.weatherManager.rainParticleSystem.gameObject.activeSelf);
+		Assert.Contains(GameObject.Find("UICamera").GetComponents<AudioSource>(), a => a.isPlaying && a.clip.name == "T.Snow.Terrain_Score_1");
+		Assert.Empty(PlayerLoop.errors);
+	}
+
+	[Fact]
+	public void HardcoreBattleIsMarkedAndLoadErrorsAreShown()
+	{
+		Host.Start("c1-1");
+		LevelEngine.HardcoreMode = true;
+		Application.LoadLevel("TestScene");
+		Do("wait 1");
+		Assert.StartsWith("[ff0000]Border Watch (HC)[-]\n", LE.levelLabel.text);
+		Assert.Equal(16f, LevelEngine.DifficultyLevel);
+		LevelEngine.HardcoreMode = false;
+		LevelEngine.BattleMap = "Level99";
+		Application.LoadLevel("TestScene");
+		Do("wait 0.1");
+		Assert.Contains("ERROR: ", Show());
+	}
+}
+
+public class BattleOrderTests : BattleTestBase
+{
+	static string Marker() { return UnityEngine.Object.FindObjectsOfType<MapMarker>().Select(m => m.marker.CurrentSprite.name).FirstOrDefault(n => n != "RallyMarker"); }
+
+	[Fact]
+	public void TapsCycleGroupTypeSingleNoneAndLongTapSelectsOne()
+	{
+		StartBattle();
+		SpawnSwordsmen(2);
+		Do("wait 3");
+		MEUnit a = Units(0, "HumanSwordsman")[0];
+		var counts = new List<int>();
+		for (int i = 0; i < 4; i++) { Tap(a); counts.Add(UM.GetSelectedUnits().Count); }
+		Assert.Equal(new[] { 3, 2, 1, 0 }, counts);
+		Tap(a, "longtapmap");
+		Assert.Equal(a, UM.GetSelectedUnits().Single());
+		Do("key LeftShift");
+		Tap(Units(0, "HumanSwordsman").First(u => u != a));
+		Assert.Equal(2, UM.GetSelectedUnits().Count);
+		Do("tap DeselectArea");
+		Assert.Empty(UM.GetSelectedUnits());
+	}
+
+	[Fact]
+	public void TapOnMapMovesAroundWaterAndLongTapForceMoves()
+	{
+		StartBattle();
+		Do("tapmap 22 8");
+		List<Vector2> path = Hero.pathMover.GetPath();
+		Assert.Equal(new Vector2(22, 8), path.Last());
+		Assert.All(path, p => Assert.True(LE.map.IsAllowedAtPos(p)));
+		Assert.Contains(path, p => p.x >= 14 && p.x <= 15 && (p.y <= 4 || p.y >= 11));
+		Assert.Equal("AttackMoveMarker", Marker());
+		Do("longtapmap 8 12");
+		Assert.Equal(MEUnit.Mode.ForceMove, Hero.mode);
+		Assert.Equal("ForceMoveMarker", Marker());
+		Do("wait 6");
+		Assert.True((Hero.mapPosition - new Vector2(8, 12)).magnitude < 1.5f);
+	}
+
+	[Fact]
+	public void TapOnEnemyWithUnitsSelectedAttacksIt()
+	{
+		StartBattle();
+		Play(17);
+		MEUnit enemy = Units(1, "GoblinSpear").First();
+		Tap(enemy);
+		Assert.NotNull(enemy.gameObject.transform.FindChild("targetMarker"));
+		Assert.Contains(enemy, new[] { Hero.chaseTarget, Hero.attackTarget });
+		Play(10);
+		Assert.True(enemy.GetHealth() <= 0);
+	}
+
+	[Fact]
+	public void RallyPointIsSetByLongTapWithNothingSelectedOrCtrlTap()
+	{
+		StartBattle();
+		Do("tap DeselectArea", "longtapmap 10 4");
+		Assert.Equal(new Vector2(10, 4), UM.playerRallyPath.Last());
+		Assert.Contains(UnityEngine.Object.FindObjectsOfType<MapMarker>(), m => m.marker.CurrentSprite.name == "RallyMarker");
+		SpawnSwordsmen(1);
+		Assert.Equal(new Vector2(10, 4), Units(0, "HumanSwordsman").Single().pathMover.GetPath().Last());
+		Do("key LeftControl", "tapmap 8 12");
+		Assert.Equal(new Vector2(8, 12), UM.playerRallyPath.Last());
+	}
+
+	[Fact]
+	public void SwipePansAndPinchOrShiftSwipeZoomsTheCamera()
+	{
+		StartBattle();
+		Camera cam = LE.levelCamera.camera;
+		Vector3 before = cam.transform.position;
+		Do("swipe 600 400 500 400");
+		Assert.True(cam.transform.position.x > before.x);
+		float size = cam.orthographicSize;
+		Do("pinch 100");
+		Assert.True(cam.orthographicSize < size);
+		size = cam.orthographicSize;
+		Do("key LeftShift", "swipe 500 400 600 400");
+		Assert.True(cam.orthographicSize > size);
+	}
+}
+
+public class BattleArmyTests : BattleTestBase
+{
+	[Fact]
+	public void UnitsBarSpawnsForHopeWithinSupply()
+	{
+		StartBattle();
+		float hope = Spawner.GetResources();
+		Do("tap UnitsBar/HumanSwordsman");
+		Assert.Single(Units(0, "HumanSwordsman"));
+		Assert.Equal(hope - 15, Spawner.GetResources(), 0);
+		Assert.Contains("SupplyLabel: 2/7", Show());
+		Do("wait 1");
+		Assert.Contains(F("HopeLabel: {0}", (int)Spawner.GetResources()), Show());
+		SpawnSwordsmen(3);
+		Assert.Equal(3, Units(0, "HumanSwordsman").Count);
+		Assert.True(Spawner.GetResources() < 15);
+		Play(60, "Upgrade1", () => Do("tap UnitsBar/HumanSwordsman"));
+		int supply = Spawner.GetCurrentSupply();
+		Assert.Equal(Spawner.GetMaxSupply(), supply);
+		Do("tap UnitsBar/HumanSwordsman");
+		Assert.Equal(supply, Spawner.GetCurrentSupply());
+		Assert.True(Spawner.GetResources() >= 15);
+	}
+
+	[Fact]
+	public void CallAllyAddsAnUnlockedUnitForHope()
+	{
+		new PlayerState().IncreaseUpgrade("Archer", 1);
+		StartBattle();
+		SpawnSwordsmen(2);
+		Do("tap UnitsBar/AddUnit");
+		Assert.False(LE.infoPane.gameObject.activeSelf);
+		Play(12);
+		Do("tap UnitsBar/AddUnit");
+		Assert.Contains("Info: Choose a unit! Cost: 20", Show());
+		Assert.Equal(0, Time.timeScale);
+		float hope = Spawner.GetResources();
+		Do("tap UnitList/Archer");
+		Assert.Equal(hope - 20, Spawner.GetResources(), 0);
+		Assert.NotNull(Host.Find("UnitsBar/Archer"));
+		Assert.False(LE.infoPane.gameObject.activeSelf);
+		Assert.False(Shown("UnitsBar/AddUnit"));
+		Play(20);
+		Do("tap UnitsBar/Archer");
+		Assert.Single(Units(0, "Archer"));
+	}
+}
