@@ -26,6 +26,13 @@ public abstract class BattleTestBase
 	protected static void Do(params string[] lines) { foreach (string l in lines) Host.Do(l); }
 	protected static string F(string f, params object[] a) { return string.Format(CultureInfo.InvariantCulture, f, a); }
 	protected static void Tap(MEUnit u, string how = "tapmap") { Do(F("{0} {1} {2}", how, u.mapPosition.x, u.mapPosition.y)); }
+
+	// a tap on the side of a unit away from another that stands in front of it
+	protected static void TapAwayFrom(MEUnit u, MEUnit other)
+	{
+		Vector2 p = u.mapPosition + (u.mapPosition - other.mapPosition).normalized * 0.4f;
+		Do(F("tapmap {0} {1}", p.x, p.y));
+	}
 	protected static bool Shown(string name) { return Host.Find(name) != null; }
 
 	// the units on the map of one side (or of a type)
@@ -236,5 +243,121 @@ public class BattleArmyTests : BattleTestBase
 		Play(20);
 		Do("tap UnitsBar/Archer");
 		Assert.Single(Units(0, "Archer"));
+	}
+}
+
+public class BattleWarlordTests : BattleTestBase
+{
+	static float Dist(MEUnit u) { return (u.mapPosition - Hero.mapPosition).magnitude; }
+
+	// a player who owns the warlord and made him the active one
+	static void WithWarlord(string id)
+	{
+		var ps = new PlayerState();
+		ps.SetProductOwned("warlords.warlord_" + id.ToLower(), true);
+		ps.SetActiveWarlord(id);
+	}
+
+	[Theory]
+	[InlineData("Beunor")]
+	[InlineData("Ilmari")]
+	[InlineData("Morrhos")]
+	[InlineData("Aleana")]
+	public void WarlordUsesHisThreeAbilitiesWithCooldowns(string warlord)
+	{
+		WithWarlord(warlord);
+		StartBattle();
+		Assert.Equal(warlord, Hero.stats.unitType);
+		Play(17);
+		MEUnit enemy = Units(1, "GoblinSpear").OrderBy(Dist).First();
+		Tap(enemy);
+		for (int i = 0; i < 15 && Dist(enemy) > 4; i++) Play(1);
+		foreach (int id in new[] { 3, 1, 2 }) {
+			MEHeroAbility ability = Hero.abilities[id - 1];
+			Do("tap HeroActionBar/Hero" + id);
+			if (ability.abilityTarget == AbilityTarget.TargetsUnit) {
+				Assert.True(Shown("Hero" + id + "/X"));
+				float health = enemy.GetHealth();
+				TapAwayFrom(enemy, Hero);
+				Assert.False(Shown("Hero" + id + "/X"));
+				Play(2);
+				Assert.True(enemy.GetHealth() < health);
+			}
+			Assert.False(ability.IsReady());
+			Do("wait 0.5");
+			Assert.True(Host.Find("HeroActionBar/Hero" + id + "/Foreground").GetComponent<UISprite>().fillAmount > 0);
+			Play(4);
+		}
+		Assert.Empty(PlayerLoop.errors);
+	}
+}
+
+public class BattleMagicTests : BattleTestBase
+{
+	static readonly string[] magics = { "RecallMagic", "HealMagic", "FireballMagic", "MendStoneMagic", "TimeWarpMagic" };
+
+	static void WithCharges(int n)
+	{
+		var ps = new PlayerState();
+		foreach (string m in magics) ps.SetMagicAmount(m, n);
+	}
+
+	static void Cast(int magic, Vector2 at)
+	{
+		Do("tap MagicBar/Magic" + magic);
+		Assert.True(Shown("Magic" + magic + "/X"));
+		Do(F("tapmap {0} {1}", at.x, at.y));
+	}
+
+	[Fact]
+	public void TimeWarpFireballHealAndRecallSpendTheirCharges()
+	{
+		WithCharges(2);
+		StartBattle();
+		Play(17);
+		MEUnit enemy = Units(1, "GoblinSpear").OrderBy(u => (u.mapPosition - Hero.mapPosition).magnitude).First();
+		Tap(enemy);
+		Play(8);
+		Assert.True(Hero.GetHealth() < Hero.stats.maxHealth);
+		enemy = Units(1).Where(u => u.stats.unitClass != MEUnitClass.Tower).OrderBy(u => (u.mapPosition - Hero.mapPosition).magnitude).First();
+		Cast(4, enemy.mapPosition);
+		Assert.False(Shown("Magic4/X"));
+		Do("wait 0.5");
+		Assert.NotNull(enemy.FindEffect(typeof(UnitEffectDaze)));
+		float health = enemy.GetHealth();
+		Cast(2, enemy.mapPosition);
+		Do("wait 1");
+		Assert.True(enemy.GetHealth() < health);
+		Do("tap MagicBar/Magic2");
+		Assert.False(Shown("Magic2/X"));
+		health = Hero.GetHealth();
+		Cast(1, Hero.mapPosition);
+		Do("wait 1");
+		Assert.True(Hero.GetHealth() > health);
+		Do("tap MagicBar/Magic0");
+		Assert.True((Hero.mapPosition - new Vector2(3, 8)).magnitude < 1.5f);
+		Do("wait 1");
+		Assert.Contains("Count: x1", Show());
+		Assert.Equal(new[] { 1, 1, 1, 2, 1 }, magics.Select(m => new PlayerState().GetMagicAmount(m)));
+	}
+
+	[Fact]
+	public void MendStoneRepairsOnlyADamagedOwnTower()
+	{
+		WithCharges(1);
+		StartBattle("c3-4", 5);
+		MEUnit home = Units(0, "HomeTowerFriendly").Single();
+		Cast(3, home.mapPosition);
+		Assert.True(Shown("Magic3/X"));
+		Tap(Units(1, "HomeTowerEnemy").Single());
+		Assert.True(Shown("Magic3/X"));
+		Assert.Equal(1, LE.playerState.GetMagicAmount("MendStoneMagic"));
+		for (int i = 0; i < 150 && home.GetHealthPct() >= 0.95f; i++) Play(1);
+		float health = home.GetHealth();
+		Tap(home);
+		Assert.False(Shown("Magic3/X"));
+		Assert.Equal(0, LE.playerState.GetMagicAmount("MendStoneMagic"));
+		Do("wait 1");
+		Assert.True(home.GetHealth() > health);
 	}
 }
