@@ -34,6 +34,8 @@ public abstract class BattleTestBase
 		Do(F("tapmap {0} {1}", p.x, p.y));
 	}
 	protected static bool Shown(string name) { return Host.Find(name) != null; }
+	protected static bool Floating(string text) { return UnityEngine.Object.FindObjectsOfType<tk2dTextMesh>().Any(t => t.text == text); }
+	protected static MEPOI Poi(string type) { return LE.GetPOIManager().poiList.First(p => p.type == type); }
 
 	// the units on the map of one side (or of a type)
 	protected static List<MEUnit> Units(int faction, string type = null)
@@ -359,5 +361,110 @@ public class BattleMagicTests : BattleTestBase
 		Assert.Equal(0, LE.playerState.GetMagicAmount("MendStoneMagic"));
 		Do("wait 1");
 		Assert.True(home.GetHealth() > health);
+	}
+}
+
+public class BattlePoiTests : BattleTestBase
+{
+	[Theory]
+	[InlineData("Upgrade1", "pharos", 8)]
+	[InlineData("Upgrade2", "commandPost", 11)]
+	public void CampIsTakenByUnitsSentToItAndUpgraded(string button, string type, int supply)
+	{
+		StartBattle();
+		MEPOI camp = Poi("camp");
+		Do(F("tapmap {0} {1}", camp.mapPosition.x, camp.mapPosition.y));
+		Assert.True((Hero.pathMover.GetPath().Last() - camp.mapPosition).magnitude <= 3);
+		bool conquered = false;
+		for (int i = 0; i < 60 && !Shown(button); i++) {
+			Do("wait 0.5");
+			conquered |= Floating("CONQUERED!");
+		}
+		Assert.True(conquered && camp.isOwnedByPlayer());
+		Assert.Equal(0, Time.timeScale);
+		Do("tap " + button);
+		Assert.Equal(type, camp.type);
+		Assert.Equal(1, Time.timeScale);
+		Do("wait 1");
+		Assert.Contains(F("SupplyLabel: 1/{0}", supply), Show());
+	}
+
+	[Fact]
+	public void PharosGivesHopeAndSupplyUntilEnemiesTakeIt()
+	{
+		StartBattle("c3-4", 3);
+		MEPOI pharos = Poi("pharos");
+		Do(F("tapmap {0} {1}", pharos.mapPosition.x, pharos.mapPosition.y));
+		Play(8);
+		Assert.True(pharos.isOwnedByPlayer());
+		Assert.Equal(8, Spawner.GetMaxSupply());
+		float hope = Spawner.GetResources();
+		Do("wait 5");
+		Assert.True(Spawner.GetResources() - hope >= 4.5f + 2);
+		Do("longtapmap 3 6");
+		bool lost = false;
+		for (int i = 0; i < 200 && !lost; i++) { Play(0.5f); lost = Floating("LOST!"); }
+		Assert.True(lost);
+		Assert.False(pharos.isOwnedByPlayer());
+		Do("wait 0.5");
+		Assert.Equal(7, Spawner.GetMaxSupply());
+	}
+}
+
+public class BattleLootTests : BattleTestBase
+{
+	static int Stash() { return Enumerable.Range(0, 51).Count(i => LE.playerState.GetItem(i) != null); }
+
+	// the next loot roll falls below the chance, or not
+	static void NextRoll(bool below, float chance)
+	{
+		for (int s = 1; ; s++) {
+			UnityEngine.Random.seed = s;
+			if (UnityEngine.Random.value < chance == below) { UnityEngine.Random.seed = s; return; }
+		}
+	}
+
+	[Fact]
+	public void ChestsDropAndOpenIntoCrystalsOrAnItemToSell()
+	{
+		UnityEngine.Random.seed = 1;
+		StartBattle();
+		bool crystals = false, item = false;
+		for (int i = 0; i < 400 && !(crystals && item); i++) {
+			Play(1, "Upgrade1", () => Do("tap UnitsBar/HumanSwordsman"));
+			TreasureChest chest = UnityEngine.Object.FindObjectsOfType<TreasureChest>().FirstOrDefault();
+			if (chest == null) continue;
+			float coins = LE.playerState.data.goldCoins;
+			int stash = Stash();
+			NextRoll(!item, 0.2f);
+			Vector2 at = LE.map.RealToMap(chest.transform.position);
+			Do(F("tapmap {0} {1}", at.x, at.y));
+			Assert.True(chest == null);
+			if (Shown("ItemInfo(Clone)")) {
+				item = true;
+				Assert.Equal(0, Time.timeScale);
+				Assert.Equal(stash + 1, Stash());
+				Assert.Contains("Label: Sell ", Show());
+				Do("tap ItemInfo(Clone)/SellButton");
+				Assert.Equal(stash, Stash());
+				Assert.True(LE.playerState.data.goldCoins > coins);
+				Assert.Equal(1, Time.timeScale);
+			} else {
+				crystals = true;
+				Assert.True(LE.playerState.data.goldCoins > coins);
+				Assert.True(Floating(F("{0}\u0084", LE.playerState.data.goldCoins - coins)));
+			}
+		}
+		Assert.True(crystals && item);
+	}
+
+	[Fact]
+	public void ItemDropsAreAtLeastTheRarityAsked()
+	{
+		ItemManager.Init();
+		for (int i = 0; i < 200; i++) {
+			Assert.True(ItemManager.instance.GenerateItemMinRarity(10, Rarity.Epic).rarity >= Rarity.Epic);
+			Assert.True(ItemManager.instance.GenerateItemMinRarity(10, Rarity.Magic).rarity >= Rarity.Magic);
+		}
 	}
 }
