@@ -50,6 +50,7 @@ public static class Host
 			case "key": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]), true); return true;
 			case "tap": WithObject(w, go => { EasyTouch.Tap(go, UiScreenPos(go)); UICamera.Click(go); }); break;
 			case "longtap": WithObject(w, go => EasyTouch.LongTap(go, UiScreenPos(go))); break;
+			case "hold": WithObject(w.Take(w.Length - 1).ToArray(), go => { EasyTouch.Press(go, UiScreenPos(go)); PlayerLoop.Run(Num(w[w.Length - 1])); EasyTouch.Release(go, UiScreenPos(go)); }); break;
 			case "drag": Drag(w); break;
 			case "tapmap": EasyTouch.Tap(null, MapScreenPos(Num(w[1]), Num(w[2]))); break;
 			case "longtapmap": EasyTouch.LongTap(null, MapScreenPos(Num(w[1]), Num(w[2]))); break;

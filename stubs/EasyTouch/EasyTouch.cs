@@ -41,6 +41,16 @@ public class EasyTouch : MonoBehaviour
 		Raise(On_TouchUp, g);
 	}
 
+	// a finger put down on an object, held while the host runs frames, and lifted
+	public static void Press(GameObject pick, Vector2 position)
+	{
+		var g = new Gesture { pickObject = pick, position = position };
+		Raise(On_TouchStart, g);
+		Raise(On_TouchDown, g);
+	}
+
+	public static void Release(GameObject pick, Vector2 position) { Raise(On_TouchUp, new Gesture { pickObject = pick, position = position }); }
+
 	// a one-finger swipe from one screen point to another, in the given number of moves
 	public static void Swipe(Vector2 from, Vector2 to, int steps)
 	{

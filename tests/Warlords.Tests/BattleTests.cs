@@ -468,3 +468,132 @@ public class BattleLootTests : BattleTestBase
 		}
 	}
 }
+
+public class BattleMessageTests : BattleTestBase
+{
+	[Fact]
+	public void NewEnemyTypeIsNoticedOnceAndItsInfoPausesTheGame()
+	{
+		Host.Start("c1-1");
+		Do("wait 1");
+		Assert.True(Shown("EnemyUnitInfoGrid/EnemyUnitInfoNotif(Clone)"));
+		Do("tap EnemyUnitInfoNotif(Clone)", "wait 0.1");
+		string screen = Show();
+		Assert.Matches("NameLabel: (Enemy Stronghold|Goblin Tower)", screen);
+		Assert.Contains("AttribLabel: Ranged", screen);
+		Assert.Equal(0, Time.timeScale);
+		Do("tap EnemyUnitInfo(Clone)/CloseButton");
+		Assert.False(Shown("EnemyUnitInfo(Clone)"));
+		Assert.Equal(1, Time.timeScale);
+		Assert.True(LE.playerState.IsUnitSeen("HomeTowerEnemy"));
+		Host.Start("c1-1");
+		Do("wait 1");
+		Assert.False(Shown("EnemyUnitInfoGrid/EnemyUnitInfoNotif(Clone)"));
+	}
+
+	[Fact]
+	public void WaveStepsShowPausedTutorialMessagesAndNotifications()
+	{
+		Host.Start("c1-1");
+		Do("wait 9");
+		Assert.Contains("Text: Goblins are raiding the border!", Show());
+		Assert.Equal(0, Time.timeScale);
+		Assert.True(GameObject.Find("UnitsBar").GetComponentInChildren<PlayParticleRealTime>() != null);
+		Do("tap PauseMessage/CloseButton");
+		Assert.Equal(1, Time.timeScale);
+		for (int i = 0; i < 150 && !Show().Contains("Destroy the goblin stronghold"); i++) Play(1);
+		Assert.Contains("UILabel: Destroy the goblin stronghold to win the battle!", Show());
+		Assert.Equal(1, Time.timeScale);
+		Do("wait 15");
+		Assert.DoesNotContain("Destroy the goblin stronghold", Show());
+	}
+
+	[Fact]
+	public void PauseResumeAndQuitToTheMenu()
+	{
+		StartBattle();
+		Do("tap PauseButton");
+		Assert.True(Shown("PauseMenu/ResumeButton"));
+		Assert.Equal(0, Time.timeScale);
+		Do("tap ResumeButton");
+		Assert.False(Shown("PauseMenu"));
+		Assert.Equal(1, Time.timeScale);
+		Do("key Escape", "wait 0.1");
+		Assert.True(Shown("PauseMenu"));
+		Do("tap QuitButton", "wait 0.1");
+		Assert.Equal("OutOfGame", Application.loadedLevelName);
+		Assert.Equal(1, Time.timeScale);
+		Assert.False(new PlayerState().BattleCompleted("c1-1"));
+		Assert.False(LevelEngine.endGameScore.playerWin);
+	}
+
+	[Fact]
+	public void DevHelpersToggleTheFpsLabelAndGoBackToTheMenu()
+	{
+		StartBattle();
+		Do("tap DebugSwitch");
+		Assert.False(Shown("FPSLabel"));
+		Do("hold DebugSwitch 2.5", "wait 1.1");
+		Assert.Contains("FPSLabel: 29.0 FPS", Show());
+		Do("tap RestartLevel", "wait 0.1");
+		Assert.Equal("OutOfGame", Application.loadedLevelName);
+	}
+}
+
+public class BattleSelectionToolTests : BattleTestBase
+{
+	[Fact]
+	public void SelectionToolsAfterC14FilterHalveAndDeselect()
+	{
+		new PlayerState().RegisterLevelWin("c1-4", false, 300);
+		StartBattle();
+		SpawnSwordsmen(3);
+		Do("wait 3");
+		Tap(Units(0, "HumanSwordsman")[0]);
+		Assert.Equal(4, UM.GetSelectedUnits().Count);
+		Do("wait 0.2");
+		Assert.Contains("Count: 3", Show());
+		Do("tap HumanSwordsmanSelectionTool/Button");
+		Assert.Equal(3, UM.GetSelectedUnits().Count);
+		Do("tap HalveSelectionTool/Button");
+		Assert.Equal(2, UM.GetSelectedUnits().Count);
+		Do("longtap HumanSwordsmanSelectionTool/Button");
+		Assert.Single(UM.GetSelectedUnits());
+		Do("tap DeselectSelectionTool/Button");
+		Assert.Empty(UM.GetSelectedUnits());
+		Do("wait 0.2");
+		Assert.False(Shown("DeselectSelectionTool/Button"));
+	}
+
+	[Fact]
+	public void NoSelectionToolsBeforeC14()
+	{
+		StartBattle();
+		SpawnSwordsmen(1);
+		Do("wait 0.5");
+		Assert.Null(UnityEngine.Object.FindObjectOfType<SelectionTool>());
+	}
+}
+
+public class BattleWarlordLifeTests : BattleTestBase
+{
+	[Fact]
+	public void WarlordDiesRespawnsAfterTenSecondsAndIsCentredOnTap()
+	{
+		StartBattle();
+		Tap(Units(1, "TowerEnemy").Single());
+		for (int i = 0; i < 90 && Hero.mode != MEUnit.Mode.NoControl; i++) Play(1);
+		Do("wait 1");
+		Assert.True(Shown("HeroIcon/Skull") && Shown("Hero1/Skull"));
+		float fill = Host.Find("HeroIcon/HeroPanel/HeroIconForeground").GetComponent<UISprite>().fillAmount;
+		Assert.InRange(fill, 0.5f, 0.95f);
+		Assert.Equal(1, LevelEngine.heroDeathCounter);
+		Play(10);
+		Assert.NotEqual(MEUnit.Mode.NoControl, Hero.mode);
+		Assert.Equal(Hero.stats.maxHealth, Hero.GetHealth());
+		Assert.False(Shown("HeroIcon/Skull"));
+		Do("tap DeselectArea", "swipe 300 400 900 400", "tap HeroIcon/HeroPanel");
+		Assert.Equal(Hero, UM.GetSelectedUnits().Single());
+		Assert.Equal((Vector3)LE.map.MapToReal(Hero.mapPosition), LE.levelCamera.transform.position - new Vector3(0, 0, LE.levelCamera.transform.position.z));
+	}
+}
