@@ -597,3 +597,141 @@ public class BattleWarlordLifeTests : BattleTestBase
 		Assert.Equal((Vector3)LE.map.MapToReal(Hero.mapPosition), LE.levelCamera.transform.position - new Vector3(0, 0, LE.levelCamera.transform.position.z));
 	}
 }
+
+public class BattleEndTests : BattleTestBase
+{
+	static AudioSource Music() { return GameObject.Find("UICamera").GetComponents<AudioSource>().Single(a => a.loop && a.clip != null && a.clip.name.EndsWith("_Score_1")); }
+
+	[Fact]
+	public void ArmyAndWarlordWinTheBattleScoreItAndOpenTheBossChest()
+	{
+		StartBattle();
+		MEUnit home = Units(1, "HomeTowerEnemy").Single(), tower = Units(1, "TowerEnemy").Single();
+		bool levelUp = false;
+		for (int i = 0, last = -100; i < 300 && !LE.gameEnd; i++) {
+			Play(1, "Upgrade2", () => { Do("tap UnitsBar/HumanSwordsman"); levelUp |= Floating("LEVEL UP!"); });
+			if (Spawner.GetCurrentSupply() < Spawner.GetMaxSupply() || i - last < 15) continue;
+			last = i;
+			Tap(Units(0, "HumanSwordsman")[0]);
+			if (!UM.GetSelectedUnits().Contains(Hero)) Do("key LeftShift", F("tapmap {0} {1}", Hero.mapPosition.x, Hero.mapPosition.y));
+			Tap(tower.IsAlive() ? tower : home);
+		}
+		Do("wait 0.5");
+		levelUp |= Floating("LEVEL UP!");
+		Assert.True(LE.gameEnd);
+		Assert.Equal(0, LE.winner);
+		Assert.True(levelUp && Hero.xpLevel >= 2);
+		Assert.False(Music().isPlaying);
+		float coins = LE.playerState.data.goldCoins;
+		Do("wait 9");
+		string screen = Show();
+		foreach (string row in new[] { "Max Score", "500", "Warlord Deaths", "Time (0", "FINAL SCORE", "NEW HIGH SCORE !!", "Battle win", "+60 [ffffff]\u0084[-]" })
+			Assert.Contains(row, screen);
+		var saved = new PlayerState();
+		Assert.True(saved.BattleCompleted("c1-1"));
+		Assert.Equal(LevelEngine.endGameScore.finalScore, saved.GetPlayerBattle("c1-1").score);
+		Assert.Equal(coins + 60, saved.data.goldCoins);
+		Do("tap VictoryPane/ContinueButton", "wait 0.1");
+		Assert.Contains("OutcomeLabel: Victory !", Show());
+		Assert.False(Shown("EndGame/ContinueButton"));
+		Do("tap BossChest");
+		Assert.True(Host.Find("ItemInfo(Clone)").GetComponent<ItemInfo>().myItem.rarity >= Rarity.Epic);
+		Do("tap ItemInfo(Clone)/KeepButton");
+		while (Shown("EndGameChest")) {
+			Do("tap EndGameChest");
+			if (Shown("ItemInfo(Clone)")) Do("tap ItemInfo(Clone)/KeepButton");
+		}
+		Do("wait 0.1", "tap EndGame/ContinueButton", "wait 0.1");
+		Assert.Equal("OutOfGame", Application.loadedLevelName);
+		Assert.True(LevelEngine.endGameScore.playerWin);
+	}
+
+	[Fact]
+	public void WavesDestroyAnIdlePlayersCastleAndTheBattleIsLost()
+	{
+		StartBattle("c3-4", 3);
+		MEUnit castle = Units(0, "HomeTowerFriendly").Single();
+		for (int i = 0; i < 300 && !LE.gameEnd; i++) Play(1);
+		Assert.Equal(1, LE.winner);
+		Assert.False(castle.IsAlive());
+		Assert.False(Music().isPlaying);
+		Do("wait 3");
+		Assert.False(LE.victoryPane.gameObject.activeSelf);
+		Assert.Contains("OutcomeLabel: Defeat !", Show());
+		Assert.False(Shown("BossChest"));
+		while (Shown("EndGameChest")) {
+			Do("tap EndGameChest");
+			if (Shown("ItemInfo(Clone)")) Do("tap ItemInfo(Clone)/KeepButton");
+		}
+		Do("tap EndGame/ContinueButton", "wait 0.1");
+		Assert.Equal("OutOfGame", Application.loadedLevelName);
+		Assert.False(new PlayerState().BattleCompleted("c3-4"));
+		Assert.False(LevelEngine.endGameScore.playerWin);
+	}
+}
+
+public class BattleRulesTests : BattleTestBase
+{
+	[Fact]
+	public void EquippedSwordAndRingRaiseTheWarlordsStats()
+	{
+		Host.Start("c1-1");
+		Do("wait 1.5");
+		MEUnitStats plain = Hero.stats;
+		float damage = plain.attackDamage, crit = plain.critChance, health = plain.maxHealth;
+		var ps = new PlayerState();
+		var sword = new Item { name = "Sharp Blade", type = "sword", model = "sword01", level = 5, rarity = Rarity.Epic };
+		sword.affixes["Damage"] = 0.3f;
+		var ring = new Item { name = "Keen Ring", type = "ring", model = "ring01", level = 5, rarity = Rarity.Magic };
+		ring.affixes["Crit"] = 0.04f;
+		ring.affixes["Damage"] = 0.1f;
+		ps.SetItem(100, sword);
+		ps.SetItem(103, ring);
+		Host.Start("c1-1");
+		Do("wait 1.5");
+		Assert.Equal(damage * 1.4f, Hero.stats.attackDamage, 3);
+		Assert.Equal(crit + 0.04f, Hero.stats.critChance, 3);
+		Assert.Equal(health, Hero.stats.maxHealth);
+		Assert.Equal(Hero.stats.maxHealth, Hero.GetHealth());
+	}
+
+	[Fact]
+	public void WavesSpawnOnTimeAndWalkAMapPathTowardsTheCastle()
+	{
+		Host.Start("c1-1");
+		Do("wait 9", "tap PauseMessage/CloseButton", "wait 7");
+		Assert.Empty(Units(1, "GoblinSpear"));
+		Do("wait 1.5");
+		MEUnit goblin = Units(1, "GoblinSpear").Single();
+		Vector2 spawn = LE.map.allWayPoints[LE.map.FindWPIndexByName("player2Start")].mapPosition;
+		Assert.True((goblin.mapPosition - spawn).magnitude < 1.5f);
+		Assert.Equal(MEUnit.Mode.Path, goblin.mode);
+		List<Vector2> path = goblin.pathMover.GetPath();
+		Assert.All(path, p => Assert.True(LE.map.IsAllowedAtPos(p)));
+		Assert.True(LE.map.FindWPIndexByPos(path.Last()) >= 0);
+		Vector2 castle = Units(0, "HomeTowerFriendly").Single().mapPosition;
+		float far = (goblin.mapPosition - castle).magnitude;
+		Do("wait 8");
+		Assert.Equal(2, Units(1, "GoblinSpear").Count);
+		Assert.True((goblin.mapPosition - castle).magnitude < far - 5);
+	}
+
+	[Fact]
+	public void MeleeAndRangedFoesFightWithArrowsAndDamageTypesMeetArmorAndResistances()
+	{
+		StartBattle();
+		bool arrows = false;
+		for (int i = 0; i < 60 && !arrows; i++) {
+			Play(1);
+			arrows = UnityEngine.Object.FindObjectsOfType<tk2dAnimatedSprite>().Any(s => s.CurrentClip != null && s.CurrentClip.name == "ArrowFly");
+		}
+		Assert.True(arrows);
+		MEUnit castle = Units(0, "HomeTowerFriendly").Single();
+		float[] taken = new[] { MEDamageType.Physical, MEDamageType.Elemental, MEDamageType.Siege }.Select(type => {
+			float before = castle.GetHealth();
+			castle.ReceiveDamage(100, type);
+			return before - castle.GetHealth();
+		}).ToArray();
+		Assert.Equal(new[] { 100 - 20 - castle.stats.armor, 100, 100 - castle.stats.armor }, taken);
+	}
+}
