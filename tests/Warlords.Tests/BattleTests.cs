@@ -520,7 +520,11 @@ public class BattleMessageTests : BattleTestBase
 		Assert.Equal(1, Time.timeScale);
 		Do("key Escape", "wait 0.1");
 		Assert.True(Shown("PauseMenu"));
+		var log = new StringWriter();
+		Console.SetOut(log);
 		Do("tap QuitButton", "wait 0.1");
+		Console.SetOut(new StreamWriter(Console.OpenStandardOutput()) { AutoFlush = true });
+		Assert.Contains("Event LevelEnd c1-1 winner=-1", log.ToString());
 		Assert.Equal("OutOfGame", Application.loadedLevelName);
 		Assert.Equal(1, Time.timeScale);
 		Assert.False(new PlayerState().BattleCompleted("c1-1"));
@@ -644,6 +648,7 @@ public class BattleEndTests : BattleTestBase
 		Do("wait 0.1", "tap EndGame/ContinueButton", "wait 0.1");
 		Assert.Equal("OutOfGame", Application.loadedLevelName);
 		Assert.True(LevelEngine.endGameScore.playerWin);
+		Assert.Empty(PlayerLoop.errors);
 	}
 
 	[Fact]
