@@ -19,7 +19,7 @@ static class BattleScene
 		weather.rainParticleSystem = Weather(weather.transform, "Rain");
 
 		// the battle camera looks at the map from in front of everything tappable on it (chests lie at z -10500)
-		GameObject camGo = Ui.Go("GameCamera", null, 12, -8);
+		GameObject camGo = Ui.Go("GameCamera");
 		camGo.transform.position = new Vector3(12, -8, -11000);
 		camGo.AddComponent<Camera>().orthographicSize = 8;
 		CameraControl camera = camGo.AddComponent<CameraControl>();

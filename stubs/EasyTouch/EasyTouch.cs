@@ -1,6 +1,6 @@
 // Stand-in for EasyTouch (the touch gesture plug-in), which is absent. It raises the static events the
 // game subscribes to with a Gesture whose pickObject is the object touched; the host, playing the finger,
-// raises taps, long taps, swipes and pinches here. A gesture at a screen point picks no UI object.
+// raises taps, long taps, held touches, swipes and pinches here. A gesture at a screen point picks no UI object.
 using UnityEngine;
 
 public class Gesture
