@@ -51,6 +51,7 @@ public static class Host
 			case "key": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]), true); return true;
 			case "tap": WithObject(w, go => { EasyTouch.Tap(go, UiScreenPos(go)); UICamera.Click(go); }); break;
 			case "longtap": WithObject(w, go => EasyTouch.LongTap(go, UiScreenPos(go))); break;
+			case "hold": WithObject(w.Take(w.Length - 1).ToArray(), go => { EasyTouch.Press(go, UiScreenPos(go)); PlayerLoop.Run(Num(w[w.Length - 1])); EasyTouch.Release(go, UiScreenPos(go)); }); break;
 			case "drag": Drag(w); break;
 			case "tapmap": EasyTouch.Tap(null, MapScreenPos(Num(w[1]), Num(w[2]))); break;
 			case "longtapmap": EasyTouch.LongTap(null, MapScreenPos(Num(w[1]), Num(w[2]))); break;
@@ -126,7 +127,7 @@ public static class Host
 		if (Application.loadedLevelName != "TestScene" || LevelEngine.instance == null || LevelEngine.instance.GetUnitManager() == null) return;
 		foreach (tk2dAnimatedSprite s in UnityEngine.Object.FindObjectsOfType<tk2dAnimatedSprite>()) {
 			MEUnit u = LevelEngine.instance.GetUnitManager().FindUnitBySpriteObject(s.gameObject);
-			if (u != null) output.WriteLine(string.Format("unit {0} faction {1} at {2:0},{3:0} health {4:0}/{5:0}", u.stats.unitType, u.faction, u.mapPosition.x, u.mapPosition.y, u.GetHealth(), u.stats.maxHealth));
+			if (u != null) output.WriteLine(string.Format("unit {0} faction {1} at {2:0},{3:0} health {4:0}/{5:0}{6}", u.stats.unitType, u.faction, u.mapPosition.x, u.mapPosition.y, u.GetHealth(), u.stats.maxHealth, u.IsSelected() ? " selected" : ""));
 		}
 	}
 

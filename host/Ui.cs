@@ -81,13 +81,15 @@ static class Ui
 		return cam.transform;
 	}
 
-	// the Resources prefabs both the menu and the battle load: the tutorial pointer and the rich dialog
+	// the Resources prefabs the menu and the battle load: the tutorial pointer and the rich dialog
 	public static void RegisterSharedPrefabs()
 	{
-		HighlightInstance pointer = Prefab<HighlightInstance>("HighlightPrefab");
-		pointer.pointer = Sprite("Pointer", pointer.transform, "HighlightPointer");
-		pointer.particle = Go("Particle", pointer.transform);
-		Resources.Register("HighlightPrefab", pointer.gameObject);
+		GameObject highlight = Prefab("HighlightPrefab");
+		var pointer = highlight.AddComponent<HighlightInstance>();
+		pointer.pointer = Sprite("Pointer", highlight.transform, "HighlightPointer");
+		pointer.particle = Go("Particle", highlight.transform);
+		pointer.particle.AddComponent<ParticleSystem>();
+		Resources.Register("HighlightPrefab", highlight);
 		RichDialog dialog = Prefab<RichDialog>("RichDialog");
 		dialog.title = Label("Title", dialog.transform, "", 0, 150);
 		dialog.description = Label("Description", dialog.transform);

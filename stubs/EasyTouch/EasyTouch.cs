@@ -1,7 +1,7 @@
 // Stand-in for EasyTouch (the touch gesture plug-in), which is absent. It raises the static events the
 // game subscribes to with a Gesture whose pickObject is the object touched; the host, playing the finger,
-// raises taps, long taps, swipes and pinches here. A gesture at a screen point picks no UI object. An exception
-// in a handler is logged, as Unity logs one thrown in the plug-in's Update.
+// raises taps, long taps, held touches, swipes and pinches here. A gesture at a screen point picks no UI object.
+// An exception in a handler is logged, as Unity logs one thrown in the plug-in's Update.
 using UnityEngine;
 
 public class Gesture
@@ -45,6 +45,16 @@ public class EasyTouch : MonoBehaviour
 		Raise(On_LongTapEnd, g);
 		Raise(On_TouchUp, g);
 	}
+
+	// a finger put down on an object, held while the host runs frames, and lifted
+	public static void Press(GameObject pick, Vector2 position)
+	{
+		var g = new Gesture { pickObject = pick, position = position };
+		Raise(On_TouchStart, g);
+		Raise(On_TouchDown, g);
+	}
+
+	public static void Release(GameObject pick, Vector2 position) { Raise(On_TouchUp, new Gesture { pickObject = pick, position = position }); }
 
 	// a one-finger swipe from one screen point to another, in the given number of moves
 	public static void Swipe(Vector2 from, Vector2 to, int steps)

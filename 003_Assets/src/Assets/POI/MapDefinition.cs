@@ -31,8 +31,9 @@ public class MapDefinition {
 		return new Vector2(id % width, id / width);
 	}
 	
+	//a position belongs to the tile whose centre is nearest
 	public int PosToID(Vector2 pos) {
-		return (int)pos.y * width + (int)pos.x;
+		return (int)Mathf.Round(pos.y) * width + (int)Mathf.Round(pos.x);
 	}
 }
 

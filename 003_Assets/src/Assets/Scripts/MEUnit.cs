@@ -792,7 +792,7 @@ public class MEUnit
         {
             return;
         }
-        foreach (MEUnit u in unitManager.GetUnitsInCuttoffRadius(target, stats.aoeRadius + 3f)) {
+        foreach (MEUnit u in unitManager.GetUnitsInCuttoffRadius(target, stats.aoeRadius + 3f).ToList()) {
             if (u.faction != faction)
             {
                 float distance = ((target - u.mapPosition).magnitude - u.GetEnemyCollisionRadius());
