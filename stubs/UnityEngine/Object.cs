@@ -217,7 +217,7 @@ namespace UnityEngine
 	public class Behaviour : Component
 	{
 		internal bool enabledField = true;
-		internal bool awoken, enableCalled, started;
+		internal bool awoken, enableCalled, startCalled;
 		public bool enabled {
 			get { return enabledField; }
 			set { if (enabledField == value) return; enabledField = value; PlayerLoop.Refresh(this); }

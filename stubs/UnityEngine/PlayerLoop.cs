@@ -64,8 +64,8 @@ namespace UnityEngine
 			Time.realtimeSinceStartup += frameLength;
 			Input.BeginFrame();
 			foreach (MonoBehaviour b in behaviours.ToList()) {
-				if (b.destroyed || b.started || !b.isActiveAndEnabled) continue;
-				b.started = true;
+				if (b.destroyed || b.startCalled || !b.isActiveAndEnabled) continue;
+				b.startCalled = true;
 				object r = CallLifecycle(b, "Start");
 				if (r is IEnumerator) StartCoroutine(b, (IEnumerator)r);
 			}
@@ -107,7 +107,7 @@ namespace UnityEngine
 		static void ForEachActive(string method)
 		{
 			foreach (MonoBehaviour b in behaviours.ToList())
-				if (!b.destroyed && b.started && b.isActiveAndEnabled) CallLifecycle(b, method);
+				if (!b.destroyed && b.startCalled && b.isActiveAndEnabled) CallLifecycle(b, method);
 		}
 
 		internal static void RequestLoad(string key) { pendingLoad = key; }

@@ -199,6 +199,13 @@ public class BattleOrderTests : BattleTestBase
 		size = cam.orthographicSize;
 		Do("key LeftShift", "swipe 500 400 600 400");
 		Assert.True(cam.orthographicSize > size);
+		// the zoom stays within its limits and the view's centre over the map
+		Do("pinch 100000");
+		Assert.Equal(LE.levelCamera.minZoom, cam.orthographicSize);
+		Do("pinch -100000");
+		Assert.Equal(LE.levelCamera.maxZoom, cam.orthographicSize);
+		Do("swipe 1000 400 0 400", "swipe 1000 400 0 400", "swipe 1000 400 0 400");
+		Assert.Equal(LE.map.GetDefinition().width, cam.transform.position.x);
 	}
 }
 
