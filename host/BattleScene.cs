@@ -43,7 +43,7 @@ static class BattleScene
 		engine.errorLabel.gameObject.SetActive(false);
 		engine.shiftGameObject = Ui.Box(Ui.Sprite("DeselectArea", ui, "Deselect", -470, 340), 60, 60).gameObject;
 		engine.treasureChestPrefab = Ui.Box(Ui.Prefab<TreasureChest>("TreasureChest"), 1, 1);
-		engine.itemInfoPrefab = ItemInfo();
+		engine.itemInfoPrefab = MenuScene.ItemInfoPrefab();
 
 		Ui.Go("CenterPanel", ui, 0, 0);
 		engine.infoPane = InfoPane(ui);
@@ -135,25 +135,6 @@ static class BattleScene
 		b1.SetActive(false);
 		b2.SetActive(false);
 		return pane;
-	}
-
-	// the item window (as the menu's): sell or keep, name, rarity, icon, compare and the stat columns
-	static ItemInfo ItemInfo()
-	{
-		ItemInfo info = Ui.Prefab<ItemInfo>("ItemInfo");
-		Transform t = info.transform;
-		Ui.Button("SellButton", t, "Sell", -120, -200);
-		Ui.Button("KeepButton", t, "Keep", 120, -200);
-		Ui.Label("LabelName", t, "", 0, 200);
-		Ui.Label("LabelRarity", t, "", 0, 150);
-		UIItemIcon icon = Ui.Box(Ui.Add<UIItemIcon>("ItemIcon", t, -200, 100), 80, 80);
-		icon.icon = Ui.Sprite("Icon", icon.transform);
-		icon.rarityBG = Ui.Sprite("RarityBG", icon.transform);
-		info.compareButton = Ui.Button("CompareButton", t, "Compare", 0, -120);
-		Ui.Label("InfoTextNames", t, "", -150, 0);
-		Ui.Label("InfoTextValues", t, "", 0, 0);
-		Ui.Label("InfoTextValues2", t, "", 150, 0);
-		return info;
 	}
 
 	// the pane for short texts and choices; large ones move to the centre panel

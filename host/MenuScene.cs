@@ -427,7 +427,8 @@ static class MenuScene
 		return go.AddComponent<UnitUIModel>();
 	}
 
-	static ItemInfo ItemInfoPrefab()
+	// the item window, the same prefab in the menu and the battle
+	public static ItemInfo ItemInfoPrefab()
 	{
 		ItemInfo info = Ui.Prefab<ItemInfo>("ItemInfo");
 		Transform t = info.transform;

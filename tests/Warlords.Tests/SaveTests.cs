@@ -42,16 +42,6 @@ public class SaveTests
 			new object[] { back.name, back.type, back.model, back.level, back.rarity, back.affixes["Damage"] });
 		Assert.Equal(Rarity.Epic, restored.GetItem(restored.FindItem(restored.GetItem(0))).rarity);
 	}
-}
-
-public class OldSaveTests
-{
-	public OldSaveTests()
-	{
-		PlayerLoop.Reset();
-		PlayerPrefs.path = Path.GetTempFileName();
-		File.Delete(PlayerPrefs.path);
-	}
 
 	[Fact]
 	public void OldVersionIsReplacedAndMaxLevelDefeatedBecomesCompletedBattles()
