@@ -39,7 +39,7 @@ public static class Host
 		PlayerLoop.Step();
 	}
 
-	// one typed command; false on quit
+	// one typed command; false on quit, or once the game has quit
 	public static bool Do(string line)
 	{
 		string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
@@ -61,7 +61,7 @@ public static class Host
 		}
 		if (w[0] != "wait") PlayerLoop.Step();
 		foreach (KeyCode k in Enum.GetValues(typeof(KeyCode))) Input.SetKey(k, false);
-		return true;
+		return !PlayerLoop.quit;
 	}
 
 	static float Num(string s) { return float.Parse(s, CultureInfo.InvariantCulture); }
@@ -117,7 +117,7 @@ public static class Host
 		else UICamera.Drag(go, onto);
 	}
 
-	// what the screen shows: every active label, and in battle each unit
+	// what the screen shows: every active label, and in battle each unit, treasure chest and new-enemy notice
 	static void Show()
 	{
 		foreach (UILabel l in UnityEngine.Object.FindObjectsOfType<UILabel>().Where(l => l.text != ""))
@@ -129,6 +129,12 @@ public static class Host
 			MEUnit u = LevelEngine.instance.GetUnitManager().FindUnitBySpriteObject(s.gameObject);
 			if (u != null) output.WriteLine(string.Format("unit {0} faction {1} at {2:0},{3:0} health {4:0}/{5:0}{6}", u.stats.unitType, u.faction, u.mapPosition.x, u.mapPosition.y, u.GetHealth(), u.stats.maxHealth, u.IsSelected() ? " selected" : ""));
 		}
+		foreach (TreasureChest c in UnityEngine.Object.FindObjectsOfType<TreasureChest>()) {
+			Vector2 at = LevelEngine.instance.map.RealToMap(c.transform.position);
+			output.WriteLine(string.Format("chest at {0:0},{1:0}", at.x, at.y));
+		}
+		for (int n = 1; Find("EnemyUnitInfoNotif(Clone)#" + n) != null; n++)
+			output.WriteLine("new enemy notice EnemyUnitInfoNotif(Clone)#" + n);
 	}
 
 	static void Main(string[] args)

@@ -14,6 +14,8 @@ namespace UnityEngine
 	{
 		public static float frameLength = 1f / 30f;
 		public static readonly List<string> errors = new List<string>();
+		// set once the game has called Application.Quit: the player ends after that frame
+		public static bool quit;
 
 		internal static readonly List<GameObject> liveObjects = new List<GameObject>();
 		internal static readonly List<Collider> colliders = new List<Collider>();
@@ -91,7 +93,7 @@ namespace UnityEngine
 
 		public static void Run(float seconds)
 		{
-			for (float t = 0; t < seconds; t += frameLength) Step();
+			for (float t = 0; t < seconds && !quit; t += frameLength) Step();
 		}
 
 		// back to a fresh player: every object destroyed, the clock at zero
@@ -100,7 +102,7 @@ namespace UnityEngine
 			foreach (GameObject go in liveObjects.Where(g => g.transform.parent == null).ToList()) DestroyNow(go);
 			liveObjects.Clear(); behaviours.Clear(); coroutines.Clear(); colliders.Clear();
 			pendingDestroy.Clear(); timedDestroy.Clear(); asyncLoads.Clear(); deferred.Clear(); errors.Clear();
-			pendingLoad = null;
+			pendingLoad = null; quit = false;
 			Time.time = 0; Time.realtimeSinceStartup = 0; Time.frameCount = 0; Time.timeScale = 1;
 		}
 
@@ -196,8 +198,7 @@ namespace UnityEngine
 				if (b.awoken) CallLifecycle(b, "OnDestroy");
 			}
 			c.destroyed = true;
-			var mb = c as MonoBehaviour;
-			if (mb != null) { StopCoroutines(mb); behaviours.Remove(mb); }
+			if (c is MonoBehaviour mb) { StopCoroutines(mb); behaviours.Remove(mb); }
 			if (c is Collider) colliders.Remove((Collider)c);
 		}
 
@@ -300,7 +301,7 @@ namespace UnityEngine
 		public static void LoadLevel(int index) { PlayerLoop.RequestLoad(index.ToString()); }
 		public static void LoadLevel(string name) { PlayerLoop.RequestLoad(name); }
 		public static AsyncOperation LoadLevelAsync(string name) { return PlayerLoop.RequestLoadAsync(name); }
-		public static void Quit() { Debug.Log("Application.Quit"); }
+		public static void Quit() { Debug.Log("Application.Quit"); PlayerLoop.quit = true; }
 		public static void OpenURL(string url) { Debug.Log("Application.OpenURL " + url); }
 		public static void ExternalEval(string script) { Debug.Log("Application.ExternalEval " + script); }
 	}

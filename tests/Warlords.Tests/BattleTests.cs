@@ -358,13 +358,16 @@ public class BattleMagicTests : BattleTestBase
 		WithCharges(1);
 		StartBattle("c3-4", 5);
 		MEUnit home = Units(0, "HomeTowerFriendly").Single();
+		// a refused target ends the wait and keeps the charge: an undamaged own tower, then the enemy's
 		Cast(3, home.mapPosition);
-		Assert.True(Shown("Magic3/X"));
+		Assert.False(Shown("Magic3/X"));
+		Do("tap MagicBar/Magic3");
 		Tap(Units(1, "HomeTowerEnemy").Single());
-		Assert.True(Shown("Magic3/X"));
+		Assert.False(Shown("Magic3/X"));
 		Assert.Equal(1, LE.playerState.GetMagicAmount("MendStoneMagic"));
 		for (int i = 0; i < 150 && home.GetHealthPct() >= 0.95f; i++) Play(1);
 		float health = home.GetHealth();
+		Do("tap MagicBar/Magic3");
 		Tap(home);
 		Assert.False(Shown("Magic3/X"));
 		Assert.Equal(0, LE.playerState.GetMagicAmount("MendStoneMagic"));
@@ -681,6 +684,18 @@ public class BattleEndTests : BattleTestBase
 		Assert.Equal("OutOfGame", Application.loadedLevelName);
 		Assert.False(new PlayerState().BattleCompleted("c3-4"));
 		Assert.False(LevelEngine.endGameScore.playerWin);
+	}
+
+	[Fact]
+	public void AnUpgradedCastleUnderAttackRaisesTheAlert()
+	{
+		var ps = new PlayerState();
+		ps.SetProductOwned(ps.GetHomeTowerProduct(2), true);
+		StartBattle("c3-4", 3);
+		MEUnit castle = Units(0, "HomeTowerFriendly_level2").Single();
+		for (int i = 0; i < 150 && castle.GetHealthPct() >= 1; i++) Play(1);
+		Assert.True(castle.GetHealthPct() < 1);
+		Assert.True((float)typeof(LevelEngine).GetField("_lastHomeBaseAttacked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(LE) > 0);
 	}
 }
 

@@ -556,17 +556,14 @@ public class MenuShopTests : MenuTest
 	}
 
 	[Fact]
-	public void WarlordsShowTheActiveOneAndThePortraitSwitchesIt()
+	public void WarlordsTabMarksTheActiveOneAndTheInventoryShowsIt()
 	{
 		Arrive();
 		OpenTab("Warlords");
 		Assert.Equal(new[] { "\u0093", "", "", "" }, Menu.warlordsPanel.GetComponentsInChildren<WarlordChoice>().Select(w => w.chosenLabel.text));
-		Do("tap Inventory", "tap HeroPortrait", "wait 0.1");
-		Assert.Equal("Ilmari", Saved().GetActiveWarlord().id);
-		Assert.Equal(new[] { "Ilmari", "Wizard of Light" }, new[] { Text("HeroName"), Text("HeroClass") });
-		Assert.Equal("IlmariHead", Go("HeroPortrait").GetComponent<UISprite>().spriteName);
-		Do("tap Warlords", "wait 0.1");
-		Assert.Equal(new[] { "", "\u0093", "", "" }, Menu.warlordsPanel.GetComponentsInChildren<WarlordChoice>().Select(w => w.chosenLabel.text));
+		Do("tap Inventory", "wait 0.1");
+		Assert.Equal("Beunor", Text("HeroName"));
+		Assert.Equal("BeunorHead", Go("HeroPortrait").GetComponent<UISprite>().spriteName);
 	}
 }
 

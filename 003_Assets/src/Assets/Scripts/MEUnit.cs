@@ -1098,7 +1098,7 @@ public class MEUnit
         if (unitManager.levelEngine.gameEnd) {
             return; //not necessary to ever reduce health here then, unit will be destroyed soon
         }
-        if (stats.unitType == "HomeTowerFriendly" || stats.unitType == "HomeTowerEnemy")
+        if (stats.unitType.StartsWith("HomeTowerFriendly") || stats.unitType == "HomeTowerEnemy")
         {
             unitManager.levelEngine.Event_HomeBaseAttacked(faction);
         }

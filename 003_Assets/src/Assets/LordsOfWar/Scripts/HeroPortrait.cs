@@ -5,11 +5,9 @@ public class HeroPortrait : MonoBehaviour {
 	void OnEnable() {
 		var label = gameObject.GetComponent<UISprite>();
 		label.spriteName = PlayerState.instance.GetActiveWarlord().id+"Head";
-		EasyTouch.On_SimpleTap += OnTap;
 	}
 	
 	void OnDisable() {
-		EasyTouch.On_SimpleTap -= OnTap;
 	}
 	
 	void OnTap(Gesture gest) {

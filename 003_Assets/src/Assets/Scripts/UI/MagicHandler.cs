@@ -175,7 +175,7 @@ public class MagicHandler : MonoBehaviour
 			return false;
 		
 		bool fired = LevelEngine.instance.FireMagic(magicName, Vector2.zero, unit);
-		if (waitState && fired)
+		if (waitState)
 			ToggleWaitForClick();
 		
 		return fired;
