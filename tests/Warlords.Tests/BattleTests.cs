@@ -3,6 +3,7 @@ using System.Collections.Generic;
 using System.Globalization;
 using System.IO;
 using System.Linq;
+using System.Reflection;
 using UnityEngine;
 using Xunit;
 
@@ -695,7 +696,7 @@ public class BattleEndTests : BattleTestBase
 		MEUnit castle = Units(0, "HomeTowerFriendly_level2").Single();
 		for (int i = 0; i < 150 && castle.GetHealthPct() >= 1; i++) Play(1);
 		Assert.True(castle.GetHealthPct() < 1);
-		Assert.True((float)typeof(LevelEngine).GetField("_lastHomeBaseAttacked", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).GetValue(LE) > 0);
+		Assert.True((float)typeof(LevelEngine).GetField("_lastHomeBaseAttacked", BindingFlags.NonPublic | BindingFlags.Instance).GetValue(LE) > 0);
 	}
 }
 
