@@ -44,20 +44,26 @@ public static class Host
 	{
 		string[] w = line.Trim().Split(new[] { ' ' }, StringSplitOptions.RemoveEmptyEntries);
 		if (w.Length == 0) return true;
-		switch (w[0]) {
-			case "quit": return false;
-			case "wait": PlayerLoop.Run(Num(w[1])); break;
-			case "show": Show(); return true;
-			case "key": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]), true); return true;
-			case "tap": WithObject(w, go => { EasyTouch.Tap(go, UiScreenPos(go)); UICamera.Click(go); }); break;
-			case "longtap": WithObject(w, go => EasyTouch.LongTap(go, UiScreenPos(go))); break;
-			case "hold": WithObject(w.Take(w.Length - 1).ToArray(), go => { EasyTouch.Press(go, UiScreenPos(go)); PlayerLoop.Run(Num(w[w.Length - 1])); EasyTouch.Release(go, UiScreenPos(go)); }); break;
-			case "drag": Drag(w); break;
-			case "tapmap": EasyTouch.Tap(null, MapScreenPos(Num(w[1]), Num(w[2]))); break;
-			case "longtapmap": EasyTouch.LongTap(null, MapScreenPos(Num(w[1]), Num(w[2]))); break;
-			case "swipe": EasyTouch.Swipe(new Vector2(Num(w[1]), Num(w[2])), new Vector2(Num(w[3]), Num(w[4])), 5); break;
-			case "pinch": EasyTouch.Pinch(Num(w[1])); break;
-			default: output.WriteLine("unknown command: " + w[0]); return true;
+		// a missing or unreadable argument is refused, and the session goes on
+		try {
+			switch (w[0]) {
+				case "quit": return false;
+				case "wait": PlayerLoop.Run(Num(w[1])); break;
+				case "show": Show(); return true;
+				case "key": Input.SetKey((KeyCode)Enum.Parse(typeof(KeyCode), w[1]), true); return true;
+				case "tap": WithObject(w, go => { EasyTouch.Tap(go, UiScreenPos(go)); UICamera.Click(go); }); break;
+				case "longtap": WithObject(w, go => EasyTouch.LongTap(go, UiScreenPos(go))); break;
+				case "hold": float seconds = Num(w[w.Length - 1]); WithObject(w.Take(w.Length - 1).ToArray(), go => { EasyTouch.Press(go, UiScreenPos(go)); PlayerLoop.Run(seconds); EasyTouch.Release(go, UiScreenPos(go)); }); break;
+				case "drag": Drag(w); break;
+				case "tapmap": EasyTouch.Tap(null, MapScreenPos(Num(w[1]), Num(w[2]))); break;
+				case "longtapmap": EasyTouch.LongTap(null, MapScreenPos(Num(w[1]), Num(w[2]))); break;
+				case "swipe": EasyTouch.Swipe(new Vector2(Num(w[1]), Num(w[2])), new Vector2(Num(w[3]), Num(w[4])), 5); break;
+				case "pinch": EasyTouch.Pinch(Num(w[1])); break;
+				default: output.WriteLine("unknown command: " + w[0]); return true;
+			}
+		} catch (Exception e) when (e is IndexOutOfRangeException || e is FormatException || e is ArgumentException) {
+			output.WriteLine("bad arguments: " + line.Trim());
+			return true;
 		}
 		if (w[0] != "wait") PlayerLoop.Step();
 		foreach (KeyCode k in Enum.GetValues(typeof(KeyCode))) Input.SetKey(k, false);

@@ -46,14 +46,14 @@ public class SoundPlayer : MonoBehaviour
             if (currentAudioClip == null)
             {
                 Debug.Log("ERROR: misplaced non-sound resource in " + folder);
-                break;
+                continue;
             }
             string[] parts = currentAudioClip.name.Split(splitChars);
 
             if (parts.Length < 3)
             {
                 Debug.Log("ERROR: invalid sound filename format: " + currentAudioClip.name);
-                break;
+                continue;
             }
             string key = parts[0] + "_" + parts[1];
 

@@ -104,6 +104,22 @@ public class BattleStartTests : BattleTestBase
 	}
 
 	[Fact]
+	public void BattleDataReadsTheSameOnADeviceWithACommaDecimalSeparator()
+	{
+		CultureInfo before = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = new CultureInfo("de-DE");
+		try {
+			Host.Start("c3-5");
+			Assert.Equal(0.5f, LE.mapDefinition.mapUnits.Single(u => u.name == "WightLord").objectiveScore);
+			Assert.Equal(0.5f, LE.levelDefinition.spawns.SelectMany(s => s.waves).SelectMany(w => w.steps).Single(s => s.unitType == "Dragon").objectiveScore);
+			Assert.Equal(0.05f, LE.unitDefinition.units["Archer"].baseStats.critChance);
+			Assert.Empty(PlayerLoop.errors);
+		} finally {
+			CultureInfo.CurrentCulture = before;
+		}
+	}
+
+	[Fact]
 	public void HardcoreBattleIsMarkedAndLoadErrorsAreShown()
 	{
 		Host.Start("c1-1");
@@ -255,6 +271,20 @@ public class BattleArmyTests : BattleTestBase
 		Play(20);
 		Do("tap UnitsBar/Archer");
 		Assert.Single(Units(0, "Archer"));
+	}
+
+	[Fact]
+	public void CallAllyShortOfHopeSaysSoInTheSmallPaneBackInItsPlace()
+	{
+		new PlayerState().IncreaseUpgrade("Archer", 1);
+		StartBattle();
+		Vector3 home = LE.infoPane.transform.localPosition;
+		Play(12);
+		Do("tap UnitsBar/AddUnit");
+		while (Spawner.GetResources() >= 20) Do("tap UnitsBar/HumanSwordsman");
+		Do("tap UnitList/Archer");
+		Assert.Contains("Need more Hope points!", Show());
+		Assert.Equal(new Vector3(home.x, 47, home.z), LE.infoPane.transform.localPosition);
 	}
 }
 
@@ -551,7 +581,7 @@ public class BattleMessageTests : BattleTestBase
 		Do("tap DebugSwitch");
 		Assert.False(Shown("FPSLabel"));
 		Do("hold DebugSwitch 2.5", "wait 1.1");
-		Assert.Contains("FPSLabel: 29.0 FPS", Show());
+		Assert.Contains("FPSLabel: 30.0 FPS", Show());
 		Do("tap RestartLevel", "wait 0.1");
 		Assert.Equal("OutOfGame", Application.loadedLevelName);
 	}
@@ -744,6 +774,18 @@ public class BattleRulesTests : BattleTestBase
 		Do("wait 8");
 		Assert.Equal(2, Units(1, "GoblinSpear").Count);
 		Assert.True((goblin.mapPosition - castle).magnitude < far - 5);
+	}
+
+	[Fact]
+	public void AWalkerSteersAroundTheNearestFriendInItsWay()
+	{
+		StartBattle();
+		Vector2 p = new Vector2(12, 11);
+		MEUnit walker = UM.AddUnit("HumanSwordsman", 0, p, 1);
+		UM.AddUnit("HumanSwordsman", 0, p + new Vector2(0.9f, 0.1f), 1);
+		UM.AddUnit("HumanSwordsman", 0, p + new Vector2(1.8f, -0.1f), 1);
+		// away from the nearer one, a little to its left, not from the farther one to its right
+		Assert.True(walker.Steer_UnitAvoidance(new Vector2(1, 0), false).y < 0);
 	}
 
 	[Fact]

@@ -18,7 +18,7 @@ public class PriorityQueueFast
 		
 		//dirty hax
 		key += UnityEngine.Random.value / 10000.0f;
-		while(dictionary.ContainsKey(key)) key += UnityEngine.Random.value / 10000.0f;
+		while(dictionary.ContainsKey(key)) key = Math.Max(key + UnityEngine.Random.value / 10000.0f, MathF.BitIncrement(key));
 		
 		dictionary.Add(key, item);
 	}

@@ -1,3 +1,4 @@
+using System.Globalization;
 using System.Xml.Linq;
 using UnityEngine;
 
@@ -8,7 +9,7 @@ public static class XMLReader
         XAttribute att = el.Attribute(attributeName);
         if (att != null)
         {
-            res = float.Parse(att.Value);
+            res = float.Parse(att.Value, CultureInfo.InvariantCulture);
         }
         return att;
     }

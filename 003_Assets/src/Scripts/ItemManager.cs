@@ -1,4 +1,5 @@
 using System.Collections.Generic;
+using System.Globalization;
 using System.Xml.Linq;
 using System.Linq;
 using UnityEngine;
@@ -264,7 +265,7 @@ public class ItemManager {
       char[] sep = new char[]{':'};
       string[] afsep = afl.Split(sep);
       if(afsep.Length == 2) {
-        itemType.affixChanceFactors.Add(afsep[0], float.Parse(afsep[1]));
+        itemType.affixChanceFactors.Add(afsep[0], float.Parse(afsep[1], CultureInfo.InvariantCulture));
       }
     }
     

@@ -3,6 +3,7 @@ using System.Xml.Linq;
 using System.Collections.Generic;
 using System.Linq;
 using System;
+using System.Globalization;
 
 public class MapLoader {
 	public MapLoader ()
@@ -118,7 +119,7 @@ public class MapLoader {
 		//objectiveScore={value}
 		var objectiveScore = GetPropertyValue(el,"objectiveScore");
 		if (objectiveScore != null) {
-			u.objectiveScore = float.Parse(objectiveScore);
+			u.objectiveScore = float.Parse(objectiveScore, CultureInfo.InvariantCulture);
 		}
 		
 		//WPOrders=x
@@ -129,12 +130,12 @@ public class MapLoader {
 		
 		var level = GetPropertyValue(el, "level");
 		if (level != null) {
-			u.level = float.Parse(level);
+			u.level = float.Parse(level, CultureInfo.InvariantCulture);
 		} else throw new UnityEngine.UnityException("map unit missing level");
 
 		var hcLevel = GetPropertyValue(el, "hcLevel");
 		if (hcLevel != null) {
-			u.hcLevel = float.Parse(hcLevel);
+			u.hcLevel = float.Parse(hcLevel, CultureInfo.InvariantCulture);
 		}
 
 		return u;
@@ -173,8 +174,8 @@ public class MapLoader {
 	}
 	
 	private static Vector2 MakePos(MapDefinition res, XElement n, bool roundToTile) {
-		var x = (float.Parse(n.Attribute("x").Value) / res.tileWidth);
-		var y = (float.Parse(n.Attribute("y").Value) / res.tileHeight);
+		var x = (float.Parse(n.Attribute("x").Value, CultureInfo.InvariantCulture) / res.tileWidth);
+		var y = (float.Parse(n.Attribute("y").Value, CultureInfo.InvariantCulture) / res.tileHeight);
 		if (roundToTile){
 			x = Mathf.Floor(x);
 			y = Mathf.Floor(y);

@@ -13,9 +13,12 @@ public class CallAlly : MonoBehaviour {
 	
     void Awake() {
         unitsBar = transform.parent.GetComponent<UnitsBar>();
-        EasyTouch.On_SimpleTap += OnDoubleTap;
         costLabel = GetComponentInChildren<UILabel>();
         icon = GetComponentInChildren<UISprite>();
+    }
+
+    void OnEnable() {
+        EasyTouch.On_SimpleTap += OnDoubleTap;
     }
 	 
 	void Update() {

@@ -151,6 +151,7 @@ public class LevelEngine : MonoBehaviour
         }
 
 
+        if (levelDefinition != null)
         foreach (MESpawnDefinition spawnDef in levelDefinition.spawns)
         {            
             foreach (MELevelWave waveDef in spawnDef.waves)

@@ -1279,7 +1279,7 @@ public class MEUnit
         {
             chaseTargetPosition = chaseTarget.mapPosition; //store last known position
         }        
-        if (forcedChase == false)
+        if (forcedChase == false && chaseLost == false)
         {
             if (Distance(chaseTarget).magnitude > stats.aggroRadius * 1.33f)
             {
@@ -1287,7 +1287,7 @@ public class MEUnit
             }
         }
 
-        if (IsInAttackRange(chaseTarget) == true)
+        if (chaseLost == false && IsInAttackRange(chaseTarget) == true)
         {
             if (stats.buffer == true)
             {
@@ -1789,7 +1789,7 @@ public class MEUnit
                 if (faction == temp.faction || includeEnemy) //else... some units are not foes cuz different teams, who would ignore eachother, but would get stucked at eachother
                 {
                     float f = FutureIntersectUnitTime(velocity, temp);
-                    if (f > 0)
+                    if (f > 0 && f < min)
                     {                        
                         min = f;
                         minUnit = temp;

@@ -5,7 +5,7 @@ public class UIRestartLevel : MonoBehaviour {
 	public UIRestartLevel() {
 	}
 
-    void Start() {
+    void OnEnable() {
         EasyTouch.On_TouchStart += OnTap;
     }
 

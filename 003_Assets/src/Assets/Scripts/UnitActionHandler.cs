@@ -54,6 +54,7 @@ public class UnitActionHandler : MonoBehaviour {
 
     void Update() {
         for (int i = 0; i < 4; ++i) {
+            if (unitAction[i] == null) continue;
             float cdPct = playerSpawner.CDRemainingPct(i);
             unitAction[i].fillAmount = cdPct;
         }

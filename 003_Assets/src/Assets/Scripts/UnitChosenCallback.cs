@@ -5,7 +5,7 @@ public class UnitChosenCallback : MonoBehaviour {
     public delegate void Callback(string unitType);
     private Callback callback;
 
-    void Start() {
+    void OnEnable() {
         EasyTouch.On_SimpleTap += OnSimpleTap;
     }
 

@@ -10,6 +10,9 @@ public class UnitIconSpawn : MonoBehaviour {
     void Start() {
         playerSpawner = LevelEngine.instance.factions[0].playerSpawner;
         unitIcon = gameObject.GetComponent<UnitIcon>();
+    }
+
+    void OnEnable() {
         EasyTouchExt.On_TapOrDoubleTap += OnTapOrDoubleTap;
     }
 

@@ -113,7 +113,7 @@ public class UnitPanelManager : MonoBehaviour {
         string prefix = "\u0081";
         if(stats.buffer)
             prefix = "\u008A";
-		SetLabelValue(pane, "DPSLabel", string.Format("{1} {0:#.#}", dps, prefix));
+		SetLabelValue(pane, "DPSLabel", string.Format("{1} {0:0.#}", dps, prefix));
         
 		SetLabelValue(pane, "ArmorLabel", "\u0080 " + stats.armor);
         SetLabelValue(pane, "AttributesLabel", stats.attributeList);

@@ -30,7 +30,7 @@ public class UnitUpgradeButtonHandler : MonoBehaviour {
             MEUnitStats stats = MEOutOfGame.instance.unitDefinitions.GetStatsAtLevel(unitType, 1);
             PlayerState ps = MEOutOfGame.instance.playerState;
             float upgradeLevel = ps.GetUpgradeLevel(unitType);
-            float upgradeCost = stats.GetUpgradeCost(upgradeLevel);
+            float upgradeCost = upgradeLevel == 0 ? stats.unlockCost : stats.GetUpgradeCost(upgradeLevel);
             if(upgradeCost > ps.data.goldCoins) {
                 MEOutOfGame.instance.infoDialog.Show("Not enough crystals!", true);
                 return;

@@ -237,8 +237,8 @@ public class MEMapPath
 		{
 			targ.arrivedFrom = sourceID;
 			targ.costSoFar = src.costSoFar + cost;
-			targ.costEstimate = tiles[sourceID].costSoFar + Manh(targ.x, targ.y, end.x, end.y);
-			if (targ.status == 0) AddToOpen(targetID);
+			targ.costEstimate = targ.costSoFar + Manh(targ.x, targ.y, end.x, end.y);
+			AddToOpen(targetID);
 			targ.status = 1;
 		}
 	}

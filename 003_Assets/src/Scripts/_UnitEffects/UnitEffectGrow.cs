@@ -3,7 +3,7 @@ using UnityEngine;
 public class UnitEffectGrow : MEUnitEffect
 {
 	public UnitEffectGrow(float duration) : base(1.0f, // power
-												 3.0f, // duration
+												 duration, // duration
 												 true)  // stacks
 	{
 	}

@@ -7,6 +7,7 @@ public class ItemStatsShort : MonoBehaviour {
 
 	public void SetItem(Item item) {
 		this.item = item;
+		ClearStats();
 		FillStats();
 	}
 

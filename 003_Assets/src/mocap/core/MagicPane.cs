@@ -29,6 +29,7 @@ public class MagicPane : MonoBehaviour {
 		int amount = MEOutOfGame.instance.playerState.GetMagicAmount (magicName);
 		if(amount >= 0) {
 			upgradeButton.gameObject.SetActive (true);
+			lockSprite.SetActive(false);
 			amountOwnedLabel.text = "You have:  [ffffff]" + amount + "[-]";
 		} else {
 			upgradeButton.gameObject.SetActive (false);

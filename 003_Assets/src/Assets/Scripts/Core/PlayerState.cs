@@ -533,7 +533,7 @@ public class PlayerState
     
     public bool HasItemsInInventory()
     {
-        for (int i=0; i<_lastVisibleSlot; i++) if (GetItem(i) != null) return true;
+        for (int i=0; i<=_lastVisibleSlot; i++) if (GetItem(i) != null) return true;
         return false;
     }
 

@@ -10,7 +10,8 @@ public class DebugObject : MonoBehaviour
     // Update is called once per frame
     void Update ()
     {
-
+        if (Input.GetKeyUp(KeyCode.D)) CountTextures();
+        if (Input.GetKeyUp(KeyCode.A)) CountAnimations();
     }
     
     void CountTextures()
@@ -40,10 +41,4 @@ public class DebugObject : MonoBehaviour
         }
         Debug.Log(count.ToString());
     }    
-    
-    void OnGUI()
-    {
-        if (Input.GetKeyUp(KeyCode.D)) CountTextures();
-        if (Input.GetKeyUp(KeyCode.A)) CountAnimations();
-    }
 }

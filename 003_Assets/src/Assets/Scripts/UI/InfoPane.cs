@@ -31,6 +31,10 @@ public class InfoPane : MonoBehaviour
 	/// time to hide contents 
 	/// </summary>
 	private float hideTime = float.MaxValue;
+	/// <summary>
+	/// position of the pane before a large pane moved it
+	/// </summary>
+	private Vector3? homePos;
 	
 	/// <summary>
 	/// Setup our child gameobject references 
@@ -116,7 +120,7 @@ public class InfoPane : MonoBehaviour
 	public static void ShowText(string text, float duration)
 	{
 		InfoPane infoPane = LevelEngine.instance.infoPane;
-		UILabel label = NGUITools.AddChild<UILabel>(new GameObject());
+		UILabel label = NGUITools.AddChild<UILabel>(infoPane.gameObject);
 		label.transform.localScale = new Vector3(24,24,1);
 		// Make the pane display
 		infoPane.HidePane();
@@ -145,7 +149,8 @@ public class InfoPane : MonoBehaviour
 		Vector3 saveBGScale = background.transform.localScale;
 		
 		// Store the original position of our info pane, so we can change it later
-		Vector3 saveHomePos = transform.localPosition;
+		if (homePos == null) homePos = transform.localPosition;
+		Vector3 saveHomePos = homePos.Value;
 		
 		// Store the original position of the close button so we can change it later
 		GameObject buttonGO = transform.FindChild("CloseButton").gameObject;	// The action button

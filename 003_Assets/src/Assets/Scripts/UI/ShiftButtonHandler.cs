@@ -7,6 +7,7 @@ public class ShiftButtonHandler : MonoBehaviour
 	// Use this for initialization
 	void Start ()
 	{
+		mySprite = GetComponent<UISprite>();
 		gameObject.SetActive(false);
 	}
 

@@ -43,11 +43,12 @@ public class DebugLabelNumber : MonoBehaviour
     void UpdateFPS()
     {
         float timeSinceLastCalculation = Time.realtimeSinceStartup-lastFPSStart;
+        frameCount ++;
         if (timeSinceLastCalculation >= _fpsInterval)
         {
             currentFPS = frameCount/timeSinceLastCalculation;
             frameCount = 0;
             lastFPSStart = Time.realtimeSinceStartup;
-        } else frameCount ++;
+        }
     }
 }

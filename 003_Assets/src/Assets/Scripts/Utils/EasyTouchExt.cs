@@ -18,6 +18,10 @@ public class EasyTouchExt : MonoBehaviour
     void Start()
     {
         instance = this;
+    }
+    
+    void OnEnable()
+    {
         EasyTouch.On_SimpleTap += On_SimpleTap;
         EasyTouch.On_DoubleTap += On_DoubleTap;
     }

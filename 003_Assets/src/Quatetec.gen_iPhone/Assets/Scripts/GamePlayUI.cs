@@ -59,7 +59,9 @@ public class GamePlayUI : MonoBehaviour {
 		poiManager = LevelEngine.instance.GetPOIManager();
 		mapClickCallback = null;
 		unitClickCallback = null;
-		
+	}
+
+	void OnEnable () {
 		EasyTouch.On_Swipe += OnSwipe;
 		EasyTouch.On_SwipeStart += OnSwipeStart;
 		EasyTouch.On_SwipeEnd += OnSwipeEnd;
@@ -449,7 +451,7 @@ public class GamePlayUI : MonoBehaviour {
 		}
 	}
 	
-	private void OnGUI() {
+	private void Update() {
 		float delta = Input.GetAxis("Mouse ScrollWheel");
 		if(delta != 0) {
 			gameCamera.ZoomCamera(delta * 30);

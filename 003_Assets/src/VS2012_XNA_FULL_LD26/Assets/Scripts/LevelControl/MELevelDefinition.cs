@@ -1,5 +1,6 @@
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 using System.Linq;
 using System.Xml.Linq;
 
@@ -180,7 +181,7 @@ public class MELevelDefinition
 		XAttribute spbAtt = el.Attribute("spawnBonus");
 		if (spbAtt != null)
 		{
-			sd.spawnBonus = float.Parse(spbAtt.Value);
+			sd.spawnBonus = float.Parse(spbAtt.Value, CultureInfo.InvariantCulture);
 		}
 		
 		IEnumerable<XElement> ls = el.Descendants("wave");
@@ -221,13 +222,13 @@ public class MELevelDefinition
 		try
 		{
 			s.count = int.Parse(el.Attribute("count").Value);
-			s.direction = float.Parse(el.Attribute("direction").Value);
+			s.direction = float.Parse(el.Attribute("direction").Value, CultureInfo.InvariantCulture);
 			s.unitType = el.Attribute("unit").Value;
 			// Optional objective score
 			XAttribute osAtt = el.Attribute("objectiveScore");
 			if (osAtt != null)
 			{
-				s.objectiveScore = float.Parse(osAtt.Value);
+				s.objectiveScore = float.Parse(osAtt.Value, CultureInfo.InvariantCulture);
 			}
 			XAttribute wpAtt = el.Attribute("WPOrders");
 			if (wpAtt != null) {
@@ -259,7 +260,7 @@ public class MELevelDefinition
 			XAttribute lvlAtt = el.Attribute("level");
 			if (lvlAtt != null)
 			{
-				s.level = float.Parse(lvlAtt.Value);
+				s.level = float.Parse(lvlAtt.Value, CultureInfo.InvariantCulture);
 			}
 		}
 		catch 
