@@ -22,6 +22,8 @@ public class MapTests
 			Assert.True(map.IsAllowedAtPos(path[i]), "unwalkable tile on the path: " + path[i]);
 			Assert.True((path[i] - path[i - 1]).magnitude < 1.5f);
 		}
+		// past the middle of the last row's tiles is off the map
+		Assert.Null(map.FindPath(from, new Vector2(from.x, def.height - 0.4f)));
 		// every waypoint but the enemy's start leads somewhere for each faction, and is reachable from its start
 		foreach (WayPoint wp in map.allWayPoints) {
 			Assert.Contains(map.mapPaths, p => p[0] == wp.mapPosition);

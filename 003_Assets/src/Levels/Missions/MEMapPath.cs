@@ -213,6 +213,7 @@ public class MEMapPath
 	
 	bool IsPassableAtPos(Vector2 mapPos)
 	{
+		mapPos = new Vector2(Mathf.Round(mapPos.x), Mathf.Round(mapPos.y)); //a position belongs to the tile whose centre is nearest
 		if (mapPos.x < 0 || mapPos.x >= map.width) return false;
 		if (mapPos.y < 0 || mapPos.y >= map.height) return false;
 		
