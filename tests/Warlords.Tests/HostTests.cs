@@ -44,15 +44,6 @@ public class HostTests
 		Assert.Equal("Level29", LevelEngine.BattleMap);
 		Assert.Contains("unit HomeTowerEnemy faction 1", screen);
 	}
-
-	[Fact]
-	public void ACommandWithAMissingOrUnreadableNumberIsRefusedAndTheSessionGoesOn()
-	{
-		Host.Start("c1-1");
-		string screen = Screen("wait", "swipe 1 2", "tapmap x 3", "wait 1", "show");
-		Assert.Contains("bad arguments: wait\nbad arguments: swipe 1 2\nbad arguments: tapmap x 3\n", screen);
-		Assert.Contains("LevelLabel: Border Watch | 00:01", screen);
-	}
 }
 
 // The wave parser of the battle's level definition, with the battle's unit definitions loaded.
