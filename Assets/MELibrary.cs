@@ -36,7 +36,7 @@ public class MELibrary : MonoBehaviour
 
     public ParticleSystem UIFxShine;
 
-    public tk2dClippedSpriteSample healthBarPrefab;
+    public tk2dClippedSprite healthBarPrefab;
     public LineRenderer visualPathPrefab;
     public UnitChoose unitChoosePrefab;
     public TargetUnit targetUnitPrefab;

@@ -77,7 +77,7 @@ static class BattleScene
 		lib.UIFxShine.gameObject.AddComponent<PlayParticleRealTime>();
 		lib.fxPurifyingLight = Ui.Prefab("fxPurifyingLight");
 		lib.fxPurifyingLight.AddComponent<ParticleSystem>();
-		lib.healthBarPrefab = Ui.Prefab<tk2dClippedSpriteSample>("HealthBar");
+		lib.healthBarPrefab = Ui.Prefab<tk2dClippedSprite>("HealthBar");
 		lib.visualPathPrefab = Ui.Prefab<LineRenderer>("VisualPath");
 		lib.visualPathPrefab.gameObject.AddComponent<VisualPathAnimation>();
 		lib.unitChoosePrefab = Ui.Prefab<UnitChoose>("UnitChoose");

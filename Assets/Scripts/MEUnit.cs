@@ -18,7 +18,7 @@ public class MEUnit
 
     //Imagery
     public tk2dAnimatedSprite gameObject;
-    tk2dClippedSpriteSample healthBar;
+    tk2dClippedSprite healthBar;
     tk2dSprite healthBarOutline;
     VisualFXText effectsBar;
 
@@ -184,7 +184,7 @@ public class MEUnit
 
     void Init_UnitHealthBar()
     {
-        healthBar = GameObject.Instantiate(LevelEngine.instance.library.healthBarPrefab) as tk2dClippedSpriteSample;
+        healthBar = GameObject.Instantiate(LevelEngine.instance.library.healthBarPrefab) as tk2dClippedSprite;
         healthBar.clipBottomLeft = new Vector2(0f, 0f);
         healthBar.clipTopRight = new Vector2(1f, 1f);
         healthBar.transform.parent = gameObject.transform;

@@ -174,7 +174,7 @@ public class tk2dAnimatedSprite : tk2dSprite
 	}
 }
 
-public class tk2dClippedSpriteSample : MonoBehaviour
+public class tk2dClippedSprite : MonoBehaviour
 {
 	public Vector2 clipBottomLeft;
 	public Vector2 clipTopRight = Vector2.one;
