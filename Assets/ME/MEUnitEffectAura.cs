@@ -18,7 +18,7 @@ public class MEUnitEffectAura : MEUnitEffect
         if (Time.time - this.lastAuraApply >= _auraApplyInterval)
         {
             this.lastAuraApply = Time.time;
-            foreach (MEUnit unit in target.unitManager.GetUnitsInCuttoffRadius(target.mapPosition, this.auraRadius + 1.0f))
+            foreach (MEUnit unit in target.unitManager.GetUnitsInCutoffRadius(target.mapPosition, this.auraRadius + 1.0f))
             {
                 MEUnitEffect effect;
                 if (target.faction == unit.faction)

@@ -596,7 +596,7 @@ public class MEUnit
     private bool UnitMoveCollision(Vector2 startPos, Vector2 targetPos)
     {
         float collisionCutoffRadius = stats._enemyCollisionRadius + _eliminationDistanceAdd; //enemy is bigger than friendly so if false collision it has to be withing enemy max radius + some random number
-        foreach (MEUnit u in unitManager.GetUnitsInCuttoffRadius(targetPos, collisionCutoffRadius))
+        foreach (MEUnit u in unitManager.GetUnitsInCutoffRadius(targetPos, collisionCutoffRadius))
         {
             if (IsColliding(targetPos, u))
             {
@@ -792,7 +792,7 @@ public class MEUnit
         {
             return;
         }
-        foreach (MEUnit u in unitManager.GetUnitsInCuttoffRadius(target, stats.aoeRadius + 3f).ToList()) {
+        foreach (MEUnit u in unitManager.GetUnitsInCutoffRadius(target, stats.aoeRadius + 3f).ToList()) {
             if (u.faction != faction)
             {
                 float distance = ((target - u.mapPosition).magnitude - u.GetEnemyCollisionRadius());
@@ -1239,7 +1239,7 @@ public class MEUnit
     {        
         MEUnit closestUnit = null;
         float closestDistance = float.MaxValue;
-        foreach (MEUnit u in unitManager.GetUnitsInCuttoffRadius(mapPosition, stats.aggroRadius + 1f))
+        foreach (MEUnit u in unitManager.GetUnitsInCutoffRadius(mapPosition, stats.aggroRadius + 1f))
         {
             if (u.IsValidTarget() && u.faction != faction)
             {                
@@ -1780,7 +1780,7 @@ public class MEUnit
         float min = float.MaxValue;
         MEUnit minUnit = null;
 
-        IEnumerable<MEUnit> result = unitManager.GetUnitsInCuttoffRadius(mapPosition, _avoidanceVisionRange);
+        IEnumerable<MEUnit> result = unitManager.GetUnitsInCutoffRadius(mapPosition, _avoidanceVisionRange);
 
         foreach (MEUnit temp in result)
         {           
@@ -1826,7 +1826,7 @@ public class MEUnit
     {        
         Vector2 force = Vector2.zero;
 
-        IEnumerable<MEUnit> result = unitManager.GetUnitsInCuttoffRadius(mapPosition, 3f);
+        IEnumerable<MEUnit> result = unitManager.GetUnitsInCutoffRadius(mapPosition, 3f);
         foreach (MEUnit temp in result)
         {
             if (temp != this)

@@ -85,7 +85,7 @@ public class POIManager
 		float result = 0;
 		
 		UnitManager unitManager = levelEngine.GetUnitManager();
-		foreach(MEUnit unit in unitManager.GetUnitsInCuttoffRadius(poi.GetPOICenter(), poi.controlRadius+1)) {
+		foreach(MEUnit unit in unitManager.GetUnitsInCutoffRadius(poi.GetPOICenter(), poi.controlRadius+1)) {
 			if( (unit.mapPosition - poi.GetPOICenter()).magnitude <= poi.controlRadius ) {
 				if(faction == -1) {
 					faction = unit.faction;

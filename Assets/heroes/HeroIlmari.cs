@@ -153,7 +153,7 @@ public class HeroIlmari : MEHero
 		{
 			if(unit.IsAlive())
 			{
-				IEnumerable<MEUnit> units = unit.unitManager.GetUnitsInCuttoffRadius(unit.mapPosition,_radius + 1f);
+				IEnumerable<MEUnit> units = unit.unitManager.GetUnitsInCutoffRadius(unit.mapPosition,_radius + 1f);
 				foreach(MEUnit u in units )
 				{
 					if(u.faction == unit.faction)

@@ -102,7 +102,7 @@ public class HeroMorrhos : MEHero
 			{
 				applied = true;
 				
-				IEnumerable<MEUnit> units = unit.unitManager.GetUnitsInCuttoffRadius(unit.mapPosition,_radius + 4f);
+				IEnumerable<MEUnit> units = unit.unitManager.GetUnitsInCutoffRadius(unit.mapPosition,_radius + 4f);
 				foreach(MEUnit u in units )
 				{
 					if(u.faction != unit.faction)
@@ -169,7 +169,7 @@ public class HeroMorrhos : MEHero
 				if(!applied)
 				{
 					applied = true;
-					IEnumerable<MEUnit> units = unit.unitManager.GetUnitsInCuttoffRadius(unit.mapPosition,_radius + 1f);
+					IEnumerable<MEUnit> units = unit.unitManager.GetUnitsInCutoffRadius(unit.mapPosition,_radius + 1f);
 					foreach(MEUnit u in units )
 					{
 						if(u.faction == unit.faction)

@@ -158,7 +158,7 @@ public class MEMapPath
 		tiles[startID].status = 1;
 		tiles[startID].costSoFar = 0.0f;
 		tiles[startID].arrivedFrom = -1;
-		tiles[startID].costEstimate = Manh(start.x, start.y, end.x, end.y);
+		tiles[startID].costEstimate = Distance(start.x, start.y, end.x, end.y);
 		AddToOpen(startID);
 
 		int current = -1;
@@ -238,7 +238,7 @@ public class MEMapPath
 		{
 			targ.arrivedFrom = sourceID;
 			targ.costSoFar = src.costSoFar + cost;
-			targ.costEstimate = targ.costSoFar + Manh(targ.x, targ.y, end.x, end.y);
+			targ.costEstimate = targ.costSoFar + Distance(targ.x, targ.y, end.x, end.y);
 			AddToOpen(targetID);
 			targ.status = 1;
 		}
@@ -278,7 +278,7 @@ public class MEMapPath
 		return 1f;
 	}
 	
-	float Manh(float ax, float ay, float bx, float by)
+	float Distance(float ax, float ay, float bx, float by)
 	{
 		float dx = Mathf.Abs(ax-bx);
 		float dy = Mathf.Abs(ay-by);

@@ -20,7 +20,7 @@ public class Highlight : MonoBehaviour {
 			}
 		}
 		else if (pointer == null) {
-			pointer = HighlightManager.CreateHightlightInstance();
+			pointer = HighlightManager.CreateHighlightInstance();
 			pointer.AttachAndNormalize(gameObject);
 			pointer.transform.localPosition = offset;
 			pointer.transform.localScale = scale;

@@ -5,7 +5,7 @@ public class HighlightManager {
 	// Needed for instantiating
 	static GameObject highlightPrefab;
 
-	public static GameObject CreateHightlightInstance() {
+	public static GameObject CreateHighlightInstance() {
 		if (highlightPrefab == null) {
 			LoadPrefab();
 		}

@@ -10,7 +10,7 @@ public static class GameGlobal
         Debug.Log("Event " + eventID + " " + string.Join(", ", parameters.Select(p => p.Key + "=" + p.Value).ToArray()));
     }
 
-    public static void RegisterFistTimeLevelWin(string battleID)
+    public static void RegisterFirstTimeLevelWin(string battleID)
     {
         Debug.Log("Event FirstTimeLevelWin " + battleID);
     }

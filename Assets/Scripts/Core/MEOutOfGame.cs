@@ -177,7 +177,7 @@ public class MEOutOfGame : MonoBehaviour {
 		yield return null;
 	}
 
-	private void HightlightRandomWarlord() {
+	private void HighlightRandomWarlord() {
 		List<string> availableWarlords = new List<string>();
 		foreach(string warlord in WarlordDef.warlords.Keys) {
 			HighlightManager.Clear("warlords.icon."+warlord.ToLower());

@@ -335,7 +335,7 @@ public class PlayerState
         
         SaveData();
         
-        if (firstTime) GameGlobal.RegisterFistTimeLevelWin(battleID);
+        if (firstTime) GameGlobal.RegisterFirstTimeLevelWin(battleID);
     }
     
     public void TagCompletedBattles(int numBattles)

@@ -40,8 +40,8 @@ public class GlobalEffectFireball : MEGlobalEffect
 	
 	public override void PerformTick()
 	{
-		float cuttoffRadius = _radius + 1f; // 1f is the max unit radius
-		IEnumerable<MEUnit> units = unitManager.GetUnitsInCuttoffRadius(mapPosition, cuttoffRadius);
+		float cutoffRadius = _radius + 1f; // 1f is the max unit radius
+		IEnumerable<MEUnit> units = unitManager.GetUnitsInCutoffRadius(mapPosition, cutoffRadius);
 		foreach(MEUnit unit in units)
 		{
 			// do not damage friendlies
@@ -97,8 +97,8 @@ public class GlobalEffectHeal : MEGlobalEffect
 	
 	public override void PerformTick()
 	{
-		float cuttoffRadius = _radius + 1f; // 1f is the max unit radius
-		IEnumerable<MEUnit> units = unitManager.GetUnitsInCuttoffRadius(mapPosition, cuttoffRadius);
+		float cutoffRadius = _radius + 1f; // 1f is the max unit radius
+		IEnumerable<MEUnit> units = unitManager.GetUnitsInCutoffRadius(mapPosition, cutoffRadius);
 		foreach(MEUnit unit in units)
 		{
 			// Skip enemies
@@ -192,8 +192,8 @@ public class GlobalEffectTimeWarp : MEGlobalEffect
 	{
 		Vector2 mp = mapPosition + new Vector2(0, 0.7f);
 		
-		float cuttoffRadius = _radius + 1f; // 1f is the max unit radius
-		IEnumerable<MEUnit> units = unitManager.GetUnitsInCuttoffRadius(mp, cuttoffRadius);
+		float cutoffRadius = _radius + 1f; // 1f is the max unit radius
+		IEnumerable<MEUnit> units = unitManager.GetUnitsInCutoffRadius(mp, cutoffRadius);
 		foreach(MEUnit unit in units)
 		{
 			// Skip friendlies

@@ -158,7 +158,7 @@ public class UnitManager
         UpdateProjectiles();
     }
 
-    public IEnumerable<MEUnit> GetUnitsInCuttoffRadius(Vector2 mapPosition, float radius)
+    public IEnumerable<MEUnit> GetUnitsInCutoffRadius(Vector2 mapPosition, float radius)
     {
         return spatialManager.GetUnitsInCutoffRadius(mapPosition.x, mapPosition.y, radius);
     }
@@ -1124,7 +1124,7 @@ public class UnitManager
         /// <param name="includeAlly">Include attackable units belonging to the same <see cref="MEUnit.faction"/>.</param>
         public IEnumerable<MEUnit> FindUnitsInAttackRange(MEUnit attacker, bool includeAlly, bool includeEnemy)
         {
-            IEnumerable<MEUnit> candidates = GetUnitsInCuttoffRadius(attacker.mapPosition, attacker.stats.attackRange + 3);
+            IEnumerable<MEUnit> candidates = GetUnitsInCutoffRadius(attacker.mapPosition, attacker.stats.attackRange + 3);
             foreach (MEUnit u in candidates)
             {
                 bool isAlly = u.faction == attacker.faction;

@@ -2,7 +2,7 @@ using System;
 using System.Xml.Linq;
 using System.Collections.Generic;
 
-public static class NumerablExtension{
+public static class EnumerableExtension{
 	public static TSource MinBy<TSource>(this IEnumerable<TSource> source, Func<TSource, float> selector) {
          float min = float.MaxValue;
 		 TSource r = default(TSource);

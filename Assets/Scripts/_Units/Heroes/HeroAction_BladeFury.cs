@@ -54,7 +54,7 @@ public class HeroAction_BladeFury : MEUnitAction
 	private void Attack()
 	{
 		unit.PlayModelSound("MeleeClang");
-		foreach(MEUnit u in unit.unitManager.GetUnitsInCuttoffRadius(unit.mapPosition, _range+4.0f))
+		foreach(MEUnit u in unit.unitManager.GetUnitsInCutoffRadius(unit.mapPosition, _range+4.0f))
 		{
 			if(u != unit && u.faction != unit.faction && unit.AttackDistance(u) <= _range)
 			{

@@ -40,7 +40,7 @@ public class HeroAction_Resolve : MEUnitAction
 	
 		if(unit.IsAlive())
 		{
-			foreach(MEUnit u in levelEngine.GetUnitManager().GetUnitsInCuttoffRadius(unit.mapPosition, _radius+1.0f))
+			foreach(MEUnit u in levelEngine.GetUnitManager().GetUnitsInCutoffRadius(unit.mapPosition, _radius+1.0f))
 			{
 				if(u.faction == unit.faction && u.stats.sentient)
 				{

@@ -126,7 +126,7 @@ public class HeroAleana : MEHero
 		
 		private void InitCandidates()
 		{
-			foreach(MEUnit u in unit.unitManager.GetUnitsInCuttoffRadius(unit.mapPosition, _range+4.0f))
+			foreach(MEUnit u in unit.unitManager.GetUnitsInCutoffRadius(unit.mapPosition, _range+4.0f))
 			{
 				if(u.faction != unit.faction && unit.AttackDistance(u) < _range)
 				{
@@ -230,7 +230,7 @@ public class HeroAleana : MEHero
 			
 			if(unit.IsAlive())
 			{
-				foreach(MEUnit u in levelEngine.GetUnitManager().GetUnitsInCuttoffRadius(unit.mapPosition, _radius+1.0f))
+				foreach(MEUnit u in levelEngine.GetUnitManager().GetUnitsInCutoffRadius(unit.mapPosition, _radius+1.0f))
 				{
 					if(u.faction == unit.faction && u.stats.sentient)
 					{
