@@ -9,10 +9,9 @@ public static class RandomExt
     {
         float u = NonZeroRandom();
         float v = NonZeroRandom();
-        float angle = 6.2831855f * v;
+        float angle = 2f * Mathf.PI * v;
         float radiusSquared = -2.0f * Mathf.Log(u);
-        float n = Mathf.Sqrt(radiusSquared) * Mathf.Cos(angle);
-        return n;
+        return Mathf.Sqrt(radiusSquared) * Mathf.Cos(angle);
     }
 
     public static float NormalRandom(float min, float max)
@@ -32,9 +31,7 @@ public static class RandomExt
     
     public static float NormalPositiveRandom(float max)
     {
-        float n = NormalRandom(-max, max);
-        n = Mathf.Abs(n);
-        return n;
+        return Mathf.Abs(NormalRandom(-max, max));
     }
     
     public static float NonZeroRandom()
@@ -58,11 +55,11 @@ public static class RandomExt
         
         float r = UnityEngine.Random.value * maxr;
         
-        string go = choices.First();
+        string choice = choices.First();
         float wr = 0.0f;
         for (int i = 0; i < choices.Count(); i++)
         {
-            go = choices[i];
+            choice = choices[i];
             if (weights != null)
                 wr += weights[i];
             else
@@ -73,7 +70,7 @@ public static class RandomExt
             }
         }
         
-        return go;
+        return choice;
     }
     
     public static void RandomizeSeed()

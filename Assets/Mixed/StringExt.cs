@@ -8,8 +8,8 @@ public static class StringExt
 		char[] seps = new char[] { ',' };
 		
 		List<string> choices = new List<string>();
-		string[] pairsRaw = list.Split(seps);
-		foreach (string p in pairsRaw)
+		string[] parts = list.Split(seps);
+		foreach (string p in parts)
 		{
 			choices.Add(p.Trim());
 		}

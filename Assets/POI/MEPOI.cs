@@ -16,7 +16,7 @@ public class MEPOI {
 
 	public string type;
 	
-	public int owner = -1;
+	public int owner = (int)Factions.UNOWNED;
 	public bool owned = false;
 	public bool everOwnedByPlayer = false;
 	
@@ -149,8 +149,8 @@ public class MEPOI {
 	}
 	
 	public void UpdateFlag() {
-		var m = flagPosition * 1.1f;
-		var posAdd = new Vector3(0, m, 0);
+		var flagHeight = flagPosition * 1.1f;
+		var posAdd = new Vector3(0, flagHeight, 0);
 		var pos = flagTranslation + posAdd;
 		flagSprite.transform.localPosition = pos;
 		if (owned && owner == (int)Factions.PLAYER) {
@@ -199,31 +199,31 @@ public class MEPOI {
 	float lastTick = float.MaxValue;
 	
 	public string GetDescription() {
-		string scaleTxt = string.Empty;
+		string description = string.Empty;
 		if (type == _campName) {
-			scaleTxt="Provides supply, can be upgraded";
+			description="Provides supply, can be upgraded";
         }
         else if (type == _pharosName) {
-			scaleTxt="Provides hope regen and supply";
+			description="Provides hope regen and supply";
 		}
 		else if (type == _largeCampName) {
-			scaleTxt="Provides more supply";
+			description="Provides more supply";
 		}
-		return scaleTxt;
+		return description;
 	}
 	
 	public string GetDisplayName() {
-		string scaleTxt=string.Empty;
+		string displayName=string.Empty;
 		if (type == _campName) {
-			scaleTxt="Camp";
+			displayName="Camp";
 		}
 		else if (type == _pharosName) {
-			scaleTxt="Pharos";
+			displayName="Pharos";
 		}
 		else if (type == _largeCampName) {
-			scaleTxt="Command Post";
+			displayName="Command Post";
 		}
-		return scaleTxt;
+		return displayName;
 	}
 	
 	public float GetPlayerSupplyBonus() {

@@ -64,16 +64,16 @@ public class MapLoader {
 		res.startWayPoints.Add(wp2);
 		
 		res.moveWayPoints = new List<WayPoint>();
-		var all2 = all.Where(a => a.Name == "object" && (a.Attribute("type").Value == "wayPoint")).ToList();
-		foreach (XElement el in all2) {
+		var wayPointObjects = all.Where(a => a.Name == "object" && (a.Attribute("type").Value == "wayPoint")).ToList();
+		foreach (XElement el in wayPointObjects) {
 			var name = el.Attribute("name").Value;
 			if (name == "player1Start" || name == "player2Start") continue;
-			var wp3 = new WayPoint() {
+			var moveWayPoint = new WayPoint() {
 				isHidden = IsHidden(el),
 				mapPosition = MakePos(res, el, true),
 				name = el.Attribute("name").Value,
 			};
-			res.moveWayPoints.Add(wp3);
+			res.moveWayPoints.Add(moveWayPoint);
 		}
 	}
 
@@ -105,7 +105,7 @@ public class MapLoader {
 		else u.faction = (int)Factions.ENEMY;
 		
 		if (el.Attribute("type").Value == "homeBase") {
-			if (u.faction == 0) u.name = "HomeTowerFriendly";
+			if (u.faction == (int)Factions.PLAYER) u.name = "HomeTowerFriendly";
 			else u.name = "HomeTowerEnemy";
 			u.objectiveScore = 1f;
 		}
@@ -163,9 +163,9 @@ public class MapLoader {
 			res.pointsOfInterest.Add(poi);
 		}
 				
-		var dcp = all.Where(a => a.Attribute("type").Value == "defaultRallyPoint").FirstOrDefault();
-		if (dcp != null) {
-			res.defaultPlayerRallyPoint = MakePos(res, dcp, false);
+		var rallyPointElement = all.Where(a => a.Attribute("type").Value == "defaultRallyPoint").FirstOrDefault();
+		if (rallyPointElement != null) {
+			res.defaultPlayerRallyPoint = MakePos(res, rallyPointElement, false);
 		} else res.defaultPlayerRallyPoint = Vector2.zero;
 	}
 	

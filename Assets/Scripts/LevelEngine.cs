@@ -177,15 +177,15 @@ public class LevelEngine : MonoBehaviour
         if (!modelNames.Contains(heroType))
             modelNames.Add(heroType);
 
-        string temp = "";
+        string preloadedModelNames = "";
         soundPlayer.PreloadModelSounds("Default");
         foreach (string modelName in modelNames)
         {
             tk2dSpriteAnimation anim = library.GetUnitAnimation(modelName);
             soundPlayer.PreloadModelSounds(modelName);
-            temp += modelName + " ";
+            preloadedModelNames += modelName + " ";
         }    
-        Debug.Log("Preloaded models: " + temp);
+        Debug.Log("Preloaded models: " + preloadedModelNames);
     }
 
     void DoMapPathTest()
@@ -193,7 +193,7 @@ public class LevelEngine : MonoBehaviour
         Vector2 pos1 = factions[0].playerSpawner.GetPosition();
         Vector2 pos2 = factions[1].spawners[0].GetPosition();
         int count = 0;
-        float time = Time.realtimeSinceStartup;
+        float startTime = Time.realtimeSinceStartup;
         int pathTests;
         for (pathTests = 0; pathTests < 1; pathTests++)
         {
@@ -202,8 +202,8 @@ public class LevelEngine : MonoBehaviour
         }
         errorLabel.gameObject.SetActive(true);
         errorLabel.text = "Path length: " + count;
-        float time2 = Time.realtimeSinceStartup - time;
-        errorLabel.text += "\nTime per path: " + (time2 * 1000 / pathTests).ToString("#.##") + " ms";
+        float elapsed = Time.realtimeSinceStartup - startTime;
+        errorLabel.text += "\nTime per path: " + (elapsed * 1000 / pathTests).ToString("#.##") + " ms";
         Debug.Log(errorLabel.text);
     }
     void LevelInit_StartingUnits()
@@ -262,9 +262,7 @@ public class LevelEngine : MonoBehaviour
     
     public static string GetUnitDefinitionFromFile()
     {
-        string cdef = null;
-
-        return cdef;
+        return null;
     }
     void LevelInit_InitLevel_Units()
     {
@@ -468,8 +466,8 @@ public class LevelEngine : MonoBehaviour
     void UpdateLevelLabel()
     {
         float secSinceStart = GetTimePassed();
-        int min = (int)Mathf.FloorToInt(secSinceStart / 60f);
-        int sec = (int)Mathf.FloorToInt(secSinceStart - min * 60f);
+        int min = Mathf.FloorToInt(secSinceStart / 60f);
+        int sec = Mathf.FloorToInt(secSinceStart - min * 60f);
 
         string battleDisplayName = LevelEngine.BattleDisplayName;
         if (HardcoreMode)
@@ -480,14 +478,13 @@ public class LevelEngine : MonoBehaviour
     }
     public void ObjectiveDestroyed(MEUnit unit)
     {
-        int owner;
+        int enemy;
 
         if (unit.faction == 0)
-            owner = 1;
+            enemy = 1;
         else
-            owner = 0;
+            enemy = 0;
 
-        int enemy = owner;
         factions[enemy].AddObjectiveScore(unit);
         CheckGameEnd();
     }
@@ -687,12 +684,12 @@ public class LevelEngine : MonoBehaviour
     {
         Item item = LevelLootRollItem();
 
-        ItemInfo i = Instantiate(itemInfoPrefab) as ItemInfo;
+        ItemInfo itemInfo = Instantiate(itemInfoPrefab) as ItemInfo;
         
         Time.timeScale = 0;
-        i.ShowItem(item, Event_SellItem, ItemInfo.Options.SellKeep);
+        itemInfo.ShowItem(item, Event_SellItem, ItemInfo.Options.SellKeep);
         playerState.AddToStash(item);
-        i.OnCloseCallback = OnItemInfoClosed;
+        itemInfo.OnCloseCallback = OnItemInfoClosed;
         
         string soundID = "Chest" + item.rarity.ToString() + "Drop";
         soundPlayer.PlaySound("Battle", soundID, 1f, false);
@@ -769,7 +766,6 @@ public class LevelEngine : MonoBehaviour
         else if (name == "RecallMagic")
             if (GetHero(0).mode != MEUnit.Mode.NoControl)
             {
-                SoundPlayer soundPlayer = LevelEngine.instance.soundPlayer;
                 soundPlayer.PlaySound("Magic", "Recall");
                 RecallUnits();
             }
@@ -875,8 +871,7 @@ public class LevelEngine : MonoBehaviour
         egs.playerWin = winner == 0 ? true : false;
         egs.maxScore = GetMaxBattleScore();
         egs.warlordDeaths = GetWarlordDeaths();
-        int temp = Mathf.Min(3, egs.warlordDeaths);
-        egs.warlordDeathsPenalty = -temp * 10;
+        egs.warlordDeathsPenalty = -Mathf.Min(3, egs.warlordDeaths) * 10;
         egs.warlordDeathsScoreValue = egs.warlordDeathsPenalty * egs.maxScore / 100;
         egs.secsPassed = (int)GetTimePassed();
         egs.timeScoreValue = -egs.secsPassed;

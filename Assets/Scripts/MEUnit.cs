@@ -105,8 +105,8 @@ public class MEUnit
     public Vector2 actualVelocity = Vector2.zero;
     public Vector2 preferredVelocity = Vector2.zero;
 
-    static Quaternion pos30 = Quaternion.AngleAxis(60f, Vector3.forward);
-    static Quaternion neg30 = Quaternion.AngleAxis(-60f, Vector3.forward);
+    static Quaternion pos60 = Quaternion.AngleAxis(60f, Vector3.forward);
+    static Quaternion neg60 = Quaternion.AngleAxis(-60f, Vector3.forward);
     int avoidDirection = 0;
 
     public MEUnit(UnitManager unitManager, int faction, string type, float xpLevel)
@@ -116,7 +116,7 @@ public class MEUnit
         library = unitManager.levelEngine.library;
         miscProps = library.miscPropsCollection;
 
-        preferredVelocity = actualVelocity = new Vector2(0f, 0f);
+        preferredVelocity = actualVelocity = Vector2.zero;
         this.xpLevel = xpLevel;
         Init_Stats(type);
         Init_UnitSprite();
@@ -185,8 +185,8 @@ public class MEUnit
     void Init_UnitHealthBar()
     {
         healthBar = GameObject.Instantiate(LevelEngine.instance.library.healthBarPrefab) as tk2dClippedSprite;
-        healthBar.clipBottomLeft = new Vector2(0f, 0f);
-        healthBar.clipTopRight = new Vector2(1f, 1f);
+        healthBar.clipBottomLeft = Vector2.zero;
+        healthBar.clipTopRight = Vector2.one;
         healthBar.transform.parent = gameObject.transform;
 
         healthBarOutline = tk2dSprite.AddComponent(new GameObject(), miscProps, miscProps.GetSpriteIdByName("HealthBarOutline"));
@@ -194,11 +194,11 @@ public class MEUnit
 
         if (faction == 0)
         {
-            healthBar.color = new Color(0f, 162f / 255f, 1f);
+            healthBar.color = LevelEngine.friendlyColor;
         }
         else
         {
-            healthBar.color = new Color(1f, 0f, 0f);
+            healthBar.color = Color.red;
         }
 
         UpdateHealthBar();
@@ -259,7 +259,7 @@ public class MEUnit
         if (unitSelectSprite == null)
         {
             unitSelectSprite = GameObject.Instantiate(LevelEngine.instance.library.unitSelectPrefab) as tk2dAnimatedSprite;
-            ((GameObject)unitSelectSprite.gameObject).AttachAndNormalize(gameObject.gameObject);
+            unitSelectSprite.gameObject.AttachAndNormalize(gameObject.gameObject);
             unitSelectSprite.gameObject.transform.Translate(new Vector3(0f, 0.1f, 1f));
             unitSelectSprite.gameObject.transform.localScale = new Vector3(0.8f, 0.8f, 1f);
         }
@@ -314,11 +314,11 @@ public class MEUnit
         float extraHPScaleY = 1f;
         if (stats.unitClass == MEUnitClass.Tower)
         {
-            extraHPScaleY = 1.5f;
+            extraHPScaleX = 1.5f;
         }
         if (faction == 0 && stats.unitClass == MEUnitClass.Hero)
         {
-            extraHPScaleX = 1.5f;
+            extraHPScaleY = 1.5f;
         }
         if (healthPct < 1 || stats.modelScale != healthBarBasedOnModelScale || objectiveScore != lastObjectiveScoreUpdate || lastHealthPct != healthPct)
         {
@@ -340,11 +340,10 @@ public class MEUnit
             }
             healthBarOutline.spriteId = miscProps.GetSpriteIdByName(spriteOutlineName);
 
-            float barScale = healthPct;
-            healthBar.transform.localScale = new Vector3((extraHPScaleY * 1f / 1.3f) / stats.modelScale, extraHPScaleX * (0.6f) / stats.modelScale, 1f);
+            healthBar.transform.localScale = new Vector3((extraHPScaleX * 1f / 1.3f) / stats.modelScale, extraHPScaleY * (0.6f) / stats.modelScale, 1f);
             healthBar.transform.localPosition = new Vector3(-0.8f / stats.modelScale, 2.3f + stats.healthBarOffset, -3f);
-            healthBar.clipTopRight = new Vector2(barScale, 1f);
-            healthBarOutline.transform.localScale = new Vector3((extraHPScaleY * 1f / 1.3f) / stats.modelScale, extraHPScaleX * (0.6f) / stats.modelScale, 1f);
+            healthBar.clipTopRight = new Vector2(healthPct, 1f);
+            healthBarOutline.transform.localScale = new Vector3((extraHPScaleX * 1f / 1.3f) / stats.modelScale, extraHPScaleY * (0.6f) / stats.modelScale, 1f);
             healthBarOutline.transform.localPosition = healthBar.transform.localPosition + new Vector3(0, 0, -0.01f);
 
             if (effectsBar != null)
@@ -375,7 +374,7 @@ public class MEUnit
 
     public void StopMove()
     {
-        preferredVelocity = actualVelocity = new Vector2(0f, 0f);
+        preferredVelocity = actualVelocity = Vector2.zero;
     }
 
     public virtual void SpecialUnitsUpdateLogic()
@@ -1176,16 +1175,14 @@ public class MEUnit
     {
         var res = unitManager.FindUnitsInAttackRange(this, false, true);
         var filteredRes = res.Where(a => a.IsValidTarget());
-        MEUnit closestUnit = filteredRes.MinBy(a => AttackDistance(a));
-        return closestUnit;
+        return filteredRes.MinBy(a => AttackDistance(a));
     }
 
     MEUnit FindBestHealTarget()
     {
         var res = unitManager.FindUnitsInAttackRange(this, true, false);
         var filteredRes = res.Where(a => a.IsValidTarget() && a.stats.sentient == true && a.GetHealthPct() < 1f);
-        MEUnit closestUnit = filteredRes.MinBy(a => a.GetHealthPct());
-        return closestUnit;
+        return filteredRes.MinBy(a => a.GetHealthPct());
     }    
     
     void UpdateFighting()
@@ -1592,8 +1589,7 @@ public class MEUnit
 
     public void PlayCrit()
     {
-        SoundPlayer sP = SoundPlayer.instance;
-        sP.PlaySound("Combat", "Crit", _unitCritVolume, true);
+        SoundPlayer.instance.PlaySound("Combat", "Crit", _unitCritVolume, true);
     }
 
     public void UpdateActiveStats()
@@ -1632,8 +1628,8 @@ public class MEUnit
         if (stats.movable == true)
         {
             force = MEVector.Truncate(force, _maxForce);
-            Vector2 accell = force / stats.inertia;
-            preferredVelocity = preferredVelocity + accell;
+            Vector2 accel = force / stats.inertia;
+            preferredVelocity = preferredVelocity + accel;
             preferredVelocity = MEVector.Truncate(preferredVelocity, stats.moveSpeed);
 
             bool includeEnemy = false;
@@ -1657,11 +1653,11 @@ public class MEUnit
             avoidDirection = 3 - avoidDirection;
         }
     
-        Vector2 v2 = preferredVelocity;
+        Vector2 correctedVelocity = preferredVelocity;
 
         while (true)
         {
-            minTimeUnit = FindMinCollisionUnitInVision(v2, out mintime, includeEnemy);
+            minTimeUnit = FindMinCollisionUnitInVision(correctedVelocity, out mintime, includeEnemy);
 
             if (minTimeUnit == null) //no units in our velocity are found
             {
@@ -1677,11 +1673,11 @@ public class MEUnit
                 break;
             }
 
-            Vector2 avoidVectorDir = v2.normalized;
+            Vector2 avoidVectorDir = correctedVelocity.normalized;
 
             Vector2 newDir;
-            Vector2 cwVector = (Vector2)(pos30 * avoidVectorDir); //60 degrees rotated vector
-            Vector2 ccwVector = (Vector2)(neg30 * avoidVectorDir); //60 degrees rotated the other way
+            Vector2 cwVector = (Vector2)(pos60 * avoidVectorDir); //60 degrees rotated vector
+            Vector2 ccwVector = (Vector2)(neg60 * avoidVectorDir); //60 degrees rotated the other way
 
             if (avoidDirection == 0)
             {
@@ -1703,9 +1699,9 @@ public class MEUnit
             {   //ccw
                 newDir = ccwVector;
             }
-            v2 = newDir * stats.moveSpeed;
+            correctedVelocity = newDir * stats.moveSpeed;
         }
-        return v2;
+        return correctedVelocity;
     }
 
     private float FutureIntersectUnitTime(Vector2 velocity, MEUnit target)
@@ -1718,7 +1714,7 @@ public class MEUnit
         float q = b * b - 4 * a * c;
         if (q >= 0)
         {
-            float sq = (float)Mathf.Sqrt(q);
+            float sq = Mathf.Sqrt(q);
             float d = 1 / (2 * a);
             r1 = (-b + sq) * d;
             r2 = (-b - sq) * d;
@@ -1780,19 +1776,17 @@ public class MEUnit
         float min = float.MaxValue;
         MEUnit minUnit = null;
 
-        IEnumerable<MEUnit> result = unitManager.GetUnitsInCutoffRadius(mapPosition, _avoidanceVisionRange);
-
-        foreach (MEUnit temp in result)
+        foreach (MEUnit other in unitManager.GetUnitsInCutoffRadius(mapPosition, _avoidanceVisionRange))
         {           
-            if (temp != this)
+            if (other != this)
             {
-                if (faction == temp.faction || includeEnemy) //else... some units are not foes cuz different teams, who would ignore eachother, but would get stucked at eachother
+                if (faction == other.faction || includeEnemy) //else... some units are not foes cuz different teams, who would ignore eachother, but would get stucked at eachother
                 {
-                    float f = FutureIntersectUnitTime(velocity, temp);
-                    if (f > 0 && f < min)
+                    float intersectTime = FutureIntersectUnitTime(velocity, other);
+                    if (intersectTime > 0 && intersectTime < min)
                     {                        
-                        min = f;
-                        minUnit = temp;
+                        min = intersectTime;
+                        minUnit = other;
                     }                    
                 }
             }
@@ -1813,8 +1807,7 @@ public class MEUnit
         {
             Vector2 myFuturePosition = mapPosition + (velocity * mintime);
             Vector2 otherFuturePosition = minTimeUnit.mapPosition + minTimeUnit.actualVelocity * mintime;
-            Vector2 avoidanceVale = myFuturePosition - otherFuturePosition;
-            return avoidanceVale;
+            return myFuturePosition - otherFuturePosition;
         }
         else
         {
@@ -1826,14 +1819,13 @@ public class MEUnit
     {        
         Vector2 force = Vector2.zero;
 
-        IEnumerable<MEUnit> result = unitManager.GetUnitsInCutoffRadius(mapPosition, 3f);
-        foreach (MEUnit temp in result)
+        foreach (MEUnit other in unitManager.GetUnitsInCutoffRadius(mapPosition, 3f))
         {
-            if (temp != this)
+            if (other != this)
             {
-                if (faction == temp.faction || includeEnemy) //else... some units are not foes cuz different teams, who would ignore eachother, but would get stucked at eachother
+                if (faction == other.faction || includeEnemy) //else... some units are not foes cuz different teams, who would ignore eachother, but would get stucked at eachother
                 {
-                    force += Steer_AntiStackingSingle(temp, radiusFactor);
+                    force += Steer_AntiStackingSingle(other, radiusFactor);
                 }
             }
         }        
@@ -1859,7 +1851,7 @@ public class MEUnit
 
     public Vector2 Steer_MapEdges()
     {
-        Vector2 v = new Vector2(0, 0);
+        Vector2 v = Vector2.zero;
         float xRaw = mapPosition.x;
         float yRaw = mapPosition.y;
         v += Steer_MapEdges(xRaw + 1f, yRaw);
@@ -1873,7 +1865,7 @@ public class MEUnit
     public Vector2 Steer_MapEdges(float x, float y)
     {        
         Vector2 sPos = new Vector2(Mathf.Round(x), Mathf.Round(y));
-        Vector2 steerVector = new Vector2(0, 0);
+        Vector2 steerVector = Vector2.zero;
         if (unitManager.map.IsAllowedAtPos(sPos) == false)
         {
             Vector2 tPos = new Vector2(Mathf.Round(mapPosition.x), Mathf.Round(mapPosition.y));

@@ -177,9 +177,7 @@ public class MEMapPath
 			return null;
 		}
 		
-		List<Vector2> pathList = Backtrack();
-		
-		return pathList;
+		return Backtrack();
 	}
 	
 	List<Vector2> Backtrack()
@@ -203,10 +201,10 @@ public class MEMapPath
 	{
 		for (int i=0; i<tiles[tileID].moveCount; i++)
 		{
-			int mid = tiles[tileID].moves[i];
-			if (tiles[mid].status != 2)
+			int neighbourID = tiles[tileID].moves[i];
+			if (tiles[neighbourID].status != 2)
 			{
-				TryAdd(ref tiles[tileID], ref tiles[mid], i, tileID, mid);
+				TryAdd(ref tiles[tileID], ref tiles[neighbourID], i, tileID, neighbourID);
 			}
 		}
 	}

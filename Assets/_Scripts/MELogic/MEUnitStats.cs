@@ -127,10 +127,10 @@ public class MEUnitStats
 
 	public float GetEffectiveDPS()
 	{
-		float num = this.GetBaseDPS();
-		num += this.attackDamage * this.burnChance;
-		num += num * this.critChance;
-		return num;
+		float dps = this.GetBaseDPS();
+		dps += this.attackDamage * this.burnChance;
+		dps += dps * this.critChance;
+		return dps;
 	}
 
 	public float GetBaseDPS()

@@ -40,18 +40,18 @@ public class PathMover
 
 	private void SetGoalOnCurrentPathPosition()
 	{
-		float num = 2f;
+		float radius = 2f;
 		if (this.currentPathPosition >= this.path.Count - 1)
 		{
-			num = 1f;
+			radius = 1f;
 		}
 		this.currentGoal = this.path[this.currentPathPosition];
-		this.goalRadius = num;
+		this.goalRadius = radius;
 	}
 
 	public Vector2 GetPathForce()
 	{
-		Vector2 vector = new Vector2(0f, 0f);
+		Vector2 force = new Vector2(0f, 0f);
 		if (this.currentPathPosition == -1)
 		{
 			this.FindCurrentPathPosition();
@@ -62,24 +62,23 @@ public class PathMover
 		{
 			isMoving = true;
 		}
-		Vector2 to = this.currentGoal;
-		vector = (to - this.unit.mapPosition).normalized * PathMover._pathForceWeight;
-		vector += this.unit.Steer_UnitAvoidance(this.unit.preferredVelocity, isMoving) * PathMover._obstacleAvoidanceForceWeight;
-		vector += this.unit.Steer_MapEdges() * PathMover._mapObstacleForceWeight;
-		vector += this.unit.Steer_AntiStacking(1.6f, false) * PathMover._antiStackingForceWeight;
+		force = (this.currentGoal - this.unit.mapPosition).normalized * PathMover._pathForceWeight;
+		force += this.unit.Steer_UnitAvoidance(this.unit.preferredVelocity, isMoving) * PathMover._obstacleAvoidanceForceWeight;
+		force += this.unit.Steer_MapEdges() * PathMover._mapObstacleForceWeight;
+		force += this.unit.Steer_AntiStacking(1.6f, false) * PathMover._antiStackingForceWeight;
 		this.CheckPathAdvance();
-		return vector;
+		return force;
 	}
 
 	private void FindCurrentPathPosition()
 	{
-		float num = 3.4028235E+38f;
+		float closestDistance = float.MaxValue;
 		for (int i = 0; i < this.path.Count; i++)
 		{
 			Vector3 from = this.unit.mapPosition;
-			if ((from - (Vector3)this.path[i]).magnitude < num)
+			if ((from - (Vector3)this.path[i]).magnitude < closestDistance)
 			{
-				num = (from - (Vector3)this.path[i]).magnitude;
+				closestDistance = (from - (Vector3)this.path[i]).magnitude;
 				this.currentPathPosition = i;
 			}
 		}

@@ -24,8 +24,8 @@ public class RangeIndicator : MonoBehaviour
 		
 		for(float f = 0.0f; f<360.0f; f+=(360.0f/particleCount))
 		{
-			Vector3 vel = new Vector3(range * Mathf.Cos(Mathf.Deg2Rad * f), 0.5f + range * Mathf.Sin(Mathf.Deg2Rad * f), -100.0f);
-			particleSystem.Emit(vel, Vector3.zero, 0.3f, 30.0f, Color.yellow);
+			Vector3 position = new Vector3(range * Mathf.Cos(Mathf.Deg2Rad * f), 0.5f + range * Mathf.Sin(Mathf.Deg2Rad * f), -100.0f);
+			particleSystem.Emit(position, Vector3.zero, 0.3f, 30.0f, Color.yellow);
 		}
 	}
 

@@ -338,8 +338,8 @@ public class UnitManager
                 
                 if(wpDir.ContainsKey(wpIndex))
                 {
-                    int path = factions[unit.faction].wayPointDirections[wpIndex];
-                    unit.SetPath(map.mapPaths[path]);
+                    int pathIndex = factions[unit.faction].wayPointDirections[wpIndex];
+                    unit.SetPath(map.mapPaths[pathIndex]);
                     unit.mode = MEUnit.Mode.Path;
                 }
                 else
@@ -396,11 +396,11 @@ public class UnitManager
 
     private float DistanceFromClosestPathForWayPoint(MEUnit unit, int wpIndex)
     {
-        int ind;
+        int pathIndex;
 
         if(factions[unit.faction].wayPointDirections.ContainsKey(wpIndex))
         {
-            ind = factions[unit.faction].wayPointDirections[wpIndex];
+            pathIndex = factions[unit.faction].wayPointDirections[wpIndex];
             
         }
         else
@@ -408,7 +408,7 @@ public class UnitManager
             return Single.MaxValue;
         }
 
-        List<Vector2> path = map.mapPaths[ind];
+        List<Vector2> path = map.mapPaths[pathIndex];
 
         return path.Min((a) => (unit.mapPosition - a).magnitude);
     }
@@ -778,7 +778,7 @@ public class UnitManager
 
     public List<MEUnit> SmartSelectUnitGroup(Vector2 mapPos, int faction, float radius)
     {
-        Queue<MEUnit> checkStack = new Queue<MEUnit>();
+        Queue<MEUnit> checkQueue = new Queue<MEUnit>();
         HashSet<MEUnit> found = new HashSet<MEUnit>();
 
         // find direct radius near units
@@ -788,14 +788,14 @@ public class UnitManager
             if(u.stats.unitClass != MEUnitClass.Tower)
             {
                 found.Add(u);
-                checkStack.Enqueue(u);
+                checkQueue.Enqueue(u);
             }
         }
 
         // find units near
-        while(checkStack.Count > 0)
+        while(checkQueue.Count > 0)
         {
-            MEUnit check = checkStack.Dequeue();
+            MEUnit check = checkQueue.Dequeue();
             List<MEUnit> foundFromCheck = FindFactionUnitsInRadius(check.mapPosition, faction, radius);
             
             foreach(MEUnit u in foundFromCheck)
@@ -803,7 +803,7 @@ public class UnitManager
                 if(!found.Contains(u) && u.stats.unitClass != MEUnitClass.Tower)
                 {
                     found.Add(u);
-                    checkStack.Enqueue(u);
+                    checkQueue.Enqueue(u);
                 }
             }
         }

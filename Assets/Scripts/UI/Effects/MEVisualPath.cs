@@ -35,22 +35,22 @@ public class MEVisualPath
     private static void FillPoints(LineRenderer lr, List<Vector2> points, float z)
     {
         lr.SetVertexCount(points.Count);
-        for (int z0 = 0; z0 < points.Count; z0++)
+        for (int i = 0; i < points.Count; i++)
         {
-            var worldP = LevelEngine.instance.map.MapToReal(points[z0], z);
-            lr.SetPosition(z0, worldP);
+            var worldP = LevelEngine.instance.map.MapToReal(points[i], z);
+            lr.SetPosition(i, worldP);
         }
     }
     private static List<Vector2> MakeSmoothPath(List<Vector2> path)
     {
         var result = new List<Vector2>();
-        for (int z = 0; z < path.Count; z++)
+        for (int i = 0; i < path.Count; i++)
         {
-            if (z == 0 || z == path.Count - 1) result.Add(path[z]);
+            if (i == 0 || i == path.Count - 1) result.Add(path[i]);
             else
             {
-                Vector2 way = (path[z-1] + path[z+1]) / 2f;
-                result.Add((way + path[z]) / 2f);
+                Vector2 way = (path[i-1] + path[i+1]) / 2f;
+                result.Add((way + path[i]) / 2f);
             }
         }
         return result;

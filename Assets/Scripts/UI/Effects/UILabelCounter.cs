@@ -29,8 +29,7 @@ public class UILabelCounter : MonoBehaviour
     void OnValidate()
     {
         // ABSOLUTE ERROR
-        UILabel myLabel = this.gameObject.GetComponent<UILabel>();
-        if (myLabel == null)
+        if (this.gameObject.GetComponent<UILabel>() == null)
         {
             throw new Exception("Must be attached to Game Object with UILabel on it!");
         }

@@ -11,8 +11,7 @@ public class VisualFXPS : MEVisualFX {
         this.yOffset = yOffset;
         this.zOffset = zOffset;
 
-        var ps = LevelEngine.GetNextPS(prefab);
-        myParticleSystem = ps;
+        myParticleSystem = LevelEngine.GetNextPS(prefab);
 
         if (myParticleSystem != null)
         {

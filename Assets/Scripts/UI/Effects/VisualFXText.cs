@@ -15,13 +15,13 @@ public class VisualFXText : MEVisualFX {
     }
     public void SetText(string text, Color color, Vector2 scale)
     {
-        tk2dTextMesh tex = gameObject.AddComponent<tk2dTextMesh>();
-        tex.font = levelEngine.library.font.data;
-        tex.text = text;
-        tex.color = color;
-        tex.maxChars = text.Length;
-        tex.scale = scale;
-        tex.anchor = TextAnchor.LowerCenter;
-        tex.Commit();
+        tk2dTextMesh textMesh = gameObject.AddComponent<tk2dTextMesh>();
+        textMesh.font = levelEngine.library.font.data;
+        textMesh.text = text;
+        textMesh.color = color;
+        textMesh.maxChars = text.Length;
+        textMesh.scale = scale;
+        textMesh.anchor = TextAnchor.LowerCenter;
+        textMesh.Commit();
     }
 }
