@@ -88,12 +88,11 @@ public class MELibrary : MonoBehaviour
 
     public MELevelData GetLevelData(string mapName)
     {
-        string levelName = mapName;
         return new MELevelData()
         {
-            mapData = Resources.Load("Levels/" + levelName + "_Map", typeof(TextAsset)) as TextAsset,
-            unitDefinition = Resources.Load("Levels/" + levelName + "_Units", typeof(TextAsset)) as TextAsset,
-            levelDefinition = Resources.Load("Levels/" + levelName + "_Definition", typeof(TextAsset)) as TextAsset
+            mapData = Resources.Load("Levels/" + mapName + "_Map", typeof(TextAsset)) as TextAsset,
+            unitDefinition = Resources.Load("Levels/" + mapName + "_Units", typeof(TextAsset)) as TextAsset,
+            levelDefinition = Resources.Load("Levels/" + mapName + "_Definition", typeof(TextAsset)) as TextAsset
         };
     }
 }

@@ -54,24 +54,24 @@ public class PathTraces
 
     private void Arrow_AddTweenAlpha(GameObject go)
     {
-        TweenSpriteColor tru = go.GetComponent<TweenSpriteColor>();
-        if (tru == null)
+        TweenSpriteColor tsc = go.GetComponent<TweenSpriteColor>();
+        if (tsc == null)
         {
-            tru = go.AddComponent<TweenSpriteColor>();
+            tsc = go.AddComponent<TweenSpriteColor>();
         }
         else
         {
-            tru.Sample(1f, true);
+            tsc.Sample(1f, true);
         }
 
-        tru.duration = 0.5f;
-        tru.method = UITweener.Method.EaseInOut;
-        tru.style = UITweener.Style.PingPong;
-        tru.from = new Color(1f, 1f, 0.5f, 0.2f);
-        tru.to = new Color(1f, 1f, 0.5f, 0.6f);
+        tsc.duration = 0.5f;
+        tsc.method = UITweener.Method.EaseInOut;
+        tsc.style = UITweener.Style.PingPong;
+        tsc.from = new Color(1f, 1f, 0.5f, 0.2f);
+        tsc.to = new Color(1f, 1f, 0.5f, 0.6f);
 
-        tru.Reset();
-        tru.Play(true);
+        tsc.Reset();
+        tsc.Play(true);
 
     }
 

@@ -32,11 +32,7 @@ public class SoundPlayer : MonoBehaviour
 
     Dictionary<string, List<AudioClip>> LoadSoundsFromFolder(string folder)
     {
-        UnityEngine.Object[] loaded = null;
-        if (loaded == null)
-        {
-            loaded = Resources.LoadAll("Sound/" + folder);
-        }
+        UnityEngine.Object[] loaded = Resources.LoadAll("Sound/" + folder);
 
         Dictionary<string, List<AudioClip>> newDictionary = new Dictionary<string, List<AudioClip>>();
         char[] splitChars = { '_' };
@@ -81,14 +77,14 @@ public class SoundPlayer : MonoBehaviour
     {
         List<AudioClip> audioClipsFound = null;
 
-        string key2 = category + "_" + sound;
+        string key = category + "_" + sound;
         if (!allSounds.ContainsKey(category))
         {
             this.PreloadSounds(category);
         }
-        if (allSounds[category].ContainsKey(key2))
+        if (allSounds[category].ContainsKey(key))
         {
-            audioClipsFound = allSounds[category][key2];
+            audioClipsFound = allSounds[category][key];
         }
 
         return audioClipsFound;
@@ -106,8 +102,8 @@ public class SoundPlayer : MonoBehaviour
     void Awake()
     {
         instance = this;
-        GameObject UICamera = GameObject.FindGameObjectsWithTag("MainCamera").Where(a => a.name == "UICamera").First();
-        Transform parent = UICamera.transform;
+        GameObject uiCamera = GameObject.FindGameObjectsWithTag("MainCamera").Where(a => a.name == "UICamera").First();
+        Transform parent = uiCamera.transform;
 
         audioLow = parent.gameObject.AddComponent<AudioSource>();
         audioLow.rolloffMode = AudioRolloffMode.Linear;
@@ -267,14 +263,14 @@ public class SoundPlayer : MonoBehaviour
     List<AudioClip> GetModelSound(string model, string sound)
     {
         List<AudioClip> audioClipsFound = null;
-        string key2 = model + "_" + sound;
+        string key = model + "_" + sound;
         if (!this.modelSounds.ContainsKey(model))
         {
             this.PreloadModelSounds(model);
         }
-        if (this.modelSounds[model].ContainsKey(key2))
+        if (this.modelSounds[model].ContainsKey(key))
         {
-            audioClipsFound = this.modelSounds[model][key2];
+            audioClipsFound = this.modelSounds[model][key];
         }
 
         return audioClipsFound;

@@ -18,7 +18,7 @@ public class CallAlly : MonoBehaviour {
     }
 
     void OnEnable() {
-        EasyTouch.On_SimpleTap += OnDoubleTap;
+        EasyTouch.On_SimpleTap += OnSimpleTap;
     }
 	 
 	void Update() {
@@ -40,7 +40,7 @@ public class CallAlly : MonoBehaviour {
     }
 
     void OnDisable() {
-        EasyTouch.On_SimpleTap -= OnDoubleTap;
+        EasyTouch.On_SimpleTap -= OnSimpleTap;
     }
 
     void ShowUnitChoose() {
@@ -61,7 +61,7 @@ public class CallAlly : MonoBehaviour {
         return chooseList;
     }
 
-    void OnDoubleTap(Gesture gest) {
+    void OnSimpleTap(Gesture gest) {
 
         if (gest.pickObject == gameObject) {
 

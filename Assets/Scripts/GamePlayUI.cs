@@ -101,8 +101,8 @@ public class GamePlayUI : MonoBehaviour {
 	
 	private void SetRallyAtGesturePosition(Vector2 pos)
 	{
-		Vector2 gestPlayerPos = gameCamera.camera.ScreenToWorldPoint(pos);
-		Vector2 gestMapPos = LevelEngine.instance.map.RealToMap(gestPlayerPos);
+		Vector2 gestWorldPos = gameCamera.camera.ScreenToWorldPoint(pos);
+		Vector2 gestMapPos = LevelEngine.instance.map.RealToMap(gestWorldPos);
 		if(unitManager.SetPlayerRallyPath(gestMapPos)) {
 			unitManager.UpdateRallyFlag();
 			SoundPlayer.instance.PlaySound("Battle", "SetRally");
@@ -305,8 +305,7 @@ public class GamePlayUI : MonoBehaviour {
 		RaycastHit hit;
 		Physics.Raycast(ray.origin, ray.direction*100, out hit);
 		if(hit.transform != null) {
-			MEPOI poi = poiManager.FindPOIBySpriteObject(hit.transform.gameObject);
-			return poi;
+			return poiManager.FindPOIBySpriteObject(hit.transform.gameObject);
 		}
 		return null;
 	}
@@ -324,8 +323,8 @@ public class GamePlayUI : MonoBehaviour {
 	
 	private void UpdateInfoPane()
 	{
-		int number = unitManager.GetSelectedUnits().Count;
-		if(number == 0) {
+		int selectedCount = unitManager.GetSelectedUnits().Count;
+		if(selectedCount == 0) {
 			LevelEngine.instance.infoPane.HidePane();
 		} else {
 			MEUnit unit = unitManager.GetSelectedUnits().First();
@@ -378,8 +377,7 @@ public class GamePlayUI : MonoBehaviour {
 		RaycastHit hit = new RaycastHit();
 		Physics.Raycast(ray.origin, ray.direction*100, out hit);
 		if(hit.transform != null) {
-			MEUnit unit = unitManager.FindUnitBySpriteObject(hit.transform.gameObject);
-			return unit;
+			return unitManager.FindUnitBySpriteObject(hit.transform.gameObject);
 		}
 		return null;
 	}

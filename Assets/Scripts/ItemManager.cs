@@ -112,7 +112,7 @@ public class ItemManager {
 
   public Item GenerateItemStats(Item item, float minAffixRoll) {
     // Affix bonus level
-    float afixBonusLevel = item.level + GetAffixBonusLevel(item.rarity);
+    float affixLevel = item.level + GetAffixBonusLevel(item.rarity);
 
     // Choose item type
     IEnumerable<ItemType> availableTypes = itemTypes.Values.Where(a => (item.level >= a.minLevel) && (item.level <= a.maxLevel));
@@ -120,8 +120,7 @@ public class ItemManager {
     List<float> itemTypeFreqs = availableTypes.Select(a => a.dropFrequencyFactor).ToList();
 
     // select type according to frequency factors
-    string typeStr = itemTypeNames.RandomChoice(itemTypeFreqs);
-    item.type = typeStr;
+    item.type = itemTypeNames.RandomChoice(itemTypeFreqs);
 
     // Number of affix slots
     float availableSlots = _initialSlots + GetAffixSlotsBonus(item.rarity);
@@ -133,7 +132,7 @@ public class ItemManager {
     float totalAffixRollMod = 0;
     int numAffixes = 0;
     while(true) {
-      string chosenAffix = ChooseAffix(item.rarity, instance.itemTypes[item.type], afixBonusLevel, availableSlots);
+      string chosenAffix = ChooseAffix(item.rarity, instance.itemTypes[item.type], affixLevel, availableSlots);
       if(chosenAffix == null) {
         // No more affix left to choose
         break;
@@ -148,7 +147,7 @@ public class ItemManager {
 
       // Create affix application
       AffixApp affixApp = AffixDef.AffixApp(chosenAffix);
-      affixApp.InitBonusValue(afixBonusLevel, itemAffixRollMod);
+      affixApp.InitBonusValue(affixLevel, itemAffixRollMod);
       if(item.affixes.ContainsKey(chosenAffix)) {// if the affix was already selected, add values
         item.affixes[chosenAffix] += affixApp.bonusValue;
       } else { // otherwise create it
@@ -222,8 +221,7 @@ public class ItemManager {
     // Get corresponding frequency factor for available affixes
     List<float> availableAffixFrequency = availableAffixes.Select(a => type.affixChanceFactors.ContainsKey(a.name) ? type.affixChanceFactors[a.name] : 1.0f).ToList();
     
-    string chosenAffix = availableAffixNames.RandomChoice(availableAffixFrequency);
-    return chosenAffix;
+    return availableAffixNames.RandomChoice(availableAffixFrequency);
   }
   
   private void LoadDefinitions() {

@@ -63,11 +63,11 @@ public class POIUpgradeHandler : MonoBehaviour {
     }
 
     void SetLabels() {   
-        UILabel label1 = btn1.transform.FindChild("SupplyLabel").GetComponent<UILabel>();
-        UILabel label2 = btn1.transform.FindChild("RegenLabel").GetComponent<UILabel>();
-        UILabel label3 = btn2.transform.FindChild("SupplyLabel").GetComponent<UILabel>();
-        label2.text = "\u008D";
-        label1.text = "\u0087" + 1;
-        label3.text = "\u0087" + 4;
+        UILabel supplyLabel1 = btn1.transform.FindChild("SupplyLabel").GetComponent<UILabel>();
+        UILabel regenLabel1 = btn1.transform.FindChild("RegenLabel").GetComponent<UILabel>();
+        UILabel supplyLabel2 = btn2.transform.FindChild("SupplyLabel").GetComponent<UILabel>();
+        regenLabel1.text = "\u008D";
+        supplyLabel1.text = "\u0087" + 1;
+        supplyLabel2.text = "\u0087" + 4;
     }
 }

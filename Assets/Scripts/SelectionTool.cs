@@ -44,8 +44,8 @@ public class SelectionTool : MonoBehaviour {
 
         // Just deal with position
 
-        GameObject unitsBars = GameObject.Find("UnitsBar");
-        UnitsBar bar = unitsBars.GetComponent<UnitsBar>();
+        GameObject unitsBar = GameObject.Find("UnitsBar");
+        UnitsBar bar = unitsBar.GetComponent<UnitsBar>();
         List<UnitIcon> icons = bar.GetUnitIconList();
 
         Vector3 position;

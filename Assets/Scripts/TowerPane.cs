@@ -50,12 +50,12 @@ public class TowerPane : MonoBehaviour {
 		string unitType = PlayerState.instance.GetHomeTowerUnit(towerLevel + 1);
 		string productID = PlayerState.instance.GetHomeTowerProduct(towerLevel + 1);
 		tuwObj.GetComponent<TowerUpgradeWindow>().SetUnit(unitType, productID);
-		GameObject maincamera = GameObject.FindGameObjectsWithTag("MainCamera").Where(a => a.name == "UICamera").First();
-        if(tuwObj == null || maincamera == null) {
+		GameObject uiCamera = GameObject.FindGameObjectsWithTag("MainCamera").Where(a => a.name == "UICamera").First();
+        if(tuwObj == null || uiCamera == null) {
 			Debug.Log("Critical ERROR showing TowerUpgradeWindow!");
             return;
         }
-		tuwObj.AttachAndNormalize(maincamera);
+		tuwObj.AttachAndNormalize(uiCamera);
 		tuwObj.transform.localPosition = new Vector3(0, 0, -500);
     }
 

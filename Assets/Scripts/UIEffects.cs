@@ -3,12 +3,12 @@ using UnityEngine;
 public class UIEffects {
 
     public static void LabelColorEffect(string name, Color initial, Color target) {
-        GameObject shakeObject = GameObject.Find(name);
-        if (shakeObject != null) {
+        GameObject labelObject = GameObject.Find(name);
+        if (labelObject != null) {
 
-            TweenColor tween = shakeObject.GetComponent<TweenColor>();
+            TweenColor tween = labelObject.GetComponent<TweenColor>();
             if (tween == null)
-                tween = shakeObject.AddComponent<TweenColor>();
+                tween = labelObject.AddComponent<TweenColor>();
 
             tween.from = target;
             tween.to = initial;

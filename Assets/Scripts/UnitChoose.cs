@@ -9,8 +9,7 @@ public class UnitChoose : MonoBehaviour {
 
     void Start() {
         UILabel info = GetComponentsInChildren<UILabel>().Where(a => a.name == "Info").FirstOrDefault();
-        string text = "Choose a unit! Cost: ";
-        info.text = text + LevelEngine.instance.GetCallAllyCost().ToString() + "[ffffff] \u008E[-]";
+        info.text = "Choose a unit! Cost: " + LevelEngine.instance.GetCallAllyCost().ToString() + "[ffffff] \u008E[-]";
     }
 
     public void FillUnits(List<string> units) {

@@ -51,10 +51,10 @@ public class UnitPanelManager : MonoBehaviour {
 		}
 	}
 	
-	void RefreshUnitStats(GameObject gameObject) {
-		UnitPaneData data = gameObject.GetComponent<UnitPaneData>();
+	void RefreshUnitStats(GameObject pane) {
+		UnitPaneData data = pane.GetComponent<UnitPaneData>();
 		if(data == null) {
-            TowerPane tp = gameObject.GetComponent<TowerPane>();
+            TowerPane tp = pane.GetComponent<TowerPane>();
             if(null != tp) {
                 tp.UpdateStats();
             }
@@ -70,8 +70,8 @@ public class UnitPanelManager : MonoBehaviour {
 		
 		// level label
 		string levelString;
-		var lockGameObject = gameObject.transform.FindChild("LockSprite").gameObject;
-		var buttonGameObject = gameObject.transform.FindChild("IconButton").gameObject;
+		var lockGameObject = pane.transform.FindChild("LockSprite").gameObject;
+		var buttonGameObject = pane.transform.FindChild("IconButton").gameObject;
 		
 		if(upgradeLevel > 0) {
 			levelString = "Lvl: [ffffff]" + upgradeLevel;
@@ -92,9 +92,9 @@ public class UnitPanelManager : MonoBehaviour {
 			buttonGameObject.SetActive(false);
 		}
 		
-		SetLabelValue(gameObject, "LevelLabel", levelString);
+		SetLabelValue(pane, "LevelLabel", levelString);
 		
-		FillStats(gameObject, stats);
+		FillStats(pane, stats);
 	}
 	
 	void SetLabelValue(GameObject parent, string name, string value) {
@@ -124,10 +124,10 @@ public class UnitPanelManager : MonoBehaviour {
 	void AttachIcon(GameObject pane, string unitType) {
         var iconPanel = pane.transform.FindChild("Icon").gameObject;
         string prefabName = unitType + "Icon";
-        var iconPrefab = Instantiate(Resources.Load(prefabName)) as GameObject;
-        iconPrefab.transform.parent = iconPanel.transform;
-        iconPrefab.transform.localScale = new Vector3(1, 1, 1);
-        iconPrefab.transform.localPosition = new Vector3(0, 0, -1);
+        var icon = Instantiate(Resources.Load(prefabName)) as GameObject;
+        icon.transform.parent = iconPanel.transform;
+        icon.transform.localScale = new Vector3(1, 1, 1);
+        icon.transform.localPosition = new Vector3(0, 0, -1);
 	}
 
 	void OnEnable() {

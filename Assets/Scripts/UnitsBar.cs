@@ -32,9 +32,9 @@ public class UnitsBar : MonoBehaviour {
         CheckCallAllyHide();
 
         // While we're here, we preload that model's sounds
-        string animation = LevelEngine.instance.unitDefinition.GetStatsAtLevel(unitName, 1).modelName;
-        LevelEngine.instance.soundPlayer.PreloadModelSounds(animation);
-        LevelEngine.instance.library.GetUnitAnimation(animation);
+        string modelName = LevelEngine.instance.unitDefinition.GetStatsAtLevel(unitName, 1).modelName;
+        LevelEngine.instance.soundPlayer.PreloadModelSounds(modelName);
+        LevelEngine.instance.library.GetUnitAnimation(modelName);
     }
 
     private void RepositionAll() {

@@ -20,8 +20,8 @@ public class WarlordChoice : MonoBehaviour {
 	}
 
 	void Update() {
-		var activeWarlord = PlayerState.instance.GetActiveWarlord().id;
-		if(activeWarlord == warlordID) {
+		var activeWarlordID = PlayerState.instance.GetActiveWarlord().id;
+		if(activeWarlordID == warlordID) {
 			SetChosen(true);
 		} else {
 			SetChosen(false);

@@ -48,11 +48,11 @@ public class MarketPanel : MonoBehaviour
 	
 	void AddToGrid(Item item){
 		
-		MarketItem newObj = Instantiate(marketItemPrefab) as MarketItem;
+		MarketItem marketItem = Instantiate(marketItemPrefab) as MarketItem;
 		
-		newObj.gameObject.AttachAndNormalize(myItemGrid.gameObject);
+		marketItem.gameObject.AttachAndNormalize(myItemGrid.gameObject);
 		
-		newObj.SetItem(item);
+		marketItem.SetItem(item);
 		
 		string rarityPrefix = string.Empty;
 		
@@ -68,7 +68,7 @@ public class MarketPanel : MonoBehaviour
 
 		rarityPrefix = rarityPrefix+"-"+((100f-item.level).ToString("00"));
 		
-		newObj.gameObject.name = rarityPrefix;
+		marketItem.gameObject.name = rarityPrefix;
 	}
 	
 	void Update () {
@@ -102,13 +102,13 @@ public class MarketPanel : MonoBehaviour
 	}
 	
 	void BuyButtonClicked(Item item){
-		ItemInfo newObj = Instantiate(itemInfoPrefab) as ItemInfo;
+		ItemInfo itemInfo = Instantiate(itemInfoPrefab) as ItemInfo;
 
 		String productID = StoreManager.GetItemProductID(item);
 		
 		string priceStr = item.GetBuyValue().ToString() + "[ffffff]\u0084[-]";
 		
-		newObj.ShowItem(item, BuyItemCallbackCrystals, ItemInfo.Options.BuyBack, priceStr);
+		itemInfo.ShowItem(item, BuyItemCallbackCrystals, ItemInfo.Options.BuyBack, priceStr);
 	}
 
     void BuyItemCallback(Item item){

@@ -39,8 +39,8 @@ public class StoreButtons : MonoBehaviour {
 			return;
 		}
 		
-		string javaSctipt = "window.open('"+url+"','_blank')";
-		Application.ExternalEval(javaSctipt);
+		string javaScript = "window.open('"+url+"','_blank')";
+		Application.ExternalEval(javaScript);
 	}
 	
 	void Start () {

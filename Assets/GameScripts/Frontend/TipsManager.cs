@@ -16,12 +16,9 @@ public class TipsManager : MonoBehaviour {
 	static string _tipDefsFileName = "Campaign/Warlords_Tips";
 	
 	void InitTips(){
-		string fileText = string.Empty;
 		TextAsset xmlData = Resources.Load(_tipDefsFileName, typeof(TextAsset)) as TextAsset;
 		
-		fileText = xmlData.text;
-		
-		LoadTips(fileText);
+		LoadTips(xmlData.text);
 	}
 	
 	void LoadTips(string text){
@@ -58,9 +55,9 @@ public class TipsManager : MonoBehaviour {
 			return null;
 		}
 		
-		int random = Random.Range(0, validTips.Count);
+		int index = Random.Range(0, validTips.Count);
 
-		return validTips[random];
+		return validTips[index];
 	}
 	
 	public class Tip{

@@ -1,10 +1,10 @@
 using UnityEngine;
 
 public class FBShareLabelHandler : MonoBehaviour {
-	float _enabled = float.MinValue;
+	float _enabledTime = float.MinValue;
 
 	void OnEnable() {
-		_enabled = Time.realtimeSinceStartup;
+		_enabledTime = Time.realtimeSinceStartup;
 
 		var tw = gameObject.GetComponent<UITweener>();
 		tw.Reset();
@@ -13,7 +13,7 @@ public class FBShareLabelHandler : MonoBehaviour {
 
 	void Update() {
 		// Disable after 3 seconds
-		if (Time.realtimeSinceStartup - _enabled > 3.0f) {
+		if (Time.realtimeSinceStartup - _enabledTime > 3.0f) {
 			gameObject.SetActive(false);
 		}
 	}

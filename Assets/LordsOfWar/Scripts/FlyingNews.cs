@@ -9,8 +9,7 @@ public class FlyingNews : MonoBehaviour {
 	}
 
 	public void ShowNews(string news) {
-		var ui = UIRoot.list[0].GetComponentInChildren<Camera>().transform;
-		transform.parent = ui;
+		transform.parent = UIRoot.list[0].GetComponentInChildren<Camera>().transform;
 		transform.localScale = new Vector3(1, 1, 1);
 		transform.localPosition = new Vector3(0, 0, -200);
 

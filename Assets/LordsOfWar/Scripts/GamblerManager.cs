@@ -23,9 +23,9 @@ public class GamblerManager : MonoBehaviour {
 	}
 
 	void Update() {
-		var heroCount = gamblerChestGrid.transform.childCount; 
+		var chestCount = gamblerChestGrid.transform.childCount; 
 		
-		if (heroCount == 0) {
+		if (chestCount == 0) {
 			infoTextChests.gameObject.SetActive(false);
 			infoTextNoChests.gameObject.SetActive(true);
 		}
@@ -50,7 +50,7 @@ public class GamblerManager : MonoBehaviour {
 	void ClearGrid() {
 		var children = new List<Transform>();
 		foreach (Transform child in gamblerChestGrid.gameObject.transform) {
-			children.Add( child as Transform );
+			children.Add( child );
 		}
 		
 		foreach (var child in children) {
@@ -60,16 +60,16 @@ public class GamblerManager : MonoBehaviour {
 	}
 	
 	void RefreshGrid() {
-		int newHeroCount = GetGamblerChests() - gamblerChestGrid.gameObject.transform.childCount;
+		int newChestCount = GetGamblerChests() - gamblerChestGrid.gameObject.transform.childCount;
 		
-		for (int i = 0; i < newHeroCount; i++) {
-			var hero = Instantiate(gamblerChestPrefab) as GamblerChest;
-			hero.gameObject.AttachAndNormalize(gamblerChestGrid.gameObject);
+		for (int i = 0; i < newChestCount; i++) {
+			var chest = Instantiate(gamblerChestPrefab) as GamblerChest;
+			chest.gameObject.AttachAndNormalize(gamblerChestGrid.gameObject);
 		}
 		
-		var pos = gamblerChestGrid.transform;
+		var gridTransform = gamblerChestGrid.transform;
 		gamblerChestGrid.repositionNow = true;
-		pos.localPosition = new Vector3(150 - 75 * GetGamblerChests(), pos.localPosition.y, pos.localPosition.z); // center the frame
+		gridTransform.localPosition = new Vector3(150 - 75 * GetGamblerChests(), gridTransform.localPosition.y, gridTransform.localPosition.z); // center the frame
 	}
 
 	void InitGamblerChestsPlayerState() {
@@ -122,11 +122,11 @@ public class GamblerManager : MonoBehaviour {
 		
 		PlayerState state = PlayerState.instance;
 		
-		var index = state.HighestDifficultyCompleted();
-		index += UnityEngine.Random.Range(-1,2);
+		var level = state.HighestDifficultyCompleted();
+		level += UnityEngine.Random.Range(-1,2);
 		
 		ItemManager.Init();
-		var itm = ItemManager.instance.GenerateItemMinRarity(index, rarity);
+		var itm = ItemManager.instance.GenerateItemMinRarity(level, rarity);
 		state.AddToStash(itm);
 		SoundPlayer.instance.PlaySound("Battle", "Chest"+itm.rarity+"Drop");
 		

@@ -11,7 +11,6 @@ public class GetCrystalsButton : MonoBehaviour
 	}
 	
 	void OnIconButtonClicked(IconButton btn) {
-		var go = MEOutOfGame.instance;
-		go.ShowCrystalShop();
+		MEOutOfGame.instance.ShowCrystalShop();
 	}
 }

@@ -3,8 +3,8 @@ using UnityEngine;
 public class HeroPortrait : MonoBehaviour {
 	
 	void OnEnable() {
-		var label = gameObject.GetComponent<UISprite>();
-		label.spriteName = PlayerState.instance.GetActiveWarlord().id+"Head";
+		var sprite = gameObject.GetComponent<UISprite>();
+		sprite.spriteName = PlayerState.instance.GetActiveWarlord().id+"Head";
 	}
 	
 	void OnDisable() {

@@ -10,8 +10,7 @@ public class HighlightManager {
 			LoadPrefab();
 		}
 		
-		var pointer = Object.Instantiate(highlightPrefab) as GameObject;
-		return pointer;
+		return Object.Instantiate(highlightPrefab) as GameObject;
 	}
 
 	static void LoadPrefab() {

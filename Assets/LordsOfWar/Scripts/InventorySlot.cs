@@ -66,10 +66,10 @@ public class InventorySlot : MonoBehaviour {
 	private void CreateIcon(Item item) {
 		var icon = Instantiate(itemIconPrefab) as GameObject;
 		
-		var transform = icon.transform;
-		transform.parent = gameObject.transform;
-		transform.localScale = new Vector3(64,64,1);
-		transform.localPosition = new Vector3(0, 0, -50);
+		var iconTransform = icon.transform;
+		iconTransform.parent = gameObject.transform;
+		iconTransform.localScale = new Vector3(64,64,1);
+		iconTransform.localPosition = new Vector3(0, 0, -50);
 
 		myIcon = icon.GetComponent<UIItemIcon>();
 		myIcon.SetItem(item);

@@ -98,8 +98,8 @@ public class MEOutOfGame : MonoBehaviour {
 			yield return null;
 		}
 		AudioClip lclip = clip.audioClip;
-		AudioSource aClip = gameObject.AddComponent<AudioSource>();
-		aClip.audio.clip = lclip;
+		AudioSource audioSource = gameObject.AddComponent<AudioSource>();
+		audioSource.audio.clip = lclip;
 		audio.Play();
 	}
 
@@ -188,7 +188,7 @@ public class MEOutOfGame : MonoBehaviour {
 		}
 
 		if(availableWarlords.Count > 0) {
-			int index = UnityEngine.Random.Range(0, (int)availableWarlords.Count);
+			int index = UnityEngine.Random.Range(0, availableWarlords.Count);
 			string warlordName = availableWarlords[index].ToLower();
 			HighlightManager.Set("warlords.icon."+warlordName);
 			HighlightManager.Set("warlords.select."+warlordName);
@@ -368,7 +368,7 @@ public class MEOutOfGame : MonoBehaviour {
 		}
 		List<string> menus = (from a in menuItems where (a.Value.displayGroup == g) select a.Key).Where(a => PlayerState.instance.FeatureUnlocked(a+"Menu")).ToList();
 		if(menus.Count > 0) {
-			int index = UnityEngine.Random.Range(0, (int)menus.Count);
+			int index = UnityEngine.Random.Range(0, menus.Count);
 			return menus[index];
 		} else {
 			return (from a in menuItems select a).First().Key;
@@ -492,14 +492,14 @@ public class MEOutOfGame : MonoBehaviour {
 	}
 
 	private List<string> GetCompletedBattles() {
-		List<string> temp = new List<string>();
+		List<string> completedBattles = new List<string>();
 		foreach(CampaignActDef act in campaignManager.campaignActs) {
 			foreach(CampaignBattleDef m in act.battles) {
 				if(PlayerState.instance.BattleCompleted(m.id)) {
-					temp.Add (m.id);
+					completedBattles.Add (m.id);
 				}
 			}
 		}
-		return temp;
+		return completedBattles;
 	}
 }

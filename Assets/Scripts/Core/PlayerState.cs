@@ -178,9 +178,8 @@ public class PlayerState
         ps.Serialize(inMemoryBuffer, data);
     
         inMemoryBuffer.Position  = 0;
-        string serialised = Convert.ToBase64String(inMemoryBuffer.GetBuffer(), 0, (int)inMemoryBuffer.Length);
         
-        return serialised;
+        return Convert.ToBase64String(inMemoryBuffer.GetBuffer(), 0, (int)inMemoryBuffer.Length);
     }
     
     PlayerData DeSerialize(string serData)
@@ -188,8 +187,7 @@ public class PlayerState
         ProtoSerializer ps = new ProtoSerializer();
         byte[] ar = Convert.FromBase64String(serData);
         MemoryStream ms = new MemoryStream(ar);
-        PlayerData data = ps.Deserialize(ms, null, typeof(PlayerData), (int)ms.Length) as PlayerData;
-        return data;
+        return ps.Deserialize(ms, null, typeof(PlayerData), (int)ms.Length) as PlayerData;
     }
     
     //-----------------------------------------------------------
@@ -685,8 +683,7 @@ public class PlayerState
         for (int i=0; i<numItems; i++)
         {
             
-            int tempLvl = lvl;
-            Item item = ItemManager.instance.GenerateItem(tempLvl, rarity, _affixMinRollForMarketItems);
+            Item item = ItemManager.instance.GenerateItem(lvl, rarity, _affixMinRollForMarketItems);
             AddToStock(item);
         }
     }
@@ -742,10 +739,10 @@ public class PlayerState
         DateTime nowTime = DateTime.UtcNow;
         
         double diff = (nowTime - GetMinDateTime()).TotalMinutes;
-        int num = Mathf.FloorToInt((float)diff / _generateTimeIntervalMins);
-        double diff2 = num * _generateTimeIntervalMins;
+        int intervalsPassed = Mathf.FloorToInt((float)diff / _generateTimeIntervalMins);
+        double restockMinutes = intervalsPassed * _generateTimeIntervalMins;
         
-        return GetMinDateTime().AddMinutes(diff2);
+        return GetMinDateTime().AddMinutes(restockMinutes);
     }
     
     DateTime GetMinDateTime()
@@ -765,8 +762,7 @@ public class PlayerState
     //------------------------------------------------------------------------
     public TimeSpan TimeToRestock()
     {
-        TimeSpan timeToRefresh = data.lastRestockTime.AddMinutes((double)PlayerState._generateTimeIntervalMins) - DateTime.UtcNow;
-        return timeToRefresh;
+        return data.lastRestockTime.AddMinutes((double)PlayerState._generateTimeIntervalMins) - DateTime.UtcNow;
     }
     
     //--- Warlords -----------------------------------------------

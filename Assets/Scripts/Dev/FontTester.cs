@@ -6,16 +6,16 @@ public class FontTester : MonoBehaviour
 	{
 		UILabel label = gameObject.GetComponent<UILabel>();
 		label.color = Color.white;
-		int lastDot = 0;
+		int entriesOnLine = 0;
 		string res = string.Empty;
 		for (char c = (char)128; c < (char)176; c++)
 		{
 			res += MakeSingle(c);
 			res += ", ";
 			
-			if (lastDot++ > 7)
+			if (entriesOnLine++ > 7)
 			{
-				lastDot = 0;
+				entriesOnLine = 0;
 				res += "\n";
 			}
 		}

@@ -70,23 +70,23 @@ public class InfoPane : MonoBehaviour
 		this.content = content;
 		
 		// Reposition the content
-		Transform ourTransform = this.content.transform;
-		Vector3 saveScale = ourTransform.localScale;  //Record this before we attach to us, attaching kind of screws it up
+		Transform contentTransform = this.content.transform;
+		Vector3 saveScale = contentTransform.localScale;  //Record this before we attach to us, attaching kind of screws it up
 		
-		ourTransform.parent = gameObject.transform;
+		contentTransform.parent = gameObject.transform;
 		if (!center)
 		{
-			ourTransform.localPosition = bottomCenter;
+			contentTransform.localPosition = bottomCenter;
 		}
 		else
 		{
-			ourTransform.localPosition = Vector3.zero;
+			contentTransform.localPosition = Vector3.zero;
 		}
 		//Need to bump Z up a bit			
-		ourTransform.localPosition += new Vector3(0,0,-20);
+		contentTransform.localPosition += new Vector3(0,0,-20);
 	
 		// Normalize this out - it was probably Instantiate()'d
-		ourTransform.localScale = saveScale;
+		contentTransform.localScale = saveScale;
 		
 		//Force the layer to what it should be..
 		content.layer = gameObject.layer;
@@ -168,8 +168,8 @@ public class InfoPane : MonoBehaviour
 			transform.position = centerPanel.transform.position;
 			
 			// move the info pane back so that it shows up above the new central panel
-			Vector3 positon = transform.localPosition;
-			transform.localPosition = new Vector3(positon.x, positon.y, -200); 
+			Vector3 position = transform.localPosition;
+			transform.localPosition = new Vector3(position.x, position.y, -200); 
 			
 			// set the new location for the close button - it will be off to the right with the smaller panel
 			buttonGO.transform.localPosition = new Vector3(saveButtonLoc.x, 127.0f, saveButtonLoc.z);

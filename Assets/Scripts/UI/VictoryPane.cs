@@ -140,23 +140,23 @@ public class VictoryPane : MonoBehaviour
     }
     private UILabel NewTitle(string titleText)
     {
-        UILabel dude = Instantiate(titlePrefab) as UILabel;
-        dude.text = titleText;
-        return dude;
+        UILabel title = Instantiate(titlePrefab) as UILabel;
+        title.text = titleText;
+        return title;
     }
     private UILabelCounter NewValue(int value)
     {
-        UILabelCounter dude = Instantiate(valuePrefab) as UILabelCounter;
-        dude.value = value;
-        return dude;
+        UILabelCounter counter = Instantiate(valuePrefab) as UILabelCounter;
+        counter.value = value;
+        return counter;
     }
     private UILabel NewValue(string value)
     {
-        UILabelCounter dude = Instantiate(valuePrefab) as UILabelCounter;
-        UILabel lab = dude.gameObject.GetComponent<UILabel>();
-        dude.enabled = false;
-        lab.text = value;
-        return lab;
+        UILabelCounter counter = Instantiate(valuePrefab) as UILabelCounter;
+        UILabel label = counter.gameObject.GetComponent<UILabel>();
+        counter.enabled = false;
+        label.text = value;
+        return label;
     }
 
     // EVENTS //

@@ -15,15 +15,15 @@ public static class GameObjectExt
         obj.transform.position = (p1 + p2)/2;
         
         // calculate distance and set scale
-        Vector3 vec = (p2 - p1);
-        float mag = vec.magnitude;
+        Vector3 delta = (p2 - p1);
+        float mag = delta.magnitude;
         obj.transform.localScale = new Vector3(mag, 1, 1);
         
         // calculate angle and set rotation
-        float angle = Vector3.Angle(vec, Vector3.right);
+        float angle = Vector3.Angle(delta, Vector3.right);
         
         // find if this angle is negative
-        Vector3 cross = Vector3.Cross(vec, Vector3.right);
+        Vector3 cross = Vector3.Cross(delta, Vector3.right);
         float dot = Vector3.Dot(cross, Vector3.forward);
         if (dot > 0) angle = -angle;
         

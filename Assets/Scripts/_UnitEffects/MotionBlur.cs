@@ -15,9 +15,9 @@ public class MotionBlur
 		for(int i=0; i<segments; i++)
 		{
 			GameObject go = new GameObject();
-			MotionBlurSingle comp = go.AddComponent<MotionBlurSingle>();
+			MotionBlurSingle blur = go.AddComponent<MotionBlurSingle>();
 			float f = ((float)i) / segments;
-			comp.Init(unit, Vector3.Lerp(startReal, endReal, f), Mathf.Lerp(0.5f, 0.8f, f), Mathf.Lerp(0.75f, 1.4f, f));
+			blur.Init(unit, Vector3.Lerp(startReal, endReal, f), Mathf.Lerp(0.5f, 0.8f, f), Mathf.Lerp(0.75f, 1.4f, f));
 		}
     }
 }

@@ -29,13 +29,13 @@ public class EndGame : MonoBehaviour {
     {
       outcomeLabel.text = "Victory !";
       winAward.SetActive (true);
-      Vector3 vec = winAward.transform.localPosition;
+      Vector3 awardPos = winAward.transform.localPosition;
       if (chestCount > 0) {
-        vec.y = -90f;
+        awardPos.y = -90f;
       } else {
-        vec.y = 70f;
+        awardPos.y = 70f;
       }
-      winAward.transform.localPosition = vec;
+      winAward.transform.localPosition = awardPos;
       bossChestCount = 1;
     }
     else
@@ -74,14 +74,14 @@ public class EndGame : MonoBehaviour {
       chestObj.gameObject.AttachAndNormalize(chestGrid.gameObject);
       chestObj.gameObject.transform.localScale = Vector3.one * 0.8f;
     }
-    Vector3 postChestGrid = chestGrid.gameObject.transform.localPosition;
-    float gridRows = chestCount;
-    if(gridRows > 6) {
-      gridRows = 6;
+    Vector3 chestGridPos = chestGrid.gameObject.transform.localPosition;
+    float gridColumns = chestCount;
+    if(gridColumns > 6) {
+      gridColumns = 6;
     }
-    postChestGrid.x = -(gridRows * 100) / 2 + 50;
+    chestGridPos.x = -(gridColumns * 100) / 2 + 50;
     
-    chestGrid.gameObject.transform.localPosition = postChestGrid;
+    chestGrid.gameObject.transform.localPosition = chestGridPos;
     chestGrid.Reposition();
   }
 
@@ -109,8 +109,8 @@ public class EndGame : MonoBehaviour {
         levelEngine.playerState.AddToStash(newItem);
         ItemInfo itemInfo = Instantiate(levelEngine.itemInfoPrefab) as ItemInfo;
         itemInfo.ShowItem(newItem, SellCallback, ItemInfo.Options.SellKeep, string.Empty);
-        string nowDroppedSoundStr = "Chest" + newItem.rarity.ToString() + "Drop";
-        sPlayer.PlaySound("Battle", nowDroppedSoundStr, 1f, false);
+        string dropSound = "Chest" + newItem.rarity.ToString() + "Drop";
+        sPlayer.PlaySound("Battle", dropSound, 1f, false);
       }
       chestCount--;
       Destroy(gest.pickObject);
@@ -131,8 +131,8 @@ public class EndGame : MonoBehaviour {
       bossChestCount--;
       Destroy(gest.pickObject);
       
-      string nowDroppedSoundStr = "Chest" + bossItem.rarity.ToString() + "Drop";
-      sPlayer.PlaySound("Battle", nowDroppedSoundStr, 1f, false);
+      string dropSound = "Chest" + bossItem.rarity.ToString() + "Drop";
+      sPlayer.PlaySound("Battle", dropSound, 1f, false);
     }
   }
 

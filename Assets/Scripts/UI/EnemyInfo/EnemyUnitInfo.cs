@@ -33,13 +33,13 @@ public class EnemyUnitInfo : MonoBehaviour {
 	}
 	
 	private void ResizeUnit(MEUnit unit) {
-		float unitWidth = unitModel.GetSpriteBounds().size.y;
+		float unitHeight = unitModel.GetSpriteBounds().size.y;
 		
-		Debug.Log(string.Format("Bounds: {0:0.00}, ModelScale: {1:0.00}", unitWidth, unit.stats.modelScale));
-		float ideal = unitWidth * 50 * unit.stats.modelScale;
+		Debug.Log(string.Format("Bounds: {0:0.00}, ModelScale: {1:0.00}", unitHeight, unit.stats.modelScale));
+		float ideal = unitHeight * 50 * unit.stats.modelScale;
 		ideal = Mathf.Min(_maxY, ideal);
 		ideal = Mathf.Max(_minY, ideal);
-		float zoom = ideal / unitWidth;
+		float zoom = ideal / unitHeight;
 		unitModel.gameObject.transform.localScale = new Vector3(zoom, zoom, 1);
 	}
 	

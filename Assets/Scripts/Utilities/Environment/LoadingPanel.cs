@@ -34,8 +34,7 @@ public class LoadingPanel : MonoBehaviour {
 		CampaignBattleDef	battleDef = PlayerState.instance.FindBattleDefByID( LevelEngine.BattleID );
 		storyLabel.text = battleDef.battleStory;
 		battleTitle.text = battleDef.battleName;
-		string s = battleDef.myAct.id + "Artwork";
-		artwork.spriteName = s;
+		artwork.spriteName = battleDef.myAct.id + "Artwork";
 
 		StartCoroutine(Loading());
 	}

@@ -169,8 +169,8 @@ public class ItemInfo : MonoBehaviour
 				compareItem2 = PlayerState.instance.GetItem( slotIndex+1 );
 			}
 	
-			if ( (object)myItem == (object)compareItem ||
-				 (object)myItem == (object)compareItem2 ) {
+			if ( myItem == compareItem ||
+				 myItem == compareItem2 ) {
 				compareButton.gameObject.SetActive( false );
 			}
 			else {

@@ -512,10 +512,8 @@ public class CampaignManager {
 		return -1;
 	}
 	public void LoadDefinitions(){
-		string text = string.Empty;
 		UnityEngine.TextAsset asset = UnityEngine.Resources.Load(this._campaignDefFileName, typeof(UnityEngine.TextAsset)) as UnityEngine.TextAsset;
-		text = asset.text;
-		this.LoadCampaign(text);
+		this.LoadCampaign(asset.text);
 	}
 	void LoadCampaign(string data){
 		XDocument doc = XDocument.Parse(data);
