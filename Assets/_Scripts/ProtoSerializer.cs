@@ -170,9 +170,8 @@ public sealed class ProtoSerializer : TypeModel
 			ProtoWriter.WriteFieldHeader(103, WireType.String, dest);
 			ProtoWriter.WriteString(obj.model, dest);
 		}
-		float level = obj.level;
 		ProtoWriter.WriteFieldHeader(104, WireType.Fixed32, dest);
-		ProtoWriter.WriteSingle(level, dest);
+		ProtoWriter.WriteSingle(obj.level, dest);
 		Rarity rarity = obj.rarity;
 		ProtoWriter.WriteFieldHeader(105, WireType.Variant, dest);
 		switch (rarity)
@@ -203,35 +202,33 @@ public sealed class ProtoSerializer : TypeModel
 				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
-		float averageAffixRoll = obj.averageAffixRoll;
 		ProtoWriter.WriteFieldHeader(107, WireType.Fixed32, dest);
-		ProtoWriter.WriteSingle(averageAffixRoll, dest);
+		ProtoWriter.WriteSingle(obj.averageAffixRoll, dest);
 	}
 
 	private static Item Read(Item obj, ProtoReader source)
 	{
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0)
 		{
-			if (num != 101)
+			if (field != 101)
 			{
-				if (num != 102)
+				if (field != 102)
 				{
-					if (num != 103)
+					if (field != 103)
 					{
-						if (num != 104)
+						if (field != 104)
 						{
-							if (num != 105)
+							if (field != 105)
 							{
-								if (num != 106)
+								if (field != 106)
 								{
-									if (num != 107)
+									if (field != 107)
 									{
 										if (obj == null)
 										{
-											Item item = new Item();
-											ProtoReader.NoteObject(item, source);
-											obj = item;
+											obj = new Item();
+											ProtoReader.NoteObject(obj, source);
 										}
 										source.SkipField();
 									}
@@ -239,9 +236,8 @@ public sealed class ProtoSerializer : TypeModel
 									{
 										if (obj == null)
 										{
-											Item item2 = new Item();
-											ProtoReader.NoteObject(item2, source);
-											obj = item2;
+											obj = new Item();
+											ProtoReader.NoteObject(obj, source);
 										}
 										obj.averageAffixRoll = source.ReadSingle();
 									}
@@ -250,12 +246,11 @@ public sealed class ProtoSerializer : TypeModel
 								{
 									if (obj == null)
 									{
-										Item item3 = new Item();
-										ProtoReader.NoteObject(item3, source);
-										obj = item3;
+										obj = new Item();
+										ProtoReader.NoteObject(obj, source);
 									}
 									Dictionary<string, float> dictionary = obj.affixes;
-									Dictionary<string, float> dictionary2 = dictionary;
+									Dictionary<string, float> existing = dictionary;
 									if (dictionary == null)
 									{
 										dictionary = new Dictionary<string, float>();
@@ -264,19 +259,15 @@ public sealed class ProtoSerializer : TypeModel
 									do
 									{
 										ICollection<KeyValuePair<string, float>> values = dictionary;
-										KeyValuePair<string, float> keyValuePair = default(KeyValuePair<string, float>);
-										KeyValuePair<string, float> value = keyValuePair;
-										keyValuePair = default(KeyValuePair<string, float>);
 										SubItemToken token = ProtoReader.StartSubItem(source);
-										KeyValuePair<string, float> item4 = ProtoSerializer.Read(value, source);
+										KeyValuePair<string, float> item = ProtoSerializer.Read(default(KeyValuePair<string, float>), source);
 										ProtoReader.EndSubItem(token, source);
-										values.Add(item4);
+										values.Add(item);
 									}
 									while (source.TryReadFieldHeader(fieldNumber));
-									Dictionary<string, float> value2;
-									if (dictionary2 != (value2 = dictionary))
+									if (existing != dictionary)
 									{
-										obj.affixes = value2;
+										obj.affixes = dictionary;
 									}
 								}
 							}
@@ -284,51 +275,49 @@ public sealed class ProtoSerializer : TypeModel
 							{
 								if (obj == null)
 								{
-									Item item5 = new Item();
-									ProtoReader.NoteObject(item5, source);
-									obj = item5;
+									obj = new Item();
+									ProtoReader.NoteObject(obj, source);
 								}
-								int num2 = source.ReadInt32();
-								Rarity value3 = default(Rarity);
-								if (num2 != 0)
+								int rarityValue = source.ReadInt32();
+								Rarity rarity = default(Rarity);
+								if (rarityValue != 0)
 								{
-									if (num2 != 1)
+									if (rarityValue != 1)
 									{
-										if (num2 != 2)
+										if (rarityValue != 2)
 										{
-											if (num2 != 3)
+											if (rarityValue != 3)
 											{
-												source.ThrowEnumException(typeof(Rarity), num2);
+												source.ThrowEnumException(typeof(Rarity), rarityValue);
 											}
 											else
 											{
-												value3 = Rarity.Artifact;
+												rarity = Rarity.Artifact;
 											}
 										}
 										else
 										{
-											value3 = Rarity.Legendary;
+											rarity = Rarity.Legendary;
 										}
 									}
 									else
 									{
-										value3 = Rarity.Epic;
+										rarity = Rarity.Epic;
 									}
 								}
 								else
 								{
-									value3 = Rarity.Magic;
+									rarity = Rarity.Magic;
 								}
-								obj.rarity = value3;
+								obj.rarity = rarity;
 							}
 						}
 						else
 						{
 							if (obj == null)
 							{
-								Item item6 = new Item();
-								ProtoReader.NoteObject(item6, source);
-								obj = item6;
+								obj = new Item();
+								ProtoReader.NoteObject(obj, source);
 							}
 							obj.level = source.ReadSingle();
 						}
@@ -337,9 +326,8 @@ public sealed class ProtoSerializer : TypeModel
 					{
 						if (obj == null)
 						{
-							Item item7 = new Item();
-							ProtoReader.NoteObject(item7, source);
-							obj = item7;
+							obj = new Item();
+							ProtoReader.NoteObject(obj, source);
 						}
 						string model = source.ReadString();
 						if (model != null)
@@ -352,9 +340,8 @@ public sealed class ProtoSerializer : TypeModel
 				{
 					if (obj == null)
 					{
-						Item item8 = new Item();
-						ProtoReader.NoteObject(item8, source);
-						obj = item8;
+						obj = new Item();
+						ProtoReader.NoteObject(obj, source);
 					}
 					string type = source.ReadString();
 					if (type != null)
@@ -367,9 +354,8 @@ public sealed class ProtoSerializer : TypeModel
 			{
 				if (obj == null)
 				{
-					Item item9 = new Item();
-					ProtoReader.NoteObject(item9, source);
-					obj = item9;
+					obj = new Item();
+					ProtoReader.NoteObject(obj, source);
 				}
 				string name = source.ReadString();
 				if (name != null)
@@ -380,9 +366,8 @@ public sealed class ProtoSerializer : TypeModel
 		}
 		if (obj == null)
 		{
-			Item item10 = new Item();
-			ProtoReader.NoteObject(item10, source);
-			obj = item10;
+			obj = new Item();
+			ProtoReader.NoteObject(obj, source);
 		}
 		return obj;
 	}
@@ -393,15 +378,12 @@ public sealed class ProtoSerializer : TypeModel
 		{
 			TypeModel.ThrowUnexpectedSubtype(typeof(PlayerData), obj.GetType());
 		}
-		int maxLevelDefeated = obj.maxLevelDefeated;
 		ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
-		ProtoWriter.WriteInt32(maxLevelDefeated, dest);
-		float goldCoins = obj.goldCoins;
+		ProtoWriter.WriteInt32(obj.maxLevelDefeated, dest);
 		ProtoWriter.WriteFieldHeader(2, WireType.Fixed32, dest);
-		ProtoWriter.WriteSingle(goldCoins, dest);
-		float musicVolume = obj.musicVolume;
+		ProtoWriter.WriteSingle(obj.goldCoins, dest);
 		ProtoWriter.WriteFieldHeader(3, WireType.Fixed32, dest);
-		ProtoWriter.WriteSingle(musicVolume, dest);
+		ProtoWriter.WriteSingle(obj.musicVolume, dest);
 		if (obj.upgradeLevels != null)
 		{
 			foreach (KeyValuePair<string, float> item in obj.upgradeLevels)
@@ -414,99 +396,95 @@ public sealed class ProtoSerializer : TypeModel
 		}
 		if (obj.inventory != null)
 		{
-			foreach (KeyValuePair<int, Item> item2 in obj.inventory)
+			foreach (KeyValuePair<int, Item> item in obj.inventory)
 			{
 				ProtoWriter.WriteFieldHeader(5, WireType.String, dest);
-				SubItemToken token2 = ProtoWriter.StartSubItem(null, dest);
-				ProtoSerializer.Write(item2, dest);
-				ProtoWriter.EndSubItem(token2, dest);
+				SubItemToken token = ProtoWriter.StartSubItem(null, dest);
+				ProtoSerializer.Write(item, dest);
+				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
 		if (obj.magic != null)
 		{
-			foreach (KeyValuePair<string, int> item3 in obj.magic)
+			foreach (KeyValuePair<string, int> item in obj.magic)
 			{
 				ProtoWriter.WriteFieldHeader(6, WireType.String, dest);
-				SubItemToken token3 = ProtoWriter.StartSubItem(null, dest);
-				ProtoSerializer.Write(item3, dest);
-				ProtoWriter.EndSubItem(token3, dest);
+				SubItemToken token = ProtoWriter.StartSubItem(null, dest);
+				ProtoSerializer.Write(item, dest);
+				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
-		float fxVolume = obj.fxVolume;
 		ProtoWriter.WriteFieldHeader(7, WireType.Fixed32, dest);
-		ProtoWriter.WriteSingle(fxVolume, dest);
+		ProtoWriter.WriteSingle(obj.fxVolume, dest);
 		if (obj.battles != null)
 		{
-			foreach (KeyValuePair<string, PlayerData_Battle> item4 in obj.battles)
+			foreach (KeyValuePair<string, PlayerData_Battle> item in obj.battles)
 			{
 				ProtoWriter.WriteFieldHeader(10, WireType.String, dest);
-				SubItemToken token4 = ProtoWriter.StartSubItem(null, dest);
-				ProtoSerializer.Write(item4, dest);
-				ProtoWriter.EndSubItem(token4, dest);
+				SubItemToken token = ProtoWriter.StartSubItem(null, dest);
+				ProtoSerializer.Write(item, dest);
+				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
 		if (obj.stats != null)
 		{
-			foreach (KeyValuePair<string, float> item5 in obj.stats)
+			foreach (KeyValuePair<string, float> item in obj.stats)
 			{
 				ProtoWriter.WriteFieldHeader(11, WireType.String, dest);
-				SubItemToken token5 = ProtoWriter.StartSubItem(null, dest);
-				ProtoSerializer.Write(item5, dest);
-				ProtoWriter.EndSubItem(token5, dest);
+				SubItemToken token = ProtoWriter.StartSubItem(null, dest);
+				ProtoSerializer.Write(item, dest);
+				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
 		if (obj.tags != null)
 		{
-			foreach (KeyValuePair<string, string> item6 in obj.tags)
+			foreach (KeyValuePair<string, string> item in obj.tags)
 			{
 				ProtoWriter.WriteFieldHeader(12, WireType.String, dest);
-				SubItemToken token6 = ProtoWriter.StartSubItem(null, dest);
-				ProtoSerializer.Write(item6, dest);
-				ProtoWriter.EndSubItem(token6, dest);
+				SubItemToken token = ProtoWriter.StartSubItem(null, dest);
+				ProtoSerializer.Write(item, dest);
+				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
-		DateTime lastRestockTime = obj.lastRestockTime;
 		ProtoWriter.WriteFieldHeader(20, WireType.String, dest);
-		BclHelpers.WriteDateTime(lastRestockTime, dest);
-		float lastRestockRelevantLevel = obj.lastRestockRelevantLevel;
+		BclHelpers.WriteDateTime(obj.lastRestockTime, dest);
 		ProtoWriter.WriteFieldHeader(21, WireType.Fixed32, dest);
-		ProtoWriter.WriteSingle(lastRestockRelevantLevel, dest);
+		ProtoWriter.WriteSingle(obj.lastRestockRelevantLevel, dest);
 	}
 
 	private static PlayerData Read(PlayerData obj, ProtoReader source)
 	{
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (field != 1)
 			{
-				if (num != 2)
+				if (field != 2)
 				{
-					if (num != 3)
+					if (field != 3)
 					{
-						if (num != 4)
+						if (field != 4)
 						{
-							if (num != 5)
+							if (field != 5)
 							{
-								if (num != 6)
+								if (field != 6)
 								{
-									if (num != 7)
+									if (field != 7)
 									{
-										if (num != 10)
+										if (field != 10)
 										{
-											if (num != 11)
+											if (field != 11)
 											{
-												if (num != 12)
+												if (field != 12)
 												{
-													if (num != 20)
+													if (field != 20)
 													{
-														if (num != 21)
+														if (field != 21)
 														{
 															if (obj == null)
 															{
-																PlayerData playerData = new PlayerData();
-																ProtoReader.NoteObject(playerData, source);
-																obj = playerData;
+																obj = new PlayerData();
+																ProtoReader.NoteObject(obj, source);
 															}
 															source.SkipField();
 														}
@@ -514,9 +492,8 @@ public sealed class ProtoSerializer : TypeModel
 														{
 															if (obj == null)
 															{
-																PlayerData playerData2 = new PlayerData();
-																ProtoReader.NoteObject(playerData2, source);
-																obj = playerData2;
+																obj = new PlayerData();
+																ProtoReader.NoteObject(obj, source);
 															}
 															obj.lastRestockRelevantLevel = source.ReadSingle();
 														}
@@ -525,9 +502,8 @@ public sealed class ProtoSerializer : TypeModel
 													{
 														if (obj == null)
 														{
-															PlayerData playerData3 = new PlayerData();
-															ProtoReader.NoteObject(playerData3, source);
-															obj = playerData3;
+															obj = new PlayerData();
+															ProtoReader.NoteObject(obj, source);
 														}
 														obj.lastRestockTime = BclHelpers.ReadDateTime(source);
 													}
@@ -536,13 +512,11 @@ public sealed class ProtoSerializer : TypeModel
 												{
 													if (obj == null)
 													{
-														PlayerData playerData4 = new PlayerData();
-														ProtoReader.NoteObject(playerData4, source);
-														obj = playerData4;
+														obj = new PlayerData();
+														ProtoReader.NoteObject(obj, source);
 													}
-													PlayerData playerData5 = obj;
-													Dictionary<string, string> dictionary = playerData5.tags;
-													Dictionary<string, string> dictionary2 = dictionary;
+													Dictionary<string, string> dictionary = obj.tags;
+													Dictionary<string, string> existing = dictionary;
 													if (dictionary == null)
 													{
 														dictionary = new Dictionary<string, string>();
@@ -551,19 +525,15 @@ public sealed class ProtoSerializer : TypeModel
 													do
 													{
 														ICollection<KeyValuePair<string, string>> values = dictionary;
-														KeyValuePair<string, string> keyValuePair = default(KeyValuePair<string, string>);
-														KeyValuePair<string, string> value = keyValuePair;
-														keyValuePair = default(KeyValuePair<string, string>);
 														SubItemToken token = ProtoReader.StartSubItem(source);
-														KeyValuePair<string, string> item = ProtoSerializer.Read(value, source);
+														KeyValuePair<string, string> item = ProtoSerializer.Read(default(KeyValuePair<string, string>), source);
 														ProtoReader.EndSubItem(token, source);
 														values.Add(item);
 													}
 													while (source.TryReadFieldHeader(fieldNumber));
-													Dictionary<string, string> value2;
-													if (dictionary2 != (value2 = dictionary))
+													if (existing != dictionary)
 													{
-														playerData5.tags = value2;
+														obj.tags = dictionary;
 													}
 												}
 											}
@@ -571,34 +541,28 @@ public sealed class ProtoSerializer : TypeModel
 											{
 												if (obj == null)
 												{
-													PlayerData playerData6 = new PlayerData();
-													ProtoReader.NoteObject(playerData6, source);
-													obj = playerData6;
+													obj = new PlayerData();
+													ProtoReader.NoteObject(obj, source);
 												}
-												PlayerData playerData7 = obj;
-												Dictionary<string, float> dictionary3 = playerData7.stats;
-												Dictionary<string, float> dictionary4 = dictionary3;
-												if (dictionary3 == null)
+												Dictionary<string, float> dictionary = obj.stats;
+												Dictionary<string, float> existing = dictionary;
+												if (dictionary == null)
 												{
-													dictionary3 = new Dictionary<string, float>();
+													dictionary = new Dictionary<string, float>();
 												}
-												int fieldNumber2 = source.FieldNumber;
+												int fieldNumber = source.FieldNumber;
 												do
 												{
-													ICollection<KeyValuePair<string, float>> values2 = dictionary3;
-													KeyValuePair<string, float> keyValuePair = default(KeyValuePair<string, float>);
-													KeyValuePair<string, float> value3 = keyValuePair;
-													keyValuePair = default(KeyValuePair<string, float>);
-													SubItemToken token2 = ProtoReader.StartSubItem(source);
-													KeyValuePair<string, float> item2 = ProtoSerializer.Read(value3, source);
-													ProtoReader.EndSubItem(token2, source);
-													values2.Add(item2);
+													ICollection<KeyValuePair<string, float>> values = dictionary;
+													SubItemToken token = ProtoReader.StartSubItem(source);
+													KeyValuePair<string, float> item = ProtoSerializer.Read(default(KeyValuePair<string, float>), source);
+													ProtoReader.EndSubItem(token, source);
+													values.Add(item);
 												}
-												while (source.TryReadFieldHeader(fieldNumber2));
-												Dictionary<string, float> value4;
-												if (dictionary4 != (value4 = dictionary3))
+												while (source.TryReadFieldHeader(fieldNumber));
+												if (existing != dictionary)
 												{
-													playerData7.stats = value4;
+													obj.stats = dictionary;
 												}
 											}
 										}
@@ -606,34 +570,28 @@ public sealed class ProtoSerializer : TypeModel
 										{
 											if (obj == null)
 											{
-												PlayerData playerData8 = new PlayerData();
-												ProtoReader.NoteObject(playerData8, source);
-												obj = playerData8;
+												obj = new PlayerData();
+												ProtoReader.NoteObject(obj, source);
 											}
-											PlayerData playerData9 = obj;
-											Dictionary<string, PlayerData_Battle> dictionary5 = playerData9.battles;
-											Dictionary<string, PlayerData_Battle> dictionary6 = dictionary5;
-											if (dictionary5 == null)
+											Dictionary<string, PlayerData_Battle> dictionary = obj.battles;
+											Dictionary<string, PlayerData_Battle> existing = dictionary;
+											if (dictionary == null)
 											{
-												dictionary5 = new Dictionary<string, PlayerData_Battle>();
+												dictionary = new Dictionary<string, PlayerData_Battle>();
 											}
-											int fieldNumber3 = source.FieldNumber;
+											int fieldNumber = source.FieldNumber;
 											do
 											{
-												ICollection<KeyValuePair<string, PlayerData_Battle>> values3 = dictionary5;
-												KeyValuePair<string, PlayerData_Battle> keyValuePair = default(KeyValuePair<string, PlayerData_Battle>);
-												KeyValuePair<string, PlayerData_Battle> value5 = keyValuePair;
-												keyValuePair = default(KeyValuePair<string, PlayerData_Battle>);
-												SubItemToken token3 = ProtoReader.StartSubItem(source);
-												KeyValuePair<string, PlayerData_Battle> item3 = ProtoSerializer.Read(value5, source);
-												ProtoReader.EndSubItem(token3, source);
-												values3.Add(item3);
+												ICollection<KeyValuePair<string, PlayerData_Battle>> values = dictionary;
+												SubItemToken token = ProtoReader.StartSubItem(source);
+												KeyValuePair<string, PlayerData_Battle> item = ProtoSerializer.Read(default(KeyValuePair<string, PlayerData_Battle>), source);
+												ProtoReader.EndSubItem(token, source);
+												values.Add(item);
 											}
-											while (source.TryReadFieldHeader(fieldNumber3));
-											Dictionary<string, PlayerData_Battle> value6;
-											if (dictionary6 != (value6 = dictionary5))
+											while (source.TryReadFieldHeader(fieldNumber));
+											if (existing != dictionary)
 											{
-												playerData9.battles = value6;
+												obj.battles = dictionary;
 											}
 										}
 									}
@@ -641,9 +599,8 @@ public sealed class ProtoSerializer : TypeModel
 									{
 										if (obj == null)
 										{
-											PlayerData playerData10 = new PlayerData();
-											ProtoReader.NoteObject(playerData10, source);
-											obj = playerData10;
+											obj = new PlayerData();
+											ProtoReader.NoteObject(obj, source);
 										}
 										obj.fxVolume = source.ReadSingle();
 									}
@@ -652,34 +609,28 @@ public sealed class ProtoSerializer : TypeModel
 								{
 									if (obj == null)
 									{
-										PlayerData playerData11 = new PlayerData();
-										ProtoReader.NoteObject(playerData11, source);
-										obj = playerData11;
+										obj = new PlayerData();
+										ProtoReader.NoteObject(obj, source);
 									}
-									PlayerData playerData12 = obj;
-									Dictionary<string, int> dictionary7 = playerData12.magic;
-									Dictionary<string, int> dictionary8 = dictionary7;
-									if (dictionary7 == null)
+									Dictionary<string, int> dictionary = obj.magic;
+									Dictionary<string, int> existing = dictionary;
+									if (dictionary == null)
 									{
-										dictionary7 = new Dictionary<string, int>();
+										dictionary = new Dictionary<string, int>();
 									}
-									int fieldNumber4 = source.FieldNumber;
+									int fieldNumber = source.FieldNumber;
 									do
 									{
-										ICollection<KeyValuePair<string, int>> values4 = dictionary7;
-										KeyValuePair<string, int> keyValuePair = default(KeyValuePair<string, int>);
-										KeyValuePair<string, int> value7 = keyValuePair;
-										keyValuePair = default(KeyValuePair<string, int>);
-										SubItemToken token4 = ProtoReader.StartSubItem(source);
-										KeyValuePair<string, int> item4 = ProtoSerializer.Read(value7, source);
-										ProtoReader.EndSubItem(token4, source);
-										values4.Add(item4);
+										ICollection<KeyValuePair<string, int>> values = dictionary;
+										SubItemToken token = ProtoReader.StartSubItem(source);
+										KeyValuePair<string, int> item = ProtoSerializer.Read(default(KeyValuePair<string, int>), source);
+										ProtoReader.EndSubItem(token, source);
+										values.Add(item);
 									}
-									while (source.TryReadFieldHeader(fieldNumber4));
-									Dictionary<string, int> value8;
-									if (dictionary8 != (value8 = dictionary7))
+									while (source.TryReadFieldHeader(fieldNumber));
+									if (existing != dictionary)
 									{
-										playerData12.magic = value8;
+										obj.magic = dictionary;
 									}
 								}
 							}
@@ -687,34 +638,28 @@ public sealed class ProtoSerializer : TypeModel
 							{
 								if (obj == null)
 								{
-									PlayerData playerData13 = new PlayerData();
-									ProtoReader.NoteObject(playerData13, source);
-									obj = playerData13;
+									obj = new PlayerData();
+									ProtoReader.NoteObject(obj, source);
 								}
-								PlayerData playerData14 = obj;
-								Dictionary<int, Item> dictionary9 = playerData14.inventory;
-								Dictionary<int, Item> dictionary10 = dictionary9;
-								if (dictionary9 == null)
+								Dictionary<int, Item> dictionary = obj.inventory;
+								Dictionary<int, Item> existing = dictionary;
+								if (dictionary == null)
 								{
-									dictionary9 = new Dictionary<int, Item>();
+									dictionary = new Dictionary<int, Item>();
 								}
-								int fieldNumber5 = source.FieldNumber;
+								int fieldNumber = source.FieldNumber;
 								do
 								{
-									ICollection<KeyValuePair<int, Item>> values5 = dictionary9;
-									KeyValuePair<int, Item> keyValuePair = default(KeyValuePair<int, Item>);
-									KeyValuePair<int, Item> value9 = keyValuePair;
-									keyValuePair = default(KeyValuePair<int, Item>);
-									SubItemToken token5 = ProtoReader.StartSubItem(source);
-									KeyValuePair<int, Item> item5 = ProtoSerializer.Read(value9, source);
-									ProtoReader.EndSubItem(token5, source);
-									values5.Add(item5);
+									ICollection<KeyValuePair<int, Item>> values = dictionary;
+									SubItemToken token = ProtoReader.StartSubItem(source);
+									KeyValuePair<int, Item> item = ProtoSerializer.Read(default(KeyValuePair<int, Item>), source);
+									ProtoReader.EndSubItem(token, source);
+									values.Add(item);
 								}
-								while (source.TryReadFieldHeader(fieldNumber5));
-								Dictionary<int, Item> value10;
-								if (dictionary10 != (value10 = dictionary9))
+								while (source.TryReadFieldHeader(fieldNumber));
+								if (existing != dictionary)
 								{
-									playerData14.inventory = value10;
+									obj.inventory = dictionary;
 								}
 							}
 						}
@@ -722,34 +667,28 @@ public sealed class ProtoSerializer : TypeModel
 						{
 							if (obj == null)
 							{
-								PlayerData playerData15 = new PlayerData();
-								ProtoReader.NoteObject(playerData15, source);
-								obj = playerData15;
+								obj = new PlayerData();
+								ProtoReader.NoteObject(obj, source);
 							}
-							PlayerData playerData16 = obj;
-							Dictionary<string, float> dictionary11 = playerData16.upgradeLevels;
-							Dictionary<string, float> dictionary12 = dictionary11;
-							if (dictionary11 == null)
+							Dictionary<string, float> dictionary = obj.upgradeLevels;
+							Dictionary<string, float> existing = dictionary;
+							if (dictionary == null)
 							{
-								dictionary11 = new Dictionary<string, float>();
+								dictionary = new Dictionary<string, float>();
 							}
-							int fieldNumber6 = source.FieldNumber;
+							int fieldNumber = source.FieldNumber;
 							do
 							{
-								ICollection<KeyValuePair<string, float>> values6 = dictionary11;
-								KeyValuePair<string, float> keyValuePair = default(KeyValuePair<string, float>);
-								KeyValuePair<string, float> value11 = keyValuePair;
-								keyValuePair = default(KeyValuePair<string, float>);
-								SubItemToken token6 = ProtoReader.StartSubItem(source);
-								KeyValuePair<string, float> item6 = ProtoSerializer.Read(value11, source);
-								ProtoReader.EndSubItem(token6, source);
-								values6.Add(item6);
+								ICollection<KeyValuePair<string, float>> values = dictionary;
+								SubItemToken token = ProtoReader.StartSubItem(source);
+								KeyValuePair<string, float> item = ProtoSerializer.Read(default(KeyValuePair<string, float>), source);
+								ProtoReader.EndSubItem(token, source);
+								values.Add(item);
 							}
-							while (source.TryReadFieldHeader(fieldNumber6));
-							Dictionary<string, float> value12;
-							if (dictionary12 != (value12 = dictionary11))
+							while (source.TryReadFieldHeader(fieldNumber));
+							if (existing != dictionary)
 							{
-								playerData16.upgradeLevels = value12;
+								obj.upgradeLevels = dictionary;
 							}
 						}
 					}
@@ -757,9 +696,8 @@ public sealed class ProtoSerializer : TypeModel
 					{
 						if (obj == null)
 						{
-							PlayerData playerData17 = new PlayerData();
-							ProtoReader.NoteObject(playerData17, source);
-							obj = playerData17;
+							obj = new PlayerData();
+							ProtoReader.NoteObject(obj, source);
 						}
 						obj.musicVolume = source.ReadSingle();
 					}
@@ -768,9 +706,8 @@ public sealed class ProtoSerializer : TypeModel
 				{
 					if (obj == null)
 					{
-						PlayerData playerData18 = new PlayerData();
-						ProtoReader.NoteObject(playerData18, source);
-						obj = playerData18;
+						obj = new PlayerData();
+						ProtoReader.NoteObject(obj, source);
 					}
 					obj.goldCoins = source.ReadSingle();
 				}
@@ -779,18 +716,16 @@ public sealed class ProtoSerializer : TypeModel
 			{
 				if (obj == null)
 				{
-					PlayerData playerData19 = new PlayerData();
-					ProtoReader.NoteObject(playerData19, source);
-					obj = playerData19;
+					obj = new PlayerData();
+					ProtoReader.NoteObject(obj, source);
 				}
 				obj.maxLevelDefeated = source.ReadInt32();
 			}
 		}
 		if (obj == null)
 		{
-			PlayerData playerData20 = new PlayerData();
-			ProtoReader.NoteObject(playerData20, source);
-			obj = playerData20;
+			obj = new PlayerData();
+			ProtoReader.NoteObject(obj, source);
 		}
 		return obj;
 	}
@@ -801,12 +736,10 @@ public sealed class ProtoSerializer : TypeModel
 		{
 			TypeModel.ThrowUnexpectedSubtype(typeof(PlayerData_Battle), obj.GetType());
 		}
-		bool completed = obj.completed;
 		ProtoWriter.WriteFieldHeader(201, WireType.Variant, dest);
-		ProtoWriter.WriteBoolean(completed, dest);
-		float score = obj.score;
+		ProtoWriter.WriteBoolean(obj.completed, dest);
 		ProtoWriter.WriteFieldHeader(202, WireType.Fixed32, dest);
-		ProtoWriter.WriteSingle(score, dest);
+		ProtoWriter.WriteSingle(obj.score, dest);
 		if (obj.stats != null)
 		{
 			foreach (KeyValuePair<string, float> item in obj.stats)
@@ -817,29 +750,27 @@ public sealed class ProtoSerializer : TypeModel
 				ProtoWriter.EndSubItem(token, dest);
 			}
 		}
-		bool completedHardcore = obj.completedHardcore;
 		ProtoWriter.WriteFieldHeader(204, WireType.Variant, dest);
-		ProtoWriter.WriteBoolean(completedHardcore, dest);
+		ProtoWriter.WriteBoolean(obj.completedHardcore, dest);
 	}
 
 	private static PlayerData_Battle Read(PlayerData_Battle obj, ProtoReader source)
 	{
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0)
 		{
-			if (num != 201)
+			if (field != 201)
 			{
-				if (num != 202)
+				if (field != 202)
 				{
-					if (num != 203)
+					if (field != 203)
 					{
-						if (num != 204)
+						if (field != 204)
 						{
 							if (obj == null)
 							{
-								PlayerData_Battle playerData_Battle = new PlayerData_Battle();
-								ProtoReader.NoteObject(playerData_Battle, source);
-								obj = playerData_Battle;
+								obj = new PlayerData_Battle();
+								ProtoReader.NoteObject(obj, source);
 							}
 							source.SkipField();
 						}
@@ -847,9 +778,8 @@ public sealed class ProtoSerializer : TypeModel
 						{
 							if (obj == null)
 							{
-								PlayerData_Battle playerData_Battle2 = new PlayerData_Battle();
-								ProtoReader.NoteObject(playerData_Battle2, source);
-								obj = playerData_Battle2;
+								obj = new PlayerData_Battle();
+								ProtoReader.NoteObject(obj, source);
 							}
 							obj.completedHardcore = source.ReadBoolean();
 						}
@@ -858,13 +788,11 @@ public sealed class ProtoSerializer : TypeModel
 					{
 						if (obj == null)
 						{
-							PlayerData_Battle playerData_Battle3 = new PlayerData_Battle();
-							ProtoReader.NoteObject(playerData_Battle3, source);
-							obj = playerData_Battle3;
+							obj = new PlayerData_Battle();
+							ProtoReader.NoteObject(obj, source);
 						}
-						PlayerData_Battle playerData_Battle4 = obj;
-						Dictionary<string, float> dictionary = playerData_Battle4.stats;
-						Dictionary<string, float> dictionary2 = dictionary;
+						Dictionary<string, float> dictionary = obj.stats;
+						Dictionary<string, float> existing = dictionary;
 						if (dictionary == null)
 						{
 							dictionary = new Dictionary<string, float>();
@@ -873,19 +801,15 @@ public sealed class ProtoSerializer : TypeModel
 						do
 						{
 							ICollection<KeyValuePair<string, float>> values = dictionary;
-							KeyValuePair<string, float> keyValuePair = default(KeyValuePair<string, float>);
-							KeyValuePair<string, float> value = keyValuePair;
-							keyValuePair = default(KeyValuePair<string, float>);
 							SubItemToken token = ProtoReader.StartSubItem(source);
-							KeyValuePair<string, float> item = ProtoSerializer.Read(value, source);
+							KeyValuePair<string, float> item = ProtoSerializer.Read(default(KeyValuePair<string, float>), source);
 							ProtoReader.EndSubItem(token, source);
 							values.Add(item);
 						}
 						while (source.TryReadFieldHeader(fieldNumber));
-						Dictionary<string, float> value2;
-						if (dictionary2 != (value2 = dictionary))
+						if (existing != dictionary)
 						{
-							playerData_Battle4.stats = value2;
+							obj.stats = dictionary;
 						}
 					}
 				}
@@ -893,9 +817,8 @@ public sealed class ProtoSerializer : TypeModel
 				{
 					if (obj == null)
 					{
-						PlayerData_Battle playerData_Battle5 = new PlayerData_Battle();
-						ProtoReader.NoteObject(playerData_Battle5, source);
-						obj = playerData_Battle5;
+						obj = new PlayerData_Battle();
+						ProtoReader.NoteObject(obj, source);
 					}
 					obj.score = source.ReadSingle();
 				}
@@ -904,18 +827,16 @@ public sealed class ProtoSerializer : TypeModel
 			{
 				if (obj == null)
 				{
-					PlayerData_Battle playerData_Battle6 = new PlayerData_Battle();
-					ProtoReader.NoteObject(playerData_Battle6, source);
-					obj = playerData_Battle6;
+					obj = new PlayerData_Battle();
+					ProtoReader.NoteObject(obj, source);
 				}
 				obj.completed = source.ReadBoolean();
 			}
 		}
 		if (obj == null)
 		{
-			PlayerData_Battle playerData_Battle7 = new PlayerData_Battle();
-			ProtoReader.NoteObject(playerData_Battle7, source);
-			obj = playerData_Battle7;
+			obj = new PlayerData_Battle();
+			ProtoReader.NoteObject(obj, source);
 		}
 		return obj;
 	}
@@ -945,25 +866,20 @@ public sealed class ProtoSerializer : TypeModel
 
 	private static Rarity Read(Rarity obj, ProtoReader source)
 	{
-		int num = source.ReadInt32();
-		Rarity result = default(Rarity);
-		switch (num)
+		int value = source.ReadInt32();
+		switch (value)
 		{
 		case 0:
-			result = Rarity.Magic;
-			return result;
+			return Rarity.Magic;
 		case 1:
-			result = Rarity.Epic;
-			return result;
+			return Rarity.Epic;
 		case 2:
-			result = Rarity.Legendary;
-			return result;
+			return Rarity.Legendary;
 		case 3:
-			result = Rarity.Artifact;
-			return result;
+			return Rarity.Artifact;
 		}
-		source.ThrowEnumException(typeof(Rarity), num);
-		return result;
+		source.ThrowEnumException(typeof(Rarity), value);
+		return default(Rarity);
 	}
 
 	private static void Write(KeyValuePair<string, float> obj, ProtoWriter dest)
@@ -974,21 +890,20 @@ public sealed class ProtoSerializer : TypeModel
 			ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
 			ProtoWriter.WriteString(key, dest);
 		}
-		float value = obj.Value;
 		ProtoWriter.WriteFieldHeader(2, WireType.Fixed32, dest);
-		ProtoWriter.WriteSingle(value, dest);
+		ProtoWriter.WriteSingle(obj.Value, dest);
 	}
 
 	private static KeyValuePair<string, float> Read(KeyValuePair<string, float> obj, ProtoReader source)
 	{
 		string key = obj.Key;
 		float value = obj.Value;
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (field != 1)
 			{
-				if (num != 2)
+				if (field != 2)
 				{
 					source.SkipField();
 				}
@@ -1006,15 +921,13 @@ public sealed class ProtoSerializer : TypeModel
 				}
 			}
 		}
-		obj = new KeyValuePair<string, float>(key, value);
-		return obj;
+		return new KeyValuePair<string, float>(key, value);
 	}
 
 	private static void Write(KeyValuePair<int, Item> obj, ProtoWriter dest)
 	{
-		int key = obj.Key;
 		ProtoWriter.WriteFieldHeader(1, WireType.Variant, dest);
-		ProtoWriter.WriteInt32(key, dest);
+		ProtoWriter.WriteInt32(obj.Key, dest);
 		Item value = obj.Value;
 		if (value != null)
 		{
@@ -1029,24 +942,23 @@ public sealed class ProtoSerializer : TypeModel
 	{
 		int key = obj.Key;
 		Item item = obj.Value;
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (field != 1)
 			{
-				if (num != 2)
+				if (field != 2)
 				{
 					source.SkipField();
 				}
 				else
 				{
-					Item value = item;
 					SubItemToken token = ProtoReader.StartSubItem(source);
-					Item item2 = ProtoSerializer.Read(value, source);
+					Item readItem = ProtoSerializer.Read(item, source);
 					ProtoReader.EndSubItem(token, source);
-					if (item2 != null)
+					if (readItem != null)
 					{
-						item = item2;
+						item = readItem;
 					}
 				}
 			}
@@ -1055,8 +967,7 @@ public sealed class ProtoSerializer : TypeModel
 				key = source.ReadInt32();
 			}
 		}
-		obj = new KeyValuePair<int, Item>(key, item);
-		return obj;
+		return new KeyValuePair<int, Item>(key, item);
 	}
 
 	private static void Write(KeyValuePair<string, int> obj, ProtoWriter dest)
@@ -1067,21 +978,20 @@ public sealed class ProtoSerializer : TypeModel
 			ProtoWriter.WriteFieldHeader(1, WireType.String, dest);
 			ProtoWriter.WriteString(key, dest);
 		}
-		int value = obj.Value;
 		ProtoWriter.WriteFieldHeader(2, WireType.Variant, dest);
-		ProtoWriter.WriteInt32(value, dest);
+		ProtoWriter.WriteInt32(obj.Value, dest);
 	}
 
 	private static KeyValuePair<string, int> Read(KeyValuePair<string, int> obj, ProtoReader source)
 	{
 		string key = obj.Key;
 		int value = obj.Value;
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (field != 1)
 			{
-				if (num != 2)
+				if (field != 2)
 				{
 					source.SkipField();
 				}
@@ -1099,8 +1009,7 @@ public sealed class ProtoSerializer : TypeModel
 				}
 			}
 		}
-		obj = new KeyValuePair<string, int>(key, value);
-		return obj;
+		return new KeyValuePair<string, int>(key, value);
 	}
 
 	private static void Write(KeyValuePair<string, PlayerData_Battle> obj, ProtoWriter dest)
@@ -1124,25 +1033,24 @@ public sealed class ProtoSerializer : TypeModel
 	private static KeyValuePair<string, PlayerData_Battle> Read(KeyValuePair<string, PlayerData_Battle> obj, ProtoReader source)
 	{
 		string key = obj.Key;
-		PlayerData_Battle playerData_Battle = obj.Value;
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0)
+		PlayerData_Battle battle = obj.Value;
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (field != 1)
 			{
-				if (num != 2)
+				if (field != 2)
 				{
 					source.SkipField();
 				}
 				else
 				{
-					PlayerData_Battle value = playerData_Battle;
 					SubItemToken token = ProtoReader.StartSubItem(source);
-					PlayerData_Battle playerData_Battle2 = ProtoSerializer.Read(value, source);
+					PlayerData_Battle readBattle = ProtoSerializer.Read(battle, source);
 					ProtoReader.EndSubItem(token, source);
-					if (playerData_Battle2 != null)
+					if (readBattle != null)
 					{
-						playerData_Battle = playerData_Battle2;
+						battle = readBattle;
 					}
 				}
 			}
@@ -1155,8 +1063,7 @@ public sealed class ProtoSerializer : TypeModel
 				}
 			}
 		}
-		obj = new KeyValuePair<string, PlayerData_Battle>(key, playerData_Battle);
-		return obj;
+		return new KeyValuePair<string, PlayerData_Battle>(key, battle);
 	}
 
 	private static void Write(KeyValuePair<string, string> obj, ProtoWriter dest)
@@ -1179,12 +1086,12 @@ public sealed class ProtoSerializer : TypeModel
 	{
 		string key = obj.Key;
 		string value = obj.Value;
-		int num;
-		while ((num = source.ReadFieldHeader()) > 0)
+		int field;
+		while ((field = source.ReadFieldHeader()) > 0)
 		{
-			if (num != 1)
+			if (field != 1)
 			{
-				if (num != 2)
+				if (field != 2)
 				{
 					source.SkipField();
 				}
@@ -1199,14 +1106,13 @@ public sealed class ProtoSerializer : TypeModel
 			}
 			else
 			{
-				string text2 = source.ReadString();
-				if (text2 != null)
+				string text = source.ReadString();
+				if (text != null)
 				{
-					key = text2;
+					key = text;
 				}
 			}
 		}
-		obj = new KeyValuePair<string, string>(key, value);
-		return obj;
+		return new KeyValuePair<string, string>(key, value);
 	}
 }
